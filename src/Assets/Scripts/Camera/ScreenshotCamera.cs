@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+[ExecuteInEditMode]
+public class ScreenshotCamera : MonoBehaviour {
+
+	// Update is called once per frame
+	void Update () {
+		
+	}
+}

@@ -1,0 +1,50 @@
+using UnityEngine;
+using tactical.objects.vehicles.missile;
+
+namespace tactical.hud.missile
+{
+	//--------------------------------------------------------------------------------
+	// Class : MissileHudRotateWithHorizon
+	// Attach a game object and add a missile variable then the game object will rotate
+	//	against the roll of the missile around the Z axis.
+	//--------------------------------------------------------------------------------
+	public class MissileHudRotateWithHorizon : MonoBehaviour {
+		
+        //--------------------------------------------------------------------------------
+        // Exposed Attributes
+        //--------------------------------------------------------------------------------
+
+        [SerializeField]
+        private Missile missile;
+
+		[SerializeField]
+		private float rollScale = 1.0f;
+
+        //--------------------------------------------------------------------------------
+        // MonoBehaviour Methods
+        //--------------------------------------------------------------------------------
+
+		//--------------------------------------------------------------------------------
+		// Called on a valid frame before the first frame update
+		//--------------------------------------------------------------------------------
+		void Start () {
+		}
+
+		//--------------------------------------------------------------------------------
+		// Called once per frame
+		//--------------------------------------------------------------------------------
+		void Update () {
+			if (missile != null) {
+				float missileTilt =  Vector3.Angle(Vector3.up, missile.transform.up);
+
+				// angle in the z-axis 
+				Quaternion newMissileRotation = Quaternion.AngleAxis(
+                    -missile.transform.rotation.eulerAngles.z,
+                    Vector3.forward);
+				transform.rotation = newMissileRotation;
+			}
+		}
+	};
+
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace tactical.objects.weapons
+{
+    public class SniperRifle3 : SniperRifle
+    {
+    }
+}

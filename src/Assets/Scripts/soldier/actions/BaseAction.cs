@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace tactical.characters.soldier.actions
+{
+    public abstract class BaseAction
+    {
+        public SoldierController SoldierController;
+
+        public ActionType Type;
+
+        public abstract void Initialize();
+        public abstract void Start();
+        public abstract void Stop();
+        public abstract void Update();
+        public abstract void HandleStateTransition();
+    }
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+using UnityEngine.UI;
+using tactical.gamemode;
+using tactical.sound;
+using System.Collections.Generic;
+using tactical.misc;
+using tactical.gamemode.sniper;
+using tactical.objects.vehicles;
+using tactical.characters.soldier2;
+using tactical.characters;
+using tactical.characters.sniper;
+
+namespace tactical.objects.weapons
+{
+    public class GunShipCannon25 : GunShipCannon
+    {
+        //GunShip25
+        void Awake()
+        {            
+            targetPositions = new List<DelayedShot>();
+            removeIndex = new List<int>();
+            weaponHud = GameObject.Find("25mmHud").GetComponent<Image>();
+            uiText = GameObject.Find("Text25").GetComponent<Text>();
+            missionTracker = FindObjectOfType<GunshipMissionTracker>();
+        }
+    }
+}

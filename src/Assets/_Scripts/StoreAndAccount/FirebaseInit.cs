@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace tactical.storeandaccount
+{
+  public class FirebaseInit : MonoBehaviour
+  {
+
+  }
+}

@@ -1,0 +1,9 @@
+namespace tactical.menu.chestOpening {
+
+	public enum eCurrency {
+		CASH,
+		GOLD,
+		RUBIES
+	}
+
+}

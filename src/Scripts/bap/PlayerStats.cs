@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+namespace tactical.gamemode
+{
+	public class PlayerStats : MonoBehaviour
+	{
+	}
+}

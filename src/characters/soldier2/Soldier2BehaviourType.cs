@@ -1,0 +1,15 @@
+namespace tactical.characters.soldier2 {
+	
+	public enum Soldier2BehaviourType {
+		BEHAVIOUR_NONE = -1,
+		BEHAVIOUR_PATROL = 0,
+		BEHAVIOUR_COMBAT,
+		BEHAVIOUR_SNEAK,
+		BEHAVIOUR_COMBAT_PLAYER,
+		BEHAVIOUR_SCRIPTED,
+		BEHAVIOUR_STATIC,
+		BEHAVIOUR_DEFEND,
+		BEHAVIOUR_COUNT
+	}
+	
+}

@@ -1,0 +1,14 @@
+namespace tactical.misc {
+	
+	public enum ParticleType {
+		NONE,
+		BLOOD,
+		METAL_IMPACT_SNIPER,
+		DIRT_IMPACT_SNIPER,
+		METAL_IMPACT_MINIGUN,
+		DIRT_IMPACT_MINIGUN,
+		JEEP_TURRET_HIT,
+		TANK_TURRET_HIT
+	}
+	
+}

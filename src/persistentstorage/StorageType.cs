@@ -1,0 +1,7 @@
+namespace tactical.persistentstorage {
+	
+	public enum StorageType {
+		STORAGE_LOCAL,
+		STORAGE_CLOUD
+	}
+}
