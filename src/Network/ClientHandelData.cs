@@ -163,20 +163,20 @@ public class ClientHandelData : MonoBehaviour {
 		packetId = buffer.ReadLong();
 		string msg = buffer.ReadString();
 
-		WeeklyMissionManager.instance.values = msg.Split(',');
-		int.TryParse(WeeklyMissionManager.instance.values[0], out WeeklyMissionManager.instance.CurrentKilled);
-		int.TryParse(WeeklyMissionManager.instance.values[1], out WeeklyMissionManager.instance.TargetKilled);
-		int.TryParse(WeeklyMissionManager.instance.values[2], out WeeklyMissionManager.instance.weekID);
+		WarEffortDataLoader.instance.values = msg.Split(',');
+		int.TryParse(WarEffortDataLoader.instance.values[0], out WarEffortDataLoader.instance.CurrentKilled);
+		int.TryParse(WarEffortDataLoader.instance.values[1], out WarEffortDataLoader.instance.TargetKilled);
+		int.TryParse(WarEffortDataLoader.instance.values[2], out WarEffortDataLoader.instance.weekID);
 
-		if (WeeklyMissionManager.instance.weekID != GamePlayerStats.WarEffortWeekCurrent && GamePlayerStats.WarEffortWeekPlayed != -1) 
+		if (WarEffortDataLoader.instance.weekID != GamePlayerStats.WarEffortWeekCurrent && GamePlayerStats.WarEffortWeekPlayed != -1) 
 		{
 			networkManager.GetIfWeeklyMissionWasSuccssesOrNot(GamePlayerStats.WarEffortWeekPlayed);
 		}
 
-		string tempString = string.Format(WeeklyMissionManager.instance.WarEffortMissionFlavorText, WeeklyMissionManager.instance.values);
-			WeeklyMissionManager.instance.SetMissionText(tempString);
+		string tempString = string.Format(WarEffortDataLoader.instance.WarEffortMissionFlavorText, WarEffortDataLoader.instance.values);
+			WarEffortDataLoader.instance.SetMissionText(tempString);
 
-			GamePlayerStats.WarEffortWeekCurrent = WeeklyMissionManager.instance.weekID;
+			GamePlayerStats.WarEffortWeekCurrent = WarEffortDataLoader.instance.weekID;
 
 			Debug.Log(msg );
 		}

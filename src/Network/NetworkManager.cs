@@ -26,9 +26,9 @@ public class NetworkManager : MonoBehaviour {
 		{
 			clientTCP.Connect();
 		
-			if(WeeklyMissionManager.instance != null)
+			if(WarEffortDataLoader.instance != null)
 			{
-				WeeklyMissionManager.instance.connectedToServer = clientTCP.connected;
+				WarEffortDataLoader.instance.connectedToServer = clientTCP.connected;
 			}
 		
 		}
@@ -48,9 +48,9 @@ public class NetworkManager : MonoBehaviour {
 	public void Setconnections(bool connection)
 	{
 		clientTCP.connected = connection;
-		if(WeeklyMissionManager.instance != null)
+		if(WarEffortDataLoader.instance != null)
 		{
-			WeeklyMissionManager.instance.connectedToServer = clientTCP.connected;
+			WarEffortDataLoader.instance.connectedToServer = clientTCP.connected;
 		}
 	}
 
@@ -67,9 +67,9 @@ public class NetworkManager : MonoBehaviour {
 				}
 				reconnectTime = 0;
 				
-				if(WeeklyMissionManager.instance != null)
+				if(WarEffortDataLoader.instance != null)
 				{
-					WeeklyMissionManager.instance.connectedToServer = clientTCP.connected;
+					WarEffortDataLoader.instance.connectedToServer = clientTCP.connected;
 				}
 			}
 

@@ -5,6 +5,9 @@ using UnityEngine.SocialPlatforms;
 
 public class WarEffortDataLoader : MonoBehaviour {
 
+	public static WarEffortDataLoader instance;
+	public bool connectedToServer;
+
 
 	#region MemberVariables
 	string DataString;
@@ -22,11 +25,21 @@ public class WarEffortDataLoader : MonoBehaviour {
 
 	 float elapsedTime = 0;
 
-	string[] values = new string[3];
+	public string[] values = new string[3];
 	#endregion
 
 
 	#region MonoBehaviuoir Functions
+
+	void Awake()
+	{
+		instance = this;
+	}
+
+	public void SetMissionText(string text)
+	{
+		WarEffortMissionText.text = text;
+	}
 
 	/// <summary>
 	/// MonoBehaviuoir Start function

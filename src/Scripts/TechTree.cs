@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine.UI;
 using tactical.gamemode;
 using ch.sycoforge.Decal;
-using DG.Tweening;
 using tactical.gamemode.sniper;
 
 public class TechTree : MonoBehaviour {

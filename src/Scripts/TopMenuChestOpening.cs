@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SmartLocalization;
 using tactical.gamemode;
-using DG.Tweening;
 
 public class TopMenuChestOpening : MonoBehaviour
 {

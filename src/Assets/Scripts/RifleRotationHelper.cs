@@ -107,7 +107,7 @@ namespace tactical.characters
 				// Check if horizontal angle is good enough
 				angle = Vector3.Angle(new Vector3(characterForwardVector.x, 0.0f, characterForwardVector.z), new Vector3(targetVector.x, 0.0f, targetVector.z));
 
-				if(movementController.CurrentMovementType == MovementController.MovementType.WALKING)
+				if(movementController.CurrentMovementType == MovementController.MovementType.MOVEMENT_1)
 				{
 					rifleTransform.localRotation = Quaternion.Lerp(rifleTransform.localRotation, initialRotation, Time.deltaTime * rifleLerpToInitialFactor);
 				}

@@ -171,7 +171,7 @@ namespace tactical.sound
 			return clip;
 		}
 
-		public void PlaySound(string sound, float volume, int aPriority = 128)
+		public void PlaySound(string sound, float volume = 1f, int aPriority = 128)
 		{
 			List<AudioClip> clips;
 			if (!audioClips.TryGetValue(sound, out clips))

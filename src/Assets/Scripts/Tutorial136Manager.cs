@@ -4,7 +4,6 @@ using tactical.gamemode;
 using tactical.gamemode.sniper;
 using tactical.hud;
 using tactical.hud.sniper;
-using tactical.leaderboard;
 using tactical.menu;
 using tactical.misc;
 using tactical.objects.vehicles;

@@ -10,7 +10,6 @@ using tactical.misc;
 using tactical.profiling;
 using tactical.sound;
 using tactical.storeandaccount;
-using tactical.utils;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.SceneManagement;

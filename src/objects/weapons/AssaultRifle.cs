@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using tactical.characters;
-using tactical.characters.heavy;
 using tactical.characters.soldier2;
 using tactical.characters.sniper;
 using tactical.characters.civilian;

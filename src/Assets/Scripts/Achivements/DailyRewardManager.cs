@@ -6,7 +6,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using SmartLocalization;
-using DG.Tweening;
 
 using tactical.gamemode;
 using tactical.gamemode.sniper;

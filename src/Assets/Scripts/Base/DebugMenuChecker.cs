@@ -1,5 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
 using UnityEngine.UI;
 using UnityEngine.Advertisements;
 using SmartLocalization;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using DG.Tweening;
 using ch.sycoforge.Decal;
 
 using tactical.gamemode;

@@ -1,5 +1,4 @@
 using tactical.characters.civilian;
-using tactical.characters.r2;
 using tactical.characters.soldier2;
 using tactical.characters.sniper;
 using tactical.misc;

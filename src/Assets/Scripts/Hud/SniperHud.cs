@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using tactical.gamemode.sniper;
 using tactical.scene;
 using tactical.objects.weapons;
-using KaymakGames;
 namespace tactical.hud.sniper
 {
 	public class SniperHud: MonoBehaviour  {

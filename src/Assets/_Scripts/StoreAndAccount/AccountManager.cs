@@ -6,8 +6,6 @@ using tactical.menu;
 using tactical.misc.message;
 using Facebook.Unity;
 using SmartLocalization;
-using Purchasing;
-using KaymakGames;
 
 namespace tactical.storeandaccount
 {

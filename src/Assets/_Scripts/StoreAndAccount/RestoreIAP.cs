@@ -1,5 +1,4 @@
 using UnityEngine;
-using Purchasing;
 
 namespace tactical.storeandaccount
 {

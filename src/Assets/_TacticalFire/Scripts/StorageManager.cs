@@ -6,7 +6,6 @@ using System.Reflection;
 
 using tactical.menu.pinch;
 using tactical.misc.message;
-using tactical.cloudstorage;
 using tactical.storeandaccount;
 
 using SmartLocalization;

@@ -1,4 +1,3 @@
-using tactical.characters.soldier2.movement;
 using UnityEngine;
 
 

@@ -104,7 +104,7 @@ namespace tactical.menu.store {
                     ++temp.NumCurrent;
             }
 
-            StorageManager.SaveData2();
+            StorageManager.SaveData2(true);
         }
     }
 }

@@ -5,7 +5,6 @@ namespace tactical.characters.sniper
 {
 	using gamemode.sniper  ;
 	using scene         ;
-	using targets;
 	using sound         ;
 	using misc          ;
 	using gamemode      ;
@@ -247,14 +246,14 @@ namespace tactical.characters.sniper
 
             IsProning = false;
 
-			actionArray                 =   new BaseAction[(int)ActionType.ACTION_NUM];
+			actionArray                 =   new BaseAction[(int)ActionType.ACTION_COUNT];
 
 			actionArray[(int)ActionType.ACTION_WAIT] = new WaitAction();
 			actionArray[(int)ActionType.ACTION_AIM] = new AimAction();
 			actionArray[(int)ActionType.ACTION_FIRE] = new FireAction();
 			actionArray[(int)ActionType.ACTION_RELOAD] = new ReloadAction();
 			actionArray[(int)ActionType.ACTION_IDLE] = new IdleAction();
-			actionArray[(int)ActionType.ACTION_MOVETO_POSITION] = new MoveToPositionAction();
+			actionArray[(int)ActionType.ACTION_MOVE_TO_POSITION] = new MoveToPositionAction();
 			actionArray[(int)ActionType.ACTION_LAY_DOWN] = new LayDownAction();		
 
 			((WaitAction)actionArray[(int)ActionType.ACTION_WAIT]).Properties = waitProperties;
@@ -262,7 +261,7 @@ namespace tactical.characters.sniper
 			((FireAction)actionArray[(int)ActionType.ACTION_FIRE]).Properties = fireProperties;
 			((ReloadAction)actionArray[(int)ActionType.ACTION_RELOAD]).Properties = reloadProperties;
 			((IdleAction)actionArray[(int)ActionType.ACTION_IDLE]).Properties = idleProperties;
-			((MoveToPositionAction)actionArray[(int)ActionType.ACTION_MOVETO_POSITION]).Properties = moveToPositionProperties;
+			((MoveToPositionAction)actionArray[(int)ActionType.ACTION_MOVE_TO_POSITION]).Properties = moveToPositionProperties;
 			((LayDownAction)actionArray[(int)ActionType.ACTION_LAY_DOWN]).Properties = layDownProperties;		
 
 			foreach(BaseAction action in actionArray)

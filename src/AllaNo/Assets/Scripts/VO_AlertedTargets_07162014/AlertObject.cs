@@ -1,6 +1,5 @@
 using UnityEngine;
 using tactical.gamemode.sniper;
-using tactical.scene.sniper;
 
 namespace tactical.misc{
 	public class AlertObject : MonoBehaviour {

@@ -5,7 +5,6 @@ using tactical.gamemode.sniper;
 using tactical.menu;
 using tactical.misc;
 using tactical.scene;
-using tactical.scene.sniper;
 
 [ExecuteInEditMode]
 public class WarEffortButton : MonoBehaviour

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Collections.Generic;
-using tactical.objects.weapons.RifleParts;
+using static tactical.objects.weapons.RifleParts;
 
 /// <summary>
 /// Contains all the information about a weapon

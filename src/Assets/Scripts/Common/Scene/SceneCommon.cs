@@ -167,7 +167,7 @@ namespace tactical.scene
 		void Update()
 		{
 
-			if (Instance.CurrentSceneType == SceneType.SCENE_SNIPER && SniperGameMode.GameState != GameState.ON) 
+			if (Instance.CurrentSceneType == SceneType.SCENE_SNIPER && SniperGameMode.GameState != SniperGameMode.SniperGameState.SNIPERGAME_NORMAL) 
 			{
                 Transform playerHitEffedSystem = transform.Find("_PlayerHitEffectSystem");
                 if (playerHitEffedSystem != null)

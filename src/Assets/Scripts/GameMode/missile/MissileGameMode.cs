@@ -9,7 +9,7 @@ using tactical.misc;
 using tactical.camera;
 using tactical.objects;
 using tactical.objects.vehicles.missile;
-using tactical.hud.missilemode;
+using tactical.hud.missile;
 
 namespace tactical.gamemode.missile 
 {

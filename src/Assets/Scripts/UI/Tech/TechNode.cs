@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using tactical.gamemode;
 using tactical.gamemode.sniper;
 using tactical.menu.pinch;
-using tactical.menu.popup;
 using tactical.sound;
 
 public class TechNode : MonoBehaviour

@@ -2,7 +2,6 @@ using ch.sycoforge.Decal;
 using System.Collections;
 using tactical.gamemode;
 using tactical.gamemode.sniper;
-using tactical.menu.store.customui;
 using tactical.misc;
 using tactical.scene;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using tactical.misc;
-using tactical.backwardscompatibility;
 using UnityEngine.UI;
 using SmartLocalization;
 

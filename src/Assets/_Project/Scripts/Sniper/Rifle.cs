@@ -8,7 +8,6 @@ using tactical.misc;
 using tactical.objects;
 using tactical.characters.soldier2;
 using tactical.characters;
-using tactical.UI;
 
 namespace tactical.objects.weapons
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using tactical.characters.soldier2.actions;
+using defend = tactical.characters.soldier2.actions.defend;
 
 namespace tactical.characters.soldier2 {
 	[System.Serializable]
@@ -46,16 +47,16 @@ namespace tactical.characters.soldier2 {
 			
 			actionArray = new BaseAction[95];
 			actionArray[(int)ActionType.DEFEND_IDLE] = new defend.IdleAction();
-			actionArray[(int)ActionType.DEFEND_IDLE_CROUCH] = new defend.IdleCrouchingAction();
-			actionArray[(int)ActionType.DEFEND_MOVE_TO_COVER] = new defend.RunForCoverAction();
+			actionArray[(int)ActionType.DEFEND_CROUCH] = new defend.IdleCrouchingAction();
+			actionArray[(int)ActionType.DEFEND_RUN_FOR_COVER] = new defend.RunForCoverAction();
 			actionArray[(int)ActionType.DEFEND_IN_COVER] = new defend.InCoverAction();
-			actionArray[(int)ActionType.DEFEND_IN_COVER_CROUCH] = new defend.InCoverCrouchingAction();
+			actionArray[(int)ActionType.DEFEND_IN_COVER_CROUCHING] = new defend.InCoverCrouchingAction();
 			
 			((defend.IdleAction)actionArray[(int)ActionType.DEFEND_IDLE]).Properties = idleProperties;
-			((defend.RunForCoverAction)actionArray[(int)ActionType.DEFEND_MOVE_TO_COVER]).Properties = runForCoverProperties;
+			((defend.RunForCoverAction)actionArray[(int)ActionType.DEFEND_RUN_FOR_COVER]).Properties = runForCoverProperties;
 			((defend.InCoverAction)actionArray[(int)ActionType.DEFEND_IN_COVER]).Properties = inCoverProperties;
-			((defend.IdleCrouchingAction)actionArray[(int)ActionType.DEFEND_IDLE_CROUCH]).Properties = idleCrouchProperties;
-			((defend.InCoverCrouchingAction)actionArray[(int)ActionType.DEFEND_IN_COVER_CROUCH]).Properties = inCoverCrouchProperties;
+			((defend.IdleCrouchingAction)actionArray[(int)ActionType.DEFEND_CROUCH]).Properties = idleCrouchProperties;
+			((defend.InCoverCrouchingAction)actionArray[(int)ActionType.DEFEND_IN_COVER_CROUCHING]).Properties = inCoverCrouchProperties;
 			
 			foreach(BaseAction action in actionArray) {
 				if(action != null) {

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using tactical.characters.soldier2.actions;
+using patrol = tactical.characters.soldier2.actions.patrol;
 using tactical.scene;
 
 namespace tactical.characters.soldier2 {

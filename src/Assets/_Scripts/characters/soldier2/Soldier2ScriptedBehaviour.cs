@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using tactical.characters.soldier2.actions;
+using scripted = tactical.characters.soldier2.actions.scripted;
 using tactical.eventsystem;
 
 namespace tactical.characters.soldier2 {
@@ -94,8 +95,8 @@ namespace tactical.characters.soldier2 {
 			actionArray[(int)ActionType.SCRIPTED_THROW_GRENADE] = new scripted.ThrowGrenadeAction();
 			actionArray[(int)ActionType.SCRIPTED_FIRE_CROUCHING] = new scripted.FireCrouchingAction();
 			actionArray[(int)ActionType.SCRIPTED_FIRE_PRONING] = new scripted.FireProningAction();
-			actionArray[(int)ActionType.SCRIPTED_IDLE_CROUCH] = new scripted.IdleCrouchingAction();
-			actionArray[(int)ActionType.SCRIPTED_IDLE_PRONE] = new scripted.IdleProningAction();
+			actionArray[(int)ActionType.SCRIPTED_IDLE_CROUCHING] = new scripted.IdleCrouchingAction();
+			actionArray[(int)ActionType.SCRIPTED_IDLE_PRONING] = new scripted.IdleProningAction();
 			
 			((scripted.IdleAction)actionArray[(int)ActionType.SCRIPTED_IDLE]).Properties = idleProperties;
 			((scripted.MoveToPositionAction)actionArray[(int)ActionType.SCRIPTED_MOVE_TO_POSITION]).Properties = moveToPositionProperties;
@@ -108,9 +109,9 @@ namespace tactical.characters.soldier2 {
 			((scripted.WaitTriggerAction)actionArray[(int)ActionType.SCRIPTED_WAIT_TRIGGER]).Properties = waitTriggerProperties;
 			((scripted.ThrowGrenadeAction)actionArray[(int)ActionType.SCRIPTED_THROW_GRENADE]).Properties = throwGrenadeProperties;
 			((scripted.FireCrouchingAction)actionArray[(int)ActionType.SCRIPTED_FIRE_CROUCHING]).Properties = fireCrouchingProperties;
-			((scripted.IdleCrouchingAction)actionArray[(int)ActionType.SCRIPTED_IDLE_CROUCH]).Properties = idleCrouchingProperties;
+			((scripted.IdleCrouchingAction)actionArray[(int)ActionType.SCRIPTED_IDLE_CROUCHING]).Properties = idleCrouchingProperties;
 			((scripted.FireProningAction)actionArray[(int)ActionType.SCRIPTED_FIRE_PRONING]).Properties = fireProningProperties;
-			((scripted.IdleProningAction)actionArray[(int)ActionType.SCRIPTED_IDLE_PRONE]).Properties = idleProningProperties;
+			((scripted.IdleProningAction)actionArray[(int)ActionType.SCRIPTED_IDLE_PRONING]).Properties = idleProningProperties;
 			
 			foreach(BaseAction action in actionArray) {
 				if(action != null) {

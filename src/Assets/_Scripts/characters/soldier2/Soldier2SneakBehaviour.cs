@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using tactical.characters.soldier2.actions;
+using sneak = tactical.characters.soldier2.actions.sneak;
 
 namespace tactical.characters.soldier2 {
 	[System.Serializable]

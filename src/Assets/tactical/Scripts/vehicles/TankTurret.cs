@@ -1,5 +1,4 @@
 using tactical.characters;
-using tactical.characters.heavy;
 using tactical.gamemode;
 using tactical.gamemode.sniper;
 using tactical.misc;

@@ -2,13 +2,10 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Assets.Scripts;
 using tactical.persistentstorage;
 using UnityEngine.SceneManagement;
 using tactical.gamemode;
 using tactical.menu;
-using tactical.serverendpoints;
-using tactical.texts;
 
 namespace tactical.gamemode
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using tactical.events;
 using tactical.gamemode.missile;
-using tactical.configs;
 using tactical.misc;
 
 namespace tactical.camera

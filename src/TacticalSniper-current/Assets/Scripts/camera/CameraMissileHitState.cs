@@ -2,11 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using tactical.actors.enemies;
-using tactical.rules;
-using tactical.actors;
-using tactical.events;
-using tactical.fx;
 using tactical.objects.vehicles.missile;
 using tactical.gamemode.missile;
 using tactical.gamemode;
@@ -101,7 +96,7 @@ namespace tactical.camera{
 				currentInPositionTolerance = viewPoint.InPositionTolerance;
 				currentTimerMax = viewPoint.DurationToWait;
 
-				if (viewPoint.TranslationMode == CameraViewPoint.TranslationModes.NoChange) 
+				if (viewPoint.TranslationMode == CameraViewPoint.TranslationModes.Set) 
 				{
 					camera.transform.position = targetPosition;
 				} 
@@ -114,7 +109,7 @@ namespace tactical.camera{
 					camera.transform.position = Vector3.Slerp(camera.transform.position, targetPosition, Time.deltaTime * currentTranslationSpeed);
 				}
 
-				if (viewPoint.OrientationMode == CameraViewPoint.OrientationModes.NoChange) 
+				if (viewPoint.OrientationMode == CameraViewPoint.OrientationModes.Set) 
 				{
 					camera.transform.rotation = targetRotation;
 				} 

@@ -5,7 +5,7 @@ namespace tactical.persistentstorage
 	/// <summary>
 	/// Gives information about where to save/load formerly saved data.
 	/// </summary>
-	[AttributeUsage(AttributeTargets.Property)]
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
 	public class PersistentStateAttribute : Attribute
 	{
 		#region Local Data

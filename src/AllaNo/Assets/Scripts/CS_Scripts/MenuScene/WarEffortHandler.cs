@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.Analytics;
 using System.Collections.Generic;
 using tactical.gamemode;
-using tactical.scene.sniper;
 using tactical.scene;
 
 namespace tactical.menu{

@@ -3,19 +3,13 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using UnityEngine.EventSystems;
 
-using tactical.controllers;
 using tactical.gamemode.sniper;
 using tactical.characters;
 using tactical.characters.soldier2;
-using tactical.managers;
 using tactical.objects.weapons;
-using tactical.objects.weapons.bullets;
 using tactical.sound;
-using tactical.matrix;
-using tactical.events;
 using tactical.camera;
 using tactical.misc;
-using tactical.ui;
 
 using UnityStandardAssets.CrossPlatformInput;
 

@@ -66,7 +66,7 @@ namespace tactical.menu.store
 
 				goldStoreItem.Product = product;
 
-				storeandaccount.StoreProductInfo.IGoldProductDesc desc = this.storeProductInfo.GetProductDesc(product.definition.id);
+				storeandaccount.StoreProductInfo.BaseProductDesc desc = this.storeProductInfo.GetProductDesc(product.definition.id);
 				storeandaccount.StoreProductInfo.GoldProductDesc goldProductDesc = (storeandaccount.StoreProductInfo.GoldProductDesc) desc;
 
 				if (goldProductDesc == null)

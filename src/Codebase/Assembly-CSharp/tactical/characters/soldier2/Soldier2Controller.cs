@@ -786,7 +786,7 @@ namespace tactical.characters.soldier2
 		{
 			if (tactical.scene.SceneCommon.Instance.CurrentSceneType == tactical.scene.SceneCommon.SceneType.SCENE_SNIPER)
 			{
-				if (tactical.gamemode.sniper.SniperGameMode.GameState != tactical.gamemode.sniper.SniperGameMode.SniperModeState.GAME_ACTIVE)
+				if (tactical.gamemode.sniper.SniperGameMode.GameState != tactical.gamemode.sniper.SniperGameMode.SniperGameState.SNIPERGAME_NORMAL)
 				{
 					return;
 				}

@@ -167,7 +167,7 @@ namespace tactical.objects.vehicles
 								rigidbody.AddExplosionForce (explosiveDamageToDealOnDeath*explosiveDamageToDealOnDeath,  transform.position, radiusToDamageOnDeath);
 							}
 
-							LightmapUser lightmapUserC = debris.GetComponent<LightmapUser>();
+							DynamicLightmapUser lightmapUserC = debris.GetComponent<DynamicLightmapUser>();
 							if (lightmapUserC != null)
 							{
 								lightmapUserC.lightMapIndex = myRenderer.lightmapIndex;

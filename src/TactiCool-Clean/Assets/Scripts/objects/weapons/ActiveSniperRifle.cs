@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using tactical.objects.powerups;
 
 namespace tactical.objects.weapons
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using tactical.gamemode.rambo.interactables;
 
 namespace tactical.characters.soldier2.actions.combat {
 	public class AdvanceToTargetFireAction : BaseAction {

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using tactical.characters.player;
 
 namespace tactical.characters.soldier2.actions.combat {
 	public class CoverFireCrouchingAction : BaseAction {

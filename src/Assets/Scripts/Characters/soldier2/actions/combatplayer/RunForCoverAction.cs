@@ -1,6 +1,5 @@
 using System;
 using tactical.characters.soldier2.actions;
-using tactical.combatentities;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

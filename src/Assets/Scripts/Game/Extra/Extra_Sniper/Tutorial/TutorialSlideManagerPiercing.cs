@@ -5,7 +5,6 @@ using UnityEngine.SceneManagement;
 using tactical.camera;
 using tactical.characters;
 using tactical.misc;
-using tactical.socialmedia;
 using tactical.gamemode.sniper;
 using tactical.objects.weapons;
 using tactical.objects.vehicles;

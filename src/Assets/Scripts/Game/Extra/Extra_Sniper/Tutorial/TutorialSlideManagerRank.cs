@@ -3,9 +3,7 @@ using UnityEngine.SceneManagement;
 using tactical.camera;
 using tactical.objects.weapons;
 using tactical.softboost;
-using tactical.socialmedia;
 using tactical.gamemode.sniper;
-using tactical.gamemode.offline;
 using UnityEngine.UI;
 
 public class TutorialSlideManagerRank : MonoBehaviour

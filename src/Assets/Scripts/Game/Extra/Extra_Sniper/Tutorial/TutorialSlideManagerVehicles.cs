@@ -6,7 +6,7 @@ using tactical.camera;
 using tactical.objects.weapons;
 using tactical.objects.vehicles;
 using tactical.softboost;
-using tactical.socialmedia;
+using tactical.misc;
 using tactical.gamemode.sniper;
 using tactical.objectivesystem;
 using tactical.objectivesystem.completion;

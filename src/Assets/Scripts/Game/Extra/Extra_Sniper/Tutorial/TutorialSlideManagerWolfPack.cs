@@ -6,7 +6,6 @@ using tactical.objectivesystem.completion;
 using tactical.gamemode;
 using tactical.gamemode.sniper;
 using tactical.misc;
-using tactical.socialmedia;
 using tactical.softboost;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -357,7 +357,7 @@ public class CameraSniperRifleState : CameraBaseState
 				if ((int)(currentCamFieldOfView) != indexOfLastZoomSound)
 				{
 					indexOfLastZoomSound = (int)currentCamFieldOfView;
-					SoundManager.instance.PlaySound("player_scope_zooming", maxDistance: 128);
+					SoundManager.instance.PlaySound("player_scope_zooming", 1f, 128);
 				}
 			}
 			return;
@@ -629,7 +629,7 @@ public class CameraSniperRifleState : CameraBaseState
 		if ((int)(tempZoomValue) != indexOfLastZoomSound)
 		{
 			indexOfLastZoomSound = (int)(tempZoomValue);
-			SoundManager.instance.PlaySound("player_scope_zooming", maxDistance: 128);
+			SoundManager.instance.PlaySound("player_scope_zooming", 1f, 128);
 		}
 	}
 
@@ -648,7 +648,7 @@ public class CameraSniperRifleState : CameraBaseState
 		if ((int)(tempZoomValue) != indexOfLastZoomSound)
 		{
 			indexOfLastZoomSound = (int)(tempZoomValue);
-			SoundManager.instance.PlaySound("player_scope_zooming", maxDistance: 128);
+			SoundManager.instance.PlaySound("player_scope_zooming", 1f, 128);
 		}
 	}
 
@@ -680,7 +680,7 @@ public class CameraSniperRifleState : CameraBaseState
 		if ((int)(tempZoomValue) != indexOfLastZoomSound)
 		{
 			indexOfLastZoomSound = (int)(tempZoomValue);
-			SoundManager.instance.PlaySound("player_scope_zooming", maxDistance: 128);
+			SoundManager.instance.PlaySound("player_scope_zooming", 1f, 128);
 		}
 	}
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using tactical.gamemode.sniper;
-using tactical.gamemode.sniper.enemy;
 
 namespace tactical.objectivesystem.completion
 {

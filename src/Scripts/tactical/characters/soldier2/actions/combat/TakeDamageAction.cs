@@ -1,5 +1,4 @@
 using System;
-using tactical.data;
 using tactical.gamemode.sniper;
 using UnityEngine;
 

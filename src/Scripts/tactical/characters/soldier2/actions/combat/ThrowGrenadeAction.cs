@@ -1,6 +1,5 @@
 using System;
 using tactical.characters.soldier2;
-using tactical.data;
 using UnityEngine;
 
 

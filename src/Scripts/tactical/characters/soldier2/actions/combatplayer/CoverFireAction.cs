@@ -1,4 +1,3 @@
-using tactical.data.game;
 using UnityEngine;
 using tactical.gamemode.sniper;
 

@@ -1,5 +1,4 @@
 using System;
-using tactical.data.game;
 using UnityEngine;
 
 namespace tactical.characters.soldier2.actions.combatplayer

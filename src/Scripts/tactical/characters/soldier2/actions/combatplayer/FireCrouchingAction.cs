@@ -1,5 +1,4 @@
 using System;
-using tactical.data.game;
 using UnityEngine;
 using tactical.gamemode.sniper;
 

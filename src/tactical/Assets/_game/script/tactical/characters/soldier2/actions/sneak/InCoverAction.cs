@@ -1,5 +1,4 @@
 using System;
-using tactical.characters.soldier2.behaviours;
 using UnityEngine;
 using tactical.characters.soldier2.actions;
 

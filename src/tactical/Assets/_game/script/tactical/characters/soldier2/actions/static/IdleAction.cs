@@ -1,6 +1,5 @@
 using System;
 using tactical.characters.soldier2.actions;
-using tactical.characters.soldier2.behaviours;
 using UnityEngine;
 
 namespace tactical.characters.soldier2.actions.@static

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace tactical.camera
+{
+	public class ReadSceneNames : MonoBehaviour
+	{
+		public string[] scenes;
+	}
+}

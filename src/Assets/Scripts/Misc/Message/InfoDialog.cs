@@ -1,0 +1,6 @@
+namespace tactical.misc.message
+{
+	public class InfoDialog : BaseDialog
+	{
+	}
+}

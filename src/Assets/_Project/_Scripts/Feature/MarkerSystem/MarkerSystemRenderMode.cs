@@ -1,0 +1,8 @@
+namespace tactical.markersystem
+{
+	public enum MarkerSystemRenderMode
+	{
+		CircleMode = 0,
+		RectMode
+	}
+}

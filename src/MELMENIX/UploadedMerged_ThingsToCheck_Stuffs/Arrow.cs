@@ -1,0 +1,7 @@
+public enum Arrow
+{
+	Right,
+	Left,
+	Up,
+	Down
+}

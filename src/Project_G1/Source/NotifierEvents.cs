@@ -1,0 +1,6 @@
+public enum NotifierEvents
+{
+	NOTIFIER_ENABLED,
+	NOTIFIER_ACTIVATED,
+	NOTIFIER_DEACTIVATED
+}
