@@ -91,7 +91,7 @@ namespace Tactical.Player
 			switch (words[0])
 			{
 				case "tap":
-					Find<Button>(rest).onClick.Invoke();
+					Find<Button>(rest).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
 					break;
 				case "toggle":
 				{
