@@ -17,6 +17,8 @@ namespace Tactical.Player
 		static long frames;
 		static long frameLimit = long.MaxValue;
 
+		public static Options Current;
+
 		public static int Main(string[] args)
 		{
 			var options = Options.Parse(args);
@@ -55,9 +57,13 @@ namespace Tactical.Player
 		/// <summary>Sets the settings and registers scenes and prefabs; tests call it too.</summary>
 		public static void Start(Options options)
 		{
+			Current = options;
 			EngineHost.Reset();
 			EngineHost.AssetsRoot = options.AssetsRoot ?? FindAssetsRoot();
 			EngineHost.Platform = options.Platform;
+			EngineHost.Language = options.Language;
+			EngineHost.InternetReachability = options.Offline ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+			Social.LocalUserId = options.UserId;
 			Scenes.RegisterAll();
 			Prefabs.RegisterAll();
 		}

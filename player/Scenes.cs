@@ -31,6 +31,7 @@ namespace Tactical.Player
 		static partial void AddMainMenuStores(GameObject canvas);
 		static partial void AddMainMenuWarEffort(GameObject canvas);
 		static partial void AddMainMenuDressing(GameObject canvas);
+		static partial void AddMainMenuDebug(GameObject canvas);
 
 		// What other areas add to a sniper-type level scene, once its common objects exist (root: the scene's level root).
 		static partial void AddLevelObjectives(string scene, GameObject root);
@@ -38,5 +39,6 @@ namespace Tactical.Player
 		static partial void AddLevelVehicles(string scene, GameObject root);
 		static partial void AddLevelBoosts(string scene, GameObject root);
 		static partial void AddLevelEffects(string scene, GameObject root);
+		static partial void AddLevelDebug(string scene, GameObject root);
 	}
 }
