@@ -11,6 +11,7 @@ namespace Tactical.Player
 		public string WarEffortServer = "127.0.0.1";
 		public long FrameLimit = long.MaxValue;
 		public string AssetsRoot;
+		public string DataFolder;
 		public SystemLanguage Language = SystemLanguage.English;
 		public bool Offline;
 		public string UserId = "local-player";
@@ -37,11 +38,12 @@ namespace Tactical.Player
 					case "--assets": o.AssetsRoot = value; i++; break;
 					case "--language": if (!Enum.TryParse(value, true, out o.Language)) return null; i++; break;
 					case "--user": o.UserId = value; i++; break;
+					case "--data": o.DataFolder = value; i++; break;
 					case "--offline": o.Offline = true; break;
 					case "--interactive": o.Interactive = true; break;
 					case "--run": o.RunWithoutInput = true; break;
 					default:
-						Console.Error.WriteLine("usage: player [--platform Android|IPhonePlayer|WindowsEditor|...] [--wareffort-server HOST] [--frames N] [--assets DIR] [--language English|German|...] [--user ID] [--offline] [--interactive] [--run]");
+						Console.Error.WriteLine("usage: player [--platform Android|IPhonePlayer|WindowsEditor|...] [--wareffort-server HOST] [--frames N] [--assets DIR] [--language English|German|...] [--user ID] [--data DIR] [--offline] [--interactive] [--run]");
 						return null;
 				}
 			}

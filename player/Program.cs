@@ -64,6 +64,9 @@ namespace Tactical.Player
 			EngineHost.Language = options.Language;
 			EngineHost.InternetReachability = options.Offline ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
 			Social.LocalUserId = options.UserId;
+			if (options.DataFolder != null)
+				EngineHost.PersistentDataPath = Path.GetFullPath(options.DataFolder);
+			var weServer = options.WarEffortServer.Split(':'); ClientTCP.ServerAddress = weServer[0]; ClientTCP.ServerPort = weServer.Length > 1 ? int.Parse(weServer[1]) : 5555;
 			Scenes.RegisterAll();
 			Prefabs.RegisterAll();
 		}
@@ -135,6 +138,20 @@ namespace Tactical.Player
 				case "drag":
 				{
 					var d = Numbers(rest);
+					if (Application.isMobilePlatform)
+					{
+						// A one-finger swipe of DX, DY pixels from the screen's centre.
+						var start = new Vector2(Screen.width / 2f, Screen.height / 2f);
+						var delta = new Vector2(d[0], d[1]);
+						EngineHost.SetTouches(new Touch { fingerId = 0, position = start, phase = TouchPhase.Began });
+						Frames(1);
+						EngineHost.SetTouches(new Touch { fingerId = 0, position = start + delta, deltaPosition = delta, deltaTime = FrameTime, phase = TouchPhase.Moved });
+						Frames(1);
+						EngineHost.SetTouches(new Touch { fingerId = 0, position = start + delta, phase = TouchPhase.Ended });
+						Frames(1);
+						EngineHost.SetTouches();
+						break;
+					}
 					EngineHost.SetAxis("Mouse X", d[0]);
 					EngineHost.SetAxis("Mouse Y", d[1]);
 					Frames(1);

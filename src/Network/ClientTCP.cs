@@ -7,6 +7,8 @@ public class ClientTCP{
 	private bool connecting = false;
 	public bool connected = false;
 	private static NetworkStream myStream;			
+	public static string ServerAddress = "127.0.0.1";
+	public static int ServerPort = 5555;
 
 	/// <summary>
 	/// Connect this instance.
@@ -19,7 +21,7 @@ public class ClientTCP{
 		playerSocket.NoDelay = false;
 		asyncBuff = new byte[2 * 4096];
 
-		playerSocket.BeginConnect("192.168.0.167", 5555, ConnectCallback, playerSocket);
+		playerSocket.BeginConnect(ServerAddress, ServerPort, ConnectCallback, playerSocket);
 		connecting = true;
 	}
 

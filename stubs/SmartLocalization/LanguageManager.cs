@@ -44,12 +44,8 @@ namespace SmartLocalization
 
         public string GetTextValue(string key) => key != null && texts.TryGetValue(key, out var v) ? v : null;
 
-        // the device language is the host's UI culture (English when the host has none)
-        public string GetSystemLanguageEnglishName()
-        {
-            string code = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
-            return code == "iv" ? "English" : Culture(code).englishName;
-        }
+        // the device language is the host's setting (Application.systemLanguage)
+        public string GetSystemLanguageEnglishName() => Application.systemLanguage.ToString();
         public bool IsLanguageSupportedEnglishName(string englishName) => GetSupportedLanguages().Any(c => c.englishName == englishName);
         public SmartCultureInfo GetDeviceCultureIfSupported() => GetSupportedLanguages().FirstOrDefault(c => c.englishName == GetSystemLanguageEnglishName());
     }

@@ -20,6 +20,7 @@ namespace Tactical.Tests
 			Directory.CreateDirectory(DataFolder);
 			EngineHost.PersistentDataPath = DataFolder;
 			ResetSwitches();
+			UnityEngine.Random.InitState(20161);
 		}
 
 		protected static void Load(string scene, int frames = 2)
@@ -40,14 +41,72 @@ namespace Tactical.Tests
 			return output.ToString();
 		}
 
+		// The engine's scene list is in place before any game class starts, as in a built game (GamePlayerStats sizes its lists by it).
+		[System.Runtime.CompilerServices.ModuleInitializer]
+		internal static void StartOnLoad() => Program.Start(new Options());
+
+		// The game's static state as a new start has it (the player's profile, managers' flags and lists), put back before each test.
+		static readonly System.Collections.Generic.List<(System.Reflection.FieldInfo field, object value)> Fresh_ = Snapshot();
+
+		static System.Collections.Generic.List<(System.Reflection.FieldInfo, object)> Snapshot()
+		{
+			var state = new System.Collections.Generic.List<(System.Reflection.FieldInfo, object)>();
+			foreach (var type in typeof(tactical.gamemode.GamePlayerStats).Assembly.GetTypes())
+			{
+				if (type.ContainsGenericParameters || type.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false))
+					continue;
+				foreach (var field in type.GetFields(Static | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					if (field.IsLiteral)
+						continue;
+					try { state.Add((field, Copy(field.GetValue(null)))); }
+					catch (Exception) { break; }
+				}
+			}
+			return state;
+		}
+
+		static object Copy(object value)
+		{
+			if (value is UnityEngine.Object)
+				return null;
+			if (value is Array a)
+				return a.Clone();
+			if (value is System.Collections.ICollection && value.GetType().IsGenericType)
+				try { return Activator.CreateInstance(value.GetType(), value); } catch (Exception) { }
+			return value;
+		}
+
 		static void ResetSwitches()
 		{
+			foreach (var (field, value) in Fresh_)
+			{
+				if (!field.IsInitOnly)
+					field.SetValue(null, Copy(value));
+				else if (field.GetValue(null) is System.Collections.IList list && value is System.Collections.IList saved && !list.IsFixedSize)
+				{
+					list.Clear();
+					foreach (var item in saved)
+						list.Add(item);
+				}
+				else if (field.GetValue(null) is System.Collections.IDictionary map && value is System.Collections.IDictionary savedMap)
+				{
+					map.Clear();
+					foreach (System.Collections.DictionaryEntry entry in savedMap)
+						map.Add(entry.Key, entry.Value);
+				}
+			}
 			Advertisement.TestResult = null;
 			Advertisement.Shown.Clear();
 			UnityPurchasing.TestPurchasesSucceed = false;
 			Social.SignInFails = false;
 			Social.Active = null;
+			Fresh(typeof(GooglePlayGames.PlayGamesPlatform), "instance", null);
 		}
+
+		const System.Reflection.BindingFlags Static = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static;
+
+		static void Fresh(Type type, string field, object value) => type.GetField(field, Static).SetValue(null, value);
 
 		public virtual void Dispose()
 		{

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (the Unity engine, not rebuilt): Animator without controller assets: it keeps parameters, layer weights and the state named by Play/CrossFade.
+// Stand-in for UnityEngine (the Unity engine, not rebuilt): Animator without controller assets: it keeps parameters, layer weights and the state named by Play/CrossFade; a controller the host describes adds states, transitions, events and root motion.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -15,6 +15,13 @@ namespace UnityEngine
         internal readonly Dictionary<string, float> lengths = new Dictionary<string, float>();
         internal readonly List<(int layer, string from, string to, Func<Animator, bool> when)> transitions = new List<(int, string, string, Func<Animator, bool>)>();
         internal string defaultState;
+        internal readonly List<(string state, float time, string function, object arg)> events = new List<(string, float, string, object)>();
+        // an animation event: FUNCTION (with ARG, if given) is sent to the object when STATE passes the normalized TIME
+        public RuntimeAnimatorController Event(string state, float normalizedTime, string function, object arg = null) { events.Add((state, normalizedTime, function, arg)); return this; }
+        internal Func<Animator, Vector3> rootVelocity;
+        internal Func<Animator, float> rootTurn;
+        // the clips' root motion: local velocity (m/s) and turn (degrees/s about up) from the parameters and states
+        public RuntimeAnimatorController RootMotion(Func<Animator, Vector3> velocity, Func<Animator, float> turn = null) { rootVelocity = velocity; rootTurn = turn; return this; }
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
         public RuntimeAnimatorController State(string name, float length = 1f) { lengths[name] = length; defaultState ??= name; return this; }
         // from null: any state; when null: at the end of the from state (exit time)
@@ -66,6 +73,7 @@ namespace UnityEngine
         readonly Dictionary<int, float> weights = new Dictionary<int, float>();
         readonly Dictionary<int, (string name, int hash, float start, float startNorm, float len)> states = new Dictionary<int, (string, int, float, float, float)>();
         readonly Dictionary<AvatarIKGoal, (Vector3 p, Quaternion r, float pw, float rw)> ik = new Dictionary<AvatarIKGoal, (Vector3, Quaternion, float, float)>();
+        readonly Dictionary<int, (int hash, float norm)> eventTimes = new Dictionary<int, (int, float)>();
         float spd = 1f;
         bool playback;
 
@@ -74,10 +82,12 @@ namespace UnityEngine
         public AnimatorUpdateMode updateMode { get; set; }
         public AnimatorCullingMode cullingMode { get; set; }
         public int layerCount => layers.Count;
-        public Vector3 deltaPosition => Vector3.zero;
-        public Quaternion deltaRotation => Quaternion.identity;
-        public Vector3 rootPosition { get => transform.position; set => transform.position = value; }
-        public Quaternion rootRotation { get => transform.rotation; set => transform.rotation = value; }
+        Vector3 dPos;
+        Quaternion dRot = Quaternion.identity;
+        public Vector3 deltaPosition => dPos;
+        public Quaternion deltaRotation => dRot;
+        public Vector3 rootPosition { get => transform.position + dPos; set => transform.position = value; }
+        public Quaternion rootRotation { get => dRot * transform.rotation; set => transform.rotation = value; }
 
         // state time runs with the animator's clock; a speed change keeps the current normalized time
         float Clock => updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time;
@@ -169,6 +179,28 @@ namespace UnityEngine
                 Enter(t.to, StringToHash(t.to), t.layer, 0f);
                 fired |= 1L << t.layer;
             }
+            if (c.rootVelocity != null || c.rootTurn != null) RootMotion(c);
+            if (c.events.Count == 0) return;
+            foreach (var k in new List<int>(states.Keys))
+            {
+                var s = states[k]; float n = Norm(s);
+                float last = eventTimes.TryGetValue(k, out var l) && l.hash == s.hash && n >= l.norm ? l.norm : -1f;
+                eventTimes[k] = (s.hash, n);
+                foreach (var e in c.events)
+                    if (e.time > last && e.time <= n && AnimatorStateInfo.Match(e.state, s.name)) SendMessage(e.function, e.arg, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+        // a script's OnAnimatorMove takes the frame's root motion; without one it moves the object when applyRootMotion is set
+        void RootMotion(RuntimeAnimatorController c)
+        {
+            float dt = Time.deltaTime * spd;
+            dPos = c.rootVelocity == null ? Vector3.zero : transform.rotation * c.rootVelocity(this) * dt;
+            dRot = Quaternion.Euler(0f, c.rootTurn == null ? 0f : c.rootTurn(this) * dt, 0f);
+            bool handled = false;
+            foreach (var mb in GetComponents<MonoBehaviour>())
+                if (mb.isActiveAndEnabled && Runtime.FindMethod(mb.GetType(), "OnAnimatorMove", 0) is System.Reflection.MethodInfo m) { Runtime.Call(mb, m, null); handled = true; }
+            if (!handled && applyRootMotion) { transform.position += dPos; transform.rotation = dRot * transform.rotation; }
+            dPos = Vector3.zero; dRot = Quaternion.identity;
         }
         public void ForceStateNormalizedTime(float normalizedTime)
         {

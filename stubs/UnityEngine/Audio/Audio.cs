@@ -20,7 +20,9 @@ namespace UnityEngine
         public void Play() { playing = true; endTime = Time.unscaledTime + (clip != null ? clip.length / Mathf.Max(Mathf.Abs(pitch), 0.01f) : 0f); }
         public void Stop() => playing = false;
         public void Pause() => playing = false;
-        public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) { }
+        public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) => LastOneShot = (oneShot, volumeScale);
+        // for the host: the last clip played with PlayOneShot and its volume scale
+        public (AudioClip clip, float volume) LastOneShot { get; private set; }
     }
 }
 

@@ -27,6 +27,8 @@ namespace UnityEngine
 					if (Directory.Exists(Path.Combine(d.FullName, "src", "Assets"))) return Path.Combine(d.FullName, "src", "Assets");
 			return Path.GetFullPath("Assets");
 		}
+		static string dataPath;
+		public static string DataPath { get => dataPath ?? AssetsRoot; set => dataPath = value; } // Application.dataPath (default AssetsRoot)
 		static string persistent;
 		public static string PersistentDataPath
 		{
@@ -43,11 +45,13 @@ namespace UnityEngine
 		{
 			Runtime.Reset();
 			SceneManager.Reset();
-			PlayerPrefs.values.Clear();
+			PlayerPrefs.Unload();
 			Time.Reset();
 			Input.Reset();
 			Resources.ResetAssets();
 			QuitRequested = false;
+			dataPath = null;
+			Gizmos.Drawn.Clear();
 		}
 		public static void SetKey(KeyCode key, bool down) { if (down) Input.held.Add(key); else Input.held.Remove(key); }
 		public static void SetMouse(Vector3 position, int button, bool down) { Input.mouse = position; SetKey(KeyCode.Mouse0 + button, down); }

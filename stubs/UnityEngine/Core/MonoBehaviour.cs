@@ -11,7 +11,10 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
-			var m = Runtime.FindMethod(GetType(), methodName, value == null ? 0 : 1) ?? Runtime.FindMethod(GetType(), methodName, 1);
+			// an overloaded coroutine is picked by the type of the value
+			var m = (value == null ? null : System.Linq.Enumerable.FirstOrDefault(GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic),
+				x => x.Name == methodName && x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsInstanceOfType(value)))
+				?? Runtime.FindMethod(GetType(), methodName, value == null ? 0 : 1) ?? Runtime.FindMethod(GetType(), methodName, 1);
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			var args = m.GetParameters().Length == 0 ? null : new[] { value };
 			return Runtime.StartCoroutine(this, (IEnumerator)m.Invoke(this, args), methodName);

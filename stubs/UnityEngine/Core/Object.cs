@@ -24,7 +24,7 @@ namespace UnityEngine
 		public override bool Equals(object o) => o is Object u ? this == u : o == null && !this;
 		public override int GetHashCode() => id;
 
-		static bool Dead(Object o) => ReferenceEquals(o, null) || o.destroyed;
+		static bool Dead(Object o) => ReferenceEquals(o, null) || o.destroyed || o is Component c && c.go == null; // a component made with new (no object) is null, as in Unity
 		public static implicit operator bool(Object o) => !Dead(o);
 		public static bool operator ==(Object a, Object b) => Dead(a) || Dead(b) ? Dead(a) && Dead(b) : ReferenceEquals(a, b);
 		public static bool operator !=(Object a, Object b) => !(a == b);

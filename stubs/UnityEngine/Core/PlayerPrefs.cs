@@ -7,7 +7,19 @@ namespace UnityEngine
 {
 	public static class PlayerPrefs
 	{
-		internal static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+		static readonly Dictionary<string, object> store = new Dictionary<string, object>();
+		static bool loaded;
+		// read back on first use from the file Save writes, as a new start of the game finds them
+		internal static Dictionary<string, object> values { get { if (!loaded) Load(); return store; } }
+		internal static void Unload() { store.Clear(); loaded = false; }
+		static void Load()
+		{
+			loaded = true;
+			string file = Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
+			if (!File.Exists(file)) return;
+			foreach (var p in File.ReadAllLines(file).Select(l => l.Split('\t', 3)).Where(p => p.Length == 3))
+				store[p[0]] = p[1] == "Int32" ? int.Parse(p[2], System.Globalization.CultureInfo.InvariantCulture) : p[1] == "Single" ? float.Parse(p[2], System.Globalization.CultureInfo.InvariantCulture) : (object)p[2].Replace("\\n", "\n");
+		}
 		public static void SetInt(string key, int value) => values[key] = value;
 		public static void SetFloat(string key, float value) => values[key] = value;
 		public static void SetString(string key, string value) => values[key] = value ?? "";

@@ -55,6 +55,7 @@ namespace UnityEngine.EventSystems
         public bool IsPointerOverGameObject(int pointerId)
         {
             Vector2 p;
+            if (pointerId < 0 && Application.isMobilePlatform) return false; // a touch device's input module tracks no mouse pointer
             if (pointerId < 0) p = Input.mousePosition;
             else
             {

@@ -9,7 +9,7 @@ namespace UnityEngine
         static readonly string[] names = new string[32];
         static LayerMask()
         {
-            string[] used = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Ground", "Terrain", "Vehicles", "Weakspot", "Drone", "DroneWeakspot", "Player", "Enemy" };
+            string[] used = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Ground", "Terrain", "Vehicles", "Weakspot", "Drone", "DroneWeakspot", "Player", "Enemy", "DangerObject" };
             Array.Copy(used, names, used.Length);
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (the Unity engine, not rebuilt): colliders and their shapes, in world space, for the physics queries.
+// Stand-in for UnityEngine (the Unity engine, not rebuilt): colliders and their shapes, in world space, for the physics queries; wheel colliders holding up and driving their bodies.
 using System;
 
 namespace UnityEngine
@@ -190,6 +190,26 @@ namespace UnityEngine
         public float steerAngle { get; set; }
         internal override bool LocalBox(out Vector3 c, out Vector3 s) { c = center; s = Vector3.one * (2f * radius); return true; }
         internal override bool Cast(Ray ray, float r, out float dist, out Vector3 normal) => SphereCast(ray, transform.TransformPoint(center), radius + r, out dist, out normal);
+
+        // the engine's wheel step: a wheel on the ground holds its body up and rolls it along the body's heading (no side slip); its
+        // brake slows the body, its motor pushes it, and a steered wheel turns it (each wheel of a steered pair half the turn rate);
+        // a body come to rest on its wheels sleeps until its motor or a push wakes it
+        void FixedUpdate()
+        {
+            var rb = attachedRigidbody;
+            if (rb == null || rb.isKinematic || (rb.IsSleeping() && motorTorque == 0f) || !Physics.Raycast(transform.TransformPoint(center), -rb.transform.up, out var hit, radius + 0.3f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore)) return;
+            Transform body = rb.transform;
+            float dt = Time.fixedDeltaTime, up = Vector3.Dot(rb.velocity, body.up), fwd = Vector3.Dot(rb.velocity, body.forward);
+            if (hit.distance < radius) body.position += body.up * (radius - hit.distance);
+            Vector3 v = body.forward * fwd + body.up * Mathf.Max(up, 0f);
+            if (brakeTorque > 0f) v = Vector3.MoveTowards(v, Vector3.zero, brakeTorque / (radius * rb.mass) * dt);
+            else v += Quaternion.AngleAxis(steerAngle, body.up) * body.forward * (motorTorque / (radius * rb.mass) * dt);
+            float wheelBase = 2f * Mathf.Abs(body.InverseTransformPoint(transform.position).z);
+            if (steerAngle != 0f && wheelBase > 0.1f)
+                body.rotation = Quaternion.AngleAxis(0.5f * fwd * Mathf.Tan(steerAngle * Mathf.Deg2Rad) / wheelBase * Mathf.Rad2Deg * dt, body.up) * body.rotation;
+            rb.velocity = v;
+            if (motorTorque == 0f && v.sqrMagnitude < 1e-4f) rb.Sleep();
+        }
     }
 
     public class PhysicMaterial : Object

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (the Unity engine, not rebuilt): Rigidbody, moved by its velocity, gravity and forces each physics step (no collisions).
+// Stand-in for UnityEngine (the Unity engine, not rebuilt): Rigidbody, moved by its velocity, gravity and forces each physics step (collisions only for continuous detection).
 using System;
 
 namespace UnityEngine
@@ -92,6 +92,31 @@ namespace UnityEngine
         public void MovePosition(Vector3 p) { movePos = p; }
         public void MoveRotation(Quaternion r) { moveRot = r; }
 
+        // continuous collision detection: a body with its own collider that would pass into another collider this step stops at it and
+        // both get OnCollisionEnter (once per contact; discrete bodies are not simulated)
+        Collider touching;
+        bool Sweep(Vector3 step)
+        {
+            var own = GetComponent<Collider>();
+            if (own == null || !own.enabled || step.sqrMagnitude == 0f) return false;
+            RaycastHit? first = null;
+            foreach (var h in Physics.RaycastAll(transform.position, step.normalized, step.magnitude))
+                if (h.collider.attachedRigidbody != this && (first == null || h.distance < first.Value.distance)) first = h;
+            if (first == null) { touching = null; return false; }
+            var hit = first.Value;
+            transform.position = hit.point;
+            bool enter = hit.collider != touching;
+            touching = hit.collider;
+            Vector3 rel = v;
+            v = Vector3.zero;
+            if (enter)
+            {
+                gameObject.SendMessage("OnCollisionEnter", new Collision(hit.collider, hit.point, hit.normal, rel), SendMessageOptions.DontRequireReceiver);
+                hit.collider.gameObject.SendMessage("OnCollisionEnter", new Collision(own, hit.point, -hit.normal, -rel), SendMessageOptions.DontRequireReceiver);
+            }
+            return true;
+        }
+
         // the engine's physics step, run with the fixed steps
         void FixedUpdate()
         {
@@ -112,6 +137,7 @@ namespace UnityEngine
             if ((k & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0f;
             w = Vector3.ClampMagnitude(w, maxAngularVelocity);
             force = torque = dv = dw = Vector3.zero;
+            if (collisionDetectionMode != CollisionDetectionMode.Discrete && detectCollisions && Sweep(v * dt)) return;
             transform.position += v * dt;
             float ang = w.magnitude * dt * Mathf.Rad2Deg;
             if (ang > 0f) transform.rotation = Quaternion.AngleAxis(ang, w) * transform.rotation;

@@ -1,15 +1,18 @@
-// Stand-in for UnityEngine (the Unity engine, not rebuilt): immediate-mode GUI, gizmos and blits; nothing is drawn and no GUI control is ever pressed.
+// Stand-in for UnityEngine (the Unity engine, not rebuilt): immediate-mode GUI, gizmos and blits; nothing is drawn (gizmo shapes are
+// recorded in Gizmos.Drawn) and no GUI control is ever pressed.
 namespace UnityEngine
 {
     public static class Gizmos
     {
         public static Color color = Color.white;
         public static Matrix4x4 matrix = Matrix4x4.identity;
-        public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawRay(Vector3 from, Vector3 direction) { }
-        public static void DrawRay(Ray r) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
+        public readonly record struct Shape(string Kind, Color Color, Vector3 From, Vector3 To, float Radius);
+        public static readonly System.Collections.Generic.List<Shape> Drawn = new();
+        public static void DrawLine(Vector3 from, Vector3 to) => Drawn.Add(new Shape("Line", color, from, to, 0f));
+        public static void DrawRay(Vector3 from, Vector3 direction) => DrawLine(from, from + direction);
+        public static void DrawRay(Ray r) => DrawRay(r.origin, r.direction);
+        public static void DrawSphere(Vector3 center, float radius) => Drawn.Add(new Shape("Sphere", color, center, center, radius));
+        public static void DrawCube(Vector3 center, Vector3 size) => Drawn.Add(new Shape("Cube", color, center, size, 0f));
         public static void DrawFrustum(Vector3 center, float fov, float maxRange, float minRange, float aspect) { }
     }
 

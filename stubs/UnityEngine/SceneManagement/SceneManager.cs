@@ -129,4 +129,10 @@ namespace UnityEngine.SceneManagement
 			Runtime.SendAll("OnLevelWasLoaded", index);
 		}
 	}
+
+	public static class SceneUtility
+	{
+		public static int GetBuildIndexByScenePath(string scenePath) =>
+			SceneManager.registered.FindIndex(r => r.name == System.IO.Path.GetFileNameWithoutExtension(scenePath.Replace('\\', '/')));
+	}
 }

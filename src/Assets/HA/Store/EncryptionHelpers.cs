@@ -58,7 +58,8 @@ public class EncryptionHelpers  {
 				
 				byte[] plainTextBytes = new byte[cipherTextBytes.Length];
 				
-				int decryptedByteCount = cryptoStream.Read(plainTextBytes,0,plainTextBytes.Length);
+				int decryptedByteCount = 0, readCount;
+				while ((readCount = cryptoStream.Read(plainTextBytes, decryptedByteCount, plainTextBytes.Length - decryptedByteCount)) > 0) decryptedByteCount += readCount;
 				memoryStream.Close();
 				cryptoStream.Close();
 				return Encoding.UTF8.GetString(plainTextBytes,0,decryptedByteCount);

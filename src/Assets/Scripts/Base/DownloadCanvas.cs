@@ -18,7 +18,8 @@ public class DownloadCanvas : MonoBehaviour
 
 	void Start()
 	{
-
+		ShowMenu(LoadScreen);
+		async = SceneManager.LoadSceneAsync("MainMenu");
 	}
 
 	public void CloseMenu(Menu menu)

@@ -236,6 +236,7 @@ namespace tactical.menu.store {
                 }
 
                 MessageManager.ReleaseDialog(dialog);
+                MenuManager.TurnVoxelBusterPopupBoolFalse = true;
                 enabled = false;
                 yield break;
             }

@@ -42,6 +42,8 @@ public class MissionBriefingManager : MonoBehaviour
 	public void SetScriptableInfo(LevelInfoScriptableObject info, LevelSelectButton button)
 	{
 		levelInfo = info;
+		if (tactical.menu.LevelDifficultyDescriptionManager.Instance != null)
+			tactical.menu.LevelDifficultyDescriptionManager.Instance.SetLevelInfoScriptableObject(info, button);
 		if (briefingPanel)
 		{
 			briefingPanel.SetActive(info != null);

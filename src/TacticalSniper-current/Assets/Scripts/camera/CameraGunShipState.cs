@@ -209,6 +209,7 @@ namespace tactical.camera
 			FOV = minFov + (maxFov / minZoom - minFov) * Mathf.Abs(zoomValue - maxValue) / maxValue;
 
 			FOV = Mathf.Clamp(FOV, minFov, maxFov / minZoom);
+			CameraComponent.fieldOfView = FOV;
 		}
 
 	}

@@ -547,8 +547,11 @@ namespace tactical.characters.soldier2
 			{
 				this.scriptedBehaviour.StopBehaviour();
 			}
-			AchivementPollingStation.instance.IncreaseAchivemenCounter(eAchivementType.EnemyKilled);
-			DailyMissionPollingStation.instance.IncreaseDailyMissionCounter(DailyMission.DailyMissionTypes.EnemyKilled);
+			if (this.TeamIdComponent.IsEnemy)
+			{
+				AchivementPollingStation.instance.IncreaseAchivemenCounter(eAchivementType.EnemyKilled);
+				DailyMissionPollingStation.instance.IncreaseDailyMissionCounter(DailyMission.DailyMissionTypes.EnemyKilled);
+			}
 		}
 
 		public void OnRoutedTriggerEnter(Collider col)

@@ -1,0 +1,186 @@
+using System.Collections.Generic;
+using System.Reflection;
+using tactical.camera;
+using tactical.effects;
+using tactical.misc;
+using tactical.scene;
+using tactical.sound;
+using tactical.utility;
+using Tactical.Player;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityStandardAssets.ImageEffects;
+using Xunit;
+
+namespace Tactical.Tests
+{
+	public class EffectsTests : GameTest
+	{
+		const string Corner = "Level/_SniperHUD/HUDCanvas/SniperHUDOverlay/RightCornerControls/";
+
+		[Fact]
+		public void NightVisionTogglesInScopeAndSwitchesOffLeavingIt()
+		{
+			Load(Scenes.NightLevel, 30);
+			var camera = Camera.main;
+			var blur = camera.GetComponent<MotionBlur>();
+			var body = GameObject.Find("Level/Enemies/EnemySoldier1/Body").GetComponent<Renderer>();
+			Assert.False(blur.enabled);
+			Run("tap " + Corner + "AimPanel Container/Aim Panel/StartAimButton");
+			Wait(1.5f);
+			Run("tap " + Corner + "NightVisionButton");
+			Assert.True(blur.enabled && camera.GetComponent<GeneralFullscreenEffect>().enabled && camera.GetComponent<BloomOptimized>().enabled);
+			Assert.Equal("ThermalWarm", body.sharedMaterial.name);
+			Run("tap " + Corner + "StopAimButton");
+			Wait(1.5f);
+			Assert.False(blur.enabled);
+			Assert.Equal("Body", body.sharedMaterial.name);
+
+			// the scene's lookups: HUD canvas camera, depth texture, lightmap slots of the reference meshes
+			Assert.Same(GameObject.Find("HudCamera").GetComponent<Camera>(), GameObject.Find("Level/_SniperHUD/HUDCanvas").GetComponent<Canvas>().worldCamera);
+			Assert.Equal(DepthTextureMode.Depth, camera.depthTextureMode);
+			var info = (Dictionary<LightmapTag, KeyValuePair<int, Vector4>>)typeof(LightmapManager).GetField("lightmapInfo", BindingFlags.Instance | BindingFlags.NonPublic)
+				.GetValue(Object.FindObjectOfType<LightmapManager>());
+			Assert.Equal(new Vector4(0.25f, 0.25f, 0.25f, 0.5f), info[LightmapTag.JEEP_BODY].Value);
+		}
+
+		[Fact]
+		public void ExplosionsShakeTheCameraByDistanceAndMenuShakesTheOpenMenu()
+		{
+			Load(Scenes.PropsLevel, 10);
+			var camera = Camera.main.transform;
+			Vector3 rest = camera.position, rifle = SniperSceneParameters.Instance.RifleTransform.position;
+			var shake = Resources.Load("Effects/ExplosionShake");
+			Object.Instantiate(shake, rifle + new Vector3(0f, 0f, 60f), Quaternion.identity);
+			Frames(10);
+			Assert.Equal(rest, camera.position);
+			Object.Instantiate(shake, rifle + new Vector3(0f, 0f, 10f), Quaternion.identity);
+			Frames(10);
+			Assert.NotEqual(rest, camera.position);
+			Wait(3f);
+			Assert.Equal(rest, camera.position);
+			// the artillery fires within 20-30 s: its shell and camera shake object appear
+			bool fired = false;
+			for (int i = 0; i < 31 * 30 && !fired; i++)
+			{
+				Frames(1);
+				fired = GameObject.Find("ExplosionShake(Clone)") != null;
+			}
+			Assert.True(fired);
+
+			Load(Scenes.MainMenu, 10);
+			var menu = Object.FindObjectOfType<MenuManager>().CurrentMenu.transform;
+			Vector3 at = menu.localPosition;
+			Build.Set(Object.FindObjectOfType<MenuCameraShake>(), "testShake", true);
+			Frames(10);
+			Assert.NotEqual(at, menu.localPosition);
+			Wait(3f);
+			Assert.Equal(at, menu.localPosition);
+		}
+
+		[Fact]
+		public void PropsTurnFlyFaceTheCameraAndRotorsRunDown()
+		{
+			Load(Scenes.PropsLevel, 2);
+			var blades = GameObject.Find("Props/WindTurbine/Blades").transform;
+			var rotor = GameObject.Find("Props/HelicopterWreck/MainRotor").GetComponent<RotateObject>();
+			var sign = GameObject.Find("Props/SignCanvas").transform;
+			var rope = GameObject.Find("Props/BungeeBridge/Rope").GetComponent<LineRenderer>();
+			var rifle = GameObject.Find("Props/Sentry/Rifle").transform;
+			Assert.True(GameObject.Find("Props/Bird"));
+			Quaternion turned = blades.rotation;
+			Wait(1f);
+			Assert.InRange(Vector3.Angle(rifle.forward, GameObject.Find("Props/Sentry/AimPoint").transform.position - rifle.position), 0f, 0.1f);
+			Assert.InRange(Quaternion.Angle(turned, blades.rotation), 40f, 50f);
+			Vector3 toCamera = Camera.main.transform.position - sign.position;
+			Assert.InRange(Vector3.Angle(sign.forward, toCamera), 0f, 0.1f);
+			Assert.Equal(toCamera.magnitude / 40f, sign.localScale.x, 3);
+			Assert.Equal(GameObject.Find("Props/BungeeBridge/Jumper").transform.position, rope.GetPosition(1));
+			Run("tap " + Corner + "AimPanel Container/Aim Panel/StartAimButton");
+			Wait(1.5f);
+			Assert.False(rope.gameObject.activeSelf);
+			Assert.Equal(720f, rotor.RotationSpeed);
+			Wait(10f);
+			Assert.Equal(0f, rotor.RotationSpeed);
+			Assert.False(GameObject.Find("Props/HelicopterWreck/RotorBlur"));
+			Assert.False(GameObject.Find("Props/Bird"));
+
+			// a level button's rank-up sends a tech point flying to the tech tree button
+			Load(Scenes.MainMenu, 2);
+			var from = Object.FindObjectOfType<LevelSelectButton>().transform;
+			var point = Object.Instantiate(Resources.Load("Effects/TechpointProjectile"), from.position, from.rotation);
+			Frames(2);
+			Assert.Same(GameObject.FindWithTag("jas"), ((GameObject)point).GetComponent<techpointProjectileMover>().projectileTarget);
+			for (int i = 0; i < 150 && point; i++)
+				Frames(1);
+			Assert.False(point);
+			Assert.NotNull(GameObject.Find("TechpointHit(Clone)"));
+			Wait(1f);
+			Assert.Null(GameObject.Find("TechpointHit(Clone)"));
+		}
+
+		[Fact]
+		public void PooledAndTimedObjectsReturnOrDieOnTime()
+		{
+			Load(Scenes.PropsLevel, 2);
+			// a positional sound comes from the sound pool and goes back when its clip (1 s) has played
+			var sound = SoundManager.instance.PlaySound("sniper_shot", 1f, Vector3.zero).gameObject;
+			Frames(2);
+			Assert.True(sound.activeSelf);
+			Wait(1.2f);
+			Assert.False(sound.activeSelf);
+			Assert.Contains(sound, SoundManager.instance.GetComponents<GameObjectPool>()[0].objectPool);
+			// the impact pool hands out a ring of ten
+			var first = CommonParticlePool.GetPooledEffect(ParticleType.BLOOD);
+			for (int i = 0; i < 9; i++)
+				Assert.NotSame(first, CommonParticlePool.GetPooledEffect(ParticleType.BLOOD));
+			Assert.Same(first, CommonParticlePool.GetPooledEffect(ParticleType.BLOOD));
+
+			var camera = Camera.main.transform;
+			var wreck = Object.Instantiate(Resources.Load("Effects/Wreck"), camera.position + camera.forward * 30f, Quaternion.identity);
+			var shell = Object.Instantiate(Resources.Load("Effects/ShellImpact"), camera.position + camera.forward * 30f, Quaternion.identity);
+			var behind = (GameObject)Object.Instantiate(Resources.Load("Effects/Smoke"), camera.position - camera.forward * 30f, Quaternion.identity);
+			Wait(1f);
+			Assert.Equal(2, Object.FindObjectsOfType<KillMeOutOfSight>().Length);
+			Wait(2.5f);
+			Assert.False(shell);
+			Assert.False(wreck);
+			Assert.NotNull(GameObject.Find("Explosion(Clone)"));
+			Wait(3f);
+			Assert.Null(GameObject.Find("Explosion(Clone)"));
+			Assert.False(behind);
+			Assert.Single(Object.FindObjectsOfType<KillMeOutOfSight>());
+		}
+
+		[Fact]
+		public void MenuShowsVersionAndLastLevelKeepsItsSoldierAndPopupsTypeTheirText()
+		{
+			PlayerPrefs.SetString("LastSniperScene", Scenes.NightLevel);
+			Load(Scenes.MainMenu, 3);
+			Assert.Contains("Canvas/AppVersionText: v" + Application.version, Run("texts"));
+			Assert.Equal(Scenes.NightLevel, GetLevelNameForAnalytics.lastScene);
+			Assert.True(FullscreenFader.IsFadedOut);
+
+			Load(Scenes.PropsLevel, 2);
+			Assert.NotNull(GameObject.Find("MenuSoldier"));
+			Assert.NotNull(GameObject.Find("MenuBackdrop"));
+			// the objective popup types its text a letter at a time
+			const string description = "Eliminate the enemy soldiers";
+			Text popup = null;
+			for (int i = 0; i < 300 && (popup == null || popup.text.Length == 0); i++)
+			{
+				Frames(1);
+				popup = GameObject.Find("NewObjectivePopup(Clone)")?.GetComponent<Text>();
+			}
+			Frames(10);
+			Assert.StartsWith(popup.text, description);
+			Assert.InRange(popup.text.Length, 5, 10);
+			Wait(2f);
+			Assert.Equal(description, popup.text);
+
+			Load(Scenes.MainMenu, 2);
+			Assert.Single(Object.FindObjectsOfType<MenuSoldierScript>());
+			GetLevelNameForAnalytics.lastScene = string.Empty;
+		}
+	}
+}
