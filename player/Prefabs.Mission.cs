@@ -34,7 +34,7 @@ namespace Tactical.Player
 			EngineHost.RegisterPrefab("Rifles/SniperScope", BuildScope);
 			EngineHost.RegisterPrefab("SniperRifleBullet", () => Build.Object("SniperRifleBullet", null, typeof(SniperRifleBullet)));
 			EngineHost.RegisterPrefab("SniperRifleFollowBullet", () => Build.Object("SniperRifleFollowBullet", null, typeof(TrailRenderer)));
-			EngineHost.RegisterPrefab("Objects/Weapons/EnemyProjectile", () => Build.Object("EnemyProjectile", null, typeof(Rigidbody)));
+			EngineHost.RegisterPrefab("Objects/Weapons/EnemyProjectile", () => Build.Object("EnemyProjectile", null, typeof(Rigidbody), typeof(KillMe)));
 			EngineHost.RegisterPrefab("Prefabs/SoundSource", () => Build.Object("SoundSource", null, typeof(AudioSource), typeof(KillMe)));
 			EngineHost.RegisterPrefab("Prefabs/SoundSourceLooped", () => Build.Object("SoundSourceLooped", null, typeof(AudioSource)));
 			foreach (var effect in new[] { "Effects/PlayerHitEffect", "Effects/BulletHitParticleContainer", "Effects/BulletHitMetal", "Effects/BloodHit" })

@@ -169,6 +169,22 @@ namespace Tactical.Player
 					foreach (var text in EngineHost.SceneObjects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Text>()))
 						output.WriteLine(PathOf(text.transform) + ": " + text.text);
 					return;
+				case "trigger":
+				{
+					// The stand-in simulates no trigger messages: the collider at OTHER enters the trigger at PATH, as the engine would send it.
+					string[] paths = rest.Split('|');
+					var other = Find<Collider>(paths[1].Trim());
+					Find<Transform>(paths[0].Trim()).gameObject.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
+					break;
+				}
+				case "show":
+				{
+					var t = Find<Transform>(rest);
+					output.WriteLine(PathOf(t) + ": position " + t.position + ", rotation " + t.eulerAngles + ", scale " + t.localScale);
+					foreach (var c in t.GetComponents<Component>())
+						output.WriteLine("  " + c.GetType().Name + (c is Behaviour b && !b.enabled ? " (disabled)" : ""));
+					return;
+				}
 				case "scene":
 					output.WriteLine(SceneManager.GetActiveScene().name);
 					return;
