@@ -96,6 +96,9 @@ namespace Tactical.Tests
 			Assert.Equal((1, 1, 1), (SniperGamePlayer.AddMarkersUsed, SniperGamePlayer.DamageBoostUsed, SniperGamePlayer.PenetratingBulletsUsed));
 			Assert.True(Shown(Buttons + "DamageBoostButton/Activated") && Shown(Buttons + "PiercingBulletsButton/Activated"));
 			Assert.Equal(0.25f, Find(Buttons + "DamageBoostButton").GetComponent<Image>().color.a);
+			int shots = SniperGamePlayer.ShotsFired;
+			Wait(5f);
+			Assert.True(SniperGamePlayer.ShotsFired > shots);
 			MarkerSystem.AutoEnable = false;
 		}
 

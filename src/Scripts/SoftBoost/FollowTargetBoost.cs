@@ -57,6 +57,11 @@ namespace tactical.softboost
 
 			if (currentTarget != null && currentTarget.IsAlive && PanToTargetHelper.Instance.GetIsActive())
 			{
+				// The boost takes the shot once the camera has rested on the target long enough.
+				if (PanToTargetHelper.Instance.ShouldShoot() && tactical.objects.weapons.ActiveSniperRifle.Instance != null)
+				{
+					tactical.objects.weapons.ActiveSniperRifle.Instance.ShootRifle();
+				}
 				return;
 			}
 
