@@ -265,6 +265,7 @@ namespace Tactical.Player
 			var box = At(name, parent, position, typeof(BoxCollider)).GetComponent<BoxCollider>();
 			box.size = size;
 			box.isTrigger = true;
+			box.gameObject.layer = 2; // Ignore Raycast: sight lines and shots pass through, as in the level files
 			return box.gameObject;
 		}
 
