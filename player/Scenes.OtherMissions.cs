@@ -122,19 +122,10 @@ namespace Tactical.Player
 				Ui("Text" + gun, hud.transform, typeof(Text)).GetComponent<Text>().text = gun + "mm";
 			}
 			Child(root, "_SniperHUD");
-			var fader = Child(root, "_BlackScreen", typeof(Canvas), typeof(FullscreenFader));
-			Build.Object("Image", fader.transform, typeof(Image));
-			Child(root, "_PlayerStats", typeof(PlayerStats));
+			CommonManagers(root);
 			Build.Object("_SniperGamePlayer", root.transform, typeof(tactical.gamemode.sniper.SniperGamePlayer));
-			Child(root, "_GameHelpers", typeof(tactical.gamemode.sniper.GameHelpers));
-			Child(root, "_MarkerSystem", typeof(tactical.markersystem.MarkerSystem));
-			var objectives = Child(root, "_ObjectiveSystem", typeof(Canvas), typeof(tactical.objectivesystem.ObjectiveSystem));
-			Build.Object("Panel", objectives.transform, typeof(RectTransform));
-			Child(root, "_SoundManager", typeof(AudioSource), typeof(tactical.sound.SoundManager));
-			Child(root, "_LightmapManager", typeof(tactical.effects.LightmapManager));
 			Child(root, "_SniperGameMode");
 			var mode = Child(root, "_GunshipGameMode", typeof(tactical.gamemode.sniper.GunshipGameMode));
-			Child(root, "_CorpseDisposalManager", typeof(tactical.characters.CorpseDisposalManager));
 			foreach (var boost in new[] { "SoftBoostActivationSniper", "SoftBoostActivationMinigun", "SoftBoostActivationGunship" })
 				Child(root, boost);
 			PollingStations(root.transform);
@@ -228,17 +219,8 @@ namespace Tactical.Player
 			OmMusic(scene == MissileLevel ? "MissileMission" : "PredatorMission");
 			var root = Build.Object("Level");
 			Build.Add<tactical.scene.SceneCommon>(root, ("sceneType", tactical.scene.SceneCommon.SceneType.SCENE_MISSILE));
-			var fader = Child(root, "_BlackScreen", typeof(Canvas), typeof(FullscreenFader));
-			Build.Object("Image", fader.transform, typeof(Image));
-			Child(root, "_PlayerStats", typeof(PlayerStats));
-			Child(root, "_GameHelpers", typeof(tactical.gamemode.sniper.GameHelpers));
-			Child(root, "_MarkerSystem", typeof(tactical.markersystem.MarkerSystem));
-			var objectives = Child(root, "_ObjectiveSystem", typeof(Canvas), typeof(tactical.objectivesystem.ObjectiveSystem));
-			Build.Object("Panel", objectives.transform, typeof(RectTransform));
-			Child(root, "_SoundManager", typeof(AudioSource), typeof(tactical.sound.SoundManager));
-			Child(root, "_LightmapManager", typeof(tactical.effects.LightmapManager));
+			CommonManagers(root);
 			Child(root, "_CameraShake");
-			Child(root, "_CorpseDisposalManager", typeof(tactical.characters.CorpseDisposalManager));
 			PollingStations(root.transform);
 			var camera = Build.Object("Main Camera", null, typeof(Camera));
 			camera.tag = "MainCamera";

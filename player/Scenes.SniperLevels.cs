@@ -92,21 +92,12 @@ namespace Tactical.Player
 			var root = Build.Object("Level");
 			Build.Add<SceneCommon>(root, ("sceneType", SceneCommon.SceneType.SCENE_SNIPER));
 			var hud = BuildSniperHud(root.transform);
-			var fader = Child(root, "_BlackScreen", typeof(Canvas), typeof(FullscreenFader));
-			Build.Object("Image", fader.transform, typeof(Image));
-			Child(root, "_PlayerStats", typeof(PlayerStats));
+			CommonManagers(root);
 			var mode = Child(root, "_SniperGameMode", typeof(SniperGameMode));
-			Child(root, "_GameHelpers", typeof(GameHelpers));
 			Child(root, "_SniperGamePlayer", typeof(SniperGamePlayer));
 			var activator = Child(root, "_SniperRifleActivator", typeof(SniperRifleActivator));
-			Child(root, "_MarkerSystem", typeof(MarkerSystem));
-			var objectives = Child(root, "_ObjectiveSystem", typeof(Canvas), typeof(ObjectiveSystem));
-			Build.Object("Panel", objectives.transform, typeof(RectTransform));
-			Child(root, "_SoundManager", typeof(AudioSource), typeof(SoundManager));
-			Child(root, "_LightmapManager", typeof(LightmapManager));
 			Child(root, "_CameraShake", typeof(CameraShake));
 			Child(root, "_PlayerHitEffectSystem");
-			Child(root, "_CorpseDisposalManager", typeof(CorpseDisposalManager));
 			Child(root, "WaveCanvas", typeof(Canvas));
 			foreach (var boost in new[] { "SoftBoostActivationSniper", "SoftBoostActivationMinigun", "SoftBoostActivationGunship" })
 				Child(root, boost);
@@ -160,6 +151,21 @@ namespace Tactical.Player
 		}
 
 		// an inactive child: SceneCommon switches it on (its Awake runs then, in SceneCommon's order)
+		// The managers SceneCommon switches on in every mission type: fader, stats, helpers, markers, objectives, sound, lightmaps, corpses.
+		public static void CommonManagers(GameObject root)
+		{
+			var fader = Child(root, "_BlackScreen", typeof(Canvas), typeof(FullscreenFader));
+			Build.Object("Image", fader.transform, typeof(Image));
+			Child(root, "_PlayerStats", typeof(PlayerStats));
+			Child(root, "_GameHelpers", typeof(GameHelpers));
+			Child(root, "_MarkerSystem", typeof(MarkerSystem));
+			var objectives = Child(root, "_ObjectiveSystem", typeof(Canvas), typeof(ObjectiveSystem));
+			Build.Object("Panel", objectives.transform, typeof(RectTransform));
+			Child(root, "_SoundManager", typeof(AudioSource), typeof(SoundManager));
+			Child(root, "_LightmapManager", typeof(LightmapManager));
+			Child(root, "_CorpseDisposalManager", typeof(CorpseDisposalManager));
+		}
+
 		static GameObject Child(GameObject root, string name, params Type[] components)
 		{
 			var go = Build.Object(name, root.transform, components);
