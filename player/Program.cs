@@ -185,6 +185,21 @@ namespace Tactical.Player
 						output.WriteLine("  " + c.GetType().Name + (c is Behaviour b && !b.enabled ? " (disabled)" : ""));
 					return;
 				}
+				case "network":
+					// the device losing (off) or regaining (on) its connection
+					EngineHost.InternetReachability = rest == "on" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+					break;
+				case "gizmos":
+				{
+					// the editor's gizmos of the object at PATH, selected (OnDrawGizmos, OnDrawGizmosSelected): prints the shapes drawn
+					var go = Find<Transform>(rest).gameObject;
+					Gizmos.Drawn.Clear();
+					go.SendMessage("OnDrawGizmos", SendMessageOptions.DontRequireReceiver);
+					go.SendMessage("OnDrawGizmosSelected", SendMessageOptions.DontRequireReceiver);
+					foreach (var shape in Gizmos.Drawn)
+						output.WriteLine(shape.Kind + " " + shape.From + (shape.Kind == "Line" ? " to " + shape.To : shape.Kind == "Cube" ? " size " + shape.To : " radius " + shape.Radius) + " " + shape.Color);
+					return;
+				}
 				case "scene":
 					output.WriteLine(SceneManager.GetActiveScene().name);
 					return;

@@ -102,6 +102,8 @@ namespace Tactical.Player
 			ButtonObject("OkButton", menus.Find("popUpMissionMenu"), manager.ClosePopUpMenu, 0, -250);
 			MissionDisplayer(menus.Find("popUpMissionRewardMenu"));
 			ButtonObject("CollectButton", menus.Find("popUpMissionRewardMenu"), missionManager.CollectReward, 0, -250);
+			foreach (var weekly in new[] { "popUpWeeklyMissionWinMenu", "popUpWeeklyMissionLoseMenu" })
+				menus.Find(weekly + "/CloseButton").GetComponent<Button>().onClick.AddListener(missionManager.CloseMission);
 
 			AddTechTree(menus.Find("techTreeMenu").gameObject, manager);
 		}
@@ -119,6 +121,7 @@ namespace Tactical.Player
 		static readonly (string name, TechType type, int tier, int maxLevel, bool percent, string lockedBy)[] Techs =
 		{
 			("Gifted", TechType.GIFTED, 1, 5, true, null), ("Cash", TechType.CASH, 1, 5, true, null), ("BetaBlockers", TechType.BETA_BLOCKERS, 1, 5, true, null),
+			("NightVision", TechType.NIGHTVISION, 1, 1, false, null), ("BaseDamage", TechType.BASE_DAMAGE, 1, 1, true, null), ("Infrastructure", TechType.INFRASTRUCTURE, 1, 5, true, null),
 			("ReloadTime", TechType.RELOAD_TIME, 2, 5, true, null), ("Clip", TechType.CLIP, 2, 3, false, null), ("Diamonds", TechType.DIAMONDS, 2, 5, true, "Cash"),
 			("Zoom", TechType.ZOOM, 3, 5, false, null), ("Piercing", TechType.PIERCING, 3, 5, false, "Clip"),
 		};

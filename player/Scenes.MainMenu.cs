@@ -17,11 +17,12 @@ namespace Tactical.Player
 	public static partial class Scenes
 	{
 		public const string MainMenu = "MainMenu";
-		/// <summary>The levels on the mission map, in map order, with their enemy health (what the difficulty hint rates).</summary>
+		/// <summary>The levels on the mission map, in map order, with their enemy health (what the difficulty hint rates against the rifle's
+		/// damage: the starting rifle's 10 and the tech tree's base damage +10%, bought with the stars of the first levels).</summary>
 		public static readonly (string scene, int enemyHealth)[] MapLevels =
 		{
-			("001SniperDesertDay", 10), ("002SniperCityNight", 11), ("003SniperMinigunCanyon", 12), ("004SniperWaveWinterDayEA", 14),
-			("005GunshipValley", 16), ("006MissileHarbor", 18), ("007PredatorMountain", 20),
+			("001SniperDesertDay", 10), ("002SniperCityNight", 10), ("003SniperMinigunCanyon", 11), ("004SniperWaveWinterDayEA", 11),
+			("005GunshipValley", 12), ("006MissileHarbor", 12), ("007PredatorMountain", 12),
 		};
 		static readonly string[] RuntimeMenuFields = { "CurrentMenu", "CurrentPinchPoint", "CurrentPopUpMenu" };
 
@@ -44,7 +45,7 @@ namespace Tactical.Player
 					f.SetValue(m, menus[f.Name] = MenuObject(f.Name, canvas.transform));
 			Build.Set(m, "CurrentMenu", menus["StartMenu"]);
 			foreach (var (name, menu) in menus.Where(p => p.Key.StartsWith("popUp")))
-				MmButton("CloseButton", menu.transform, m.ClosePopUpMenu);
+				MmButton("CloseButton", menu.transform, name.StartsWith("popUpWeekly") ? null : m.ClosePopUpMenu); // the weekly results': DailyMissionManager.CloseMission
 			var block = UI("BlockPanel", canvas.transform, typeof(Image));
 			Build.Set(m, "blockPanel", block);
 			foreach (var effect in new[] { "freeDiamondEffect", "clearedChapterEffect", "noEnergyEffect", "fullEnergyEffect", "levelUpEffect" })
@@ -181,10 +182,13 @@ namespace Tactical.Player
 			var quality = options.gameObject.AddComponent<tactical.menu.QualitySettings>();
 			Build.Set(m, "qualitySettings", quality);
 			var music = MmSlider("MusicSlider", options, 0f, 1f);
+			music.value = 0.5f; // the settings' defaults: volumes 0.5, notifications and vignette on, bloom off
 			music.onValueChanged.AddListener(v => m.SetMusicVolume(music));
 			var effects = MmSlider("EffectsSlider", options, 0f, 1f);
+			effects.value = 0.5f;
 			effects.onValueChanged.AddListener(v => m.SetSoundVolume(effects));
 			var notify = MmToggle("NotificationsToggle", options);
+			notify.isOn = true;
 			notify.onValueChanged.AddListener(v => m.SetShowNotifications(notify));
 			var skip = MmToggle("SkipTutorialToggle", options);
 			skip.onValueChanged.AddListener(v => m.ToggleSkipTutorial(skip));
@@ -192,6 +196,7 @@ namespace Tactical.Player
 			var bloom = MmToggle("BloomToggle", options);
 			bloom.onValueChanged.AddListener(v => quality.SetBloom(bloom));
 			var vignette = MmToggle("VignetteToggle", options);
+			vignette.isOn = true;
 			vignette.onValueChanged.AddListener(v => quality.SetVignette(vignette));
 			string[] levels = { "Low", "Medium", "High", "Ultra" };
 			for (int i = 0; i < levels.Length; i++)

@@ -268,6 +268,7 @@ namespace Tactical.Player
 			var energy = MenuPanel("popUpBuyEnergyMenu", canvas.transform, true).gameObject;
 			UiButton("BuyEnergyButton", energy.transform, pause.BuyEnergy);
 			UiButton("CloseButton", energy.transform, pause.CloseEnergyStore);
+			UiButton("WatchAdButton", energy.transform, canvas.AddComponent<ShowAds>().ShowEnergyAd);
 			energy.SetActive(false);
 			var diamonds = Ui("GenericDiamondStore", canvas.transform);
 			diamonds.SetActive(false);
@@ -390,6 +391,8 @@ namespace Tactical.Player
 			var energy = canvas.transform.Find("popUpBuyEnergyMenu");
 			UiButton("BuyEnergyButton", energy, summary.BuyEnergy);
 			UiButton("CloseButton", energy, summary.CloseEnergyStore);
+			var ads = canvas.AddComponent<ShowAds>();
+			UiButton("WatchAdButton", energy, ads.ShowEnergyAd);
 			energy.gameObject.SetActive(false);
 			Build.Set(summary, "summaryRootGameObject", root);
 			Build.Set(summary, "secretMeshes", new[] { 1, 2, 3 }.Select(i => Build.Object("SecretKey" + i, root.transform, typeof(MeshRenderer)).GetComponent<MeshRenderer>()).ToArray());
@@ -408,6 +411,7 @@ namespace Tactical.Player
 				((GameObject)Field(summary.GetType(), name).GetValue(summary)).SetActive(false);
 			UiButton("RestartButton", root.transform, summary.OnRestartButtonPressed);
 			UiButton("ContinueButton", root.transform, summary.OnContinueButtonPressed);
+			((Button)Field(summary.GetType(), "watchAdButton").GetValue(summary)).onClick.AddListener(() => ads.ShowSummaryAd(summary));
 
 			var ranks = Ui("LevelRank", root.transform);
 			Build.Add<LevelRankAnimationDistributer>(ranks, ("rankSpawnAnhor", ranks.transform), ("rankContainer", ranks), ("rankOffset", 40f), ("untilFirst", 0.5f), ("timePadding", 0.25f),

@@ -84,8 +84,9 @@ namespace Tactical.Player
 			Build.Add<CashStoreMenu>(cash.gameObject, ("productParentTransform", Products(cash))).enabled = false;
 			Build.Add<SoftBoostStoreMenu>(softBoosts.gameObject, ("productParentTransform", Products(softBoosts))).enabled = false;
 
-			// rewarded ads: a free diamond in the diamonds store, a free supply drop of each soft boost in the soft-boost store
+			// rewarded ads: a free diamond in the diamonds store, a free supply drop of each soft boost in the soft-boost store, energy in its pop-up
 			StoreButton("FreeDiamondButton", gold.transform, () => ads.ShowFreeDiamondAd(manager));
+			StoreButton("WatchAdButton", root.Find("popUpBuyEnergyMenu"), ads.ShowEnergyAd);
 			var drops = UI("FreeSupplyDrops", softBoosts.transform).transform;
 			for (int i = 0; i < FreeSoftBoosts.Length; i++)
 			{
@@ -97,13 +98,20 @@ namespace Tactical.Player
 				button.onClick.AddListener(() => { ads.SelectSoftBoost(boost); ads.SetMyCoolDownTimer(timer); ads.ShowFreeSoftBoostAd(manager); });
 			}
 
-			// the weapon store: the selected rifle's stats, and its 3D display in front of the menu camera
+			// the weapon store: the shown rifle's stats and levels (sliders up to the 10 levels of WeaponStats), the arrows between the
+			// rifles and the equip button, and its 3D display in front of the menu camera
 			var stats = UI("Stats", weapons.transform);
+			var equip = StoreButton("EquipButton", stats.transform, null);
 			var container = Build.Add<WeaponStoreContainer>(stats, ("weaponNameText", StoreText("WeaponName", stats.transform, "")),
 				("dmgText", StoreText("Damage", stats.transform, "")), ("zoomText", StoreText("Zoom", stats.transform, "")),
 				("reloadText", StoreText("Reload", stats.transform, "")), ("clipText", StoreText("Clip", stats.transform, "")),
-				("levelText", StoreText("Level", stats.transform, "")), ("levelSlider", UI("LevelSlider", stats.transform).AddComponent<Slider>()),
-				("equipButton", StoreButton("EquipButton", stats.transform, null).gameObject));
+				("levelText", StoreText("Level", stats.transform, "")), ("levelSlider", MmSlider("LevelSlider", stats.transform, 0f, 10f)),
+				("equipButton", equip.gameObject), ("equipText", equip.GetComponentInChildren<Text>()));
+			foreach (var (field, name) in new[] { ("dmg", "Damage"), ("zoom", "Zoom"), ("reload", "Reload"), ("clip", "Clip") })
+			{
+				Build.Set(container, field + "LevelText", StoreText(name + "Level", stats.transform, ""));
+				Build.Set(container, field + "Slider", MmSlider(name + "Slider", stats.transform, 0f, 10f));
+			}
 			var display = Build.Object("WeaponDisplay");
 			display.transform.position = new Vector3(0f, 0f, 3f);
 			var weaponParent = Build.Object("WeaponParent", display.transform);
@@ -114,9 +122,12 @@ namespace Tactical.Player
 				("zoomInDuration", 0.5f), ("zoomOutDuration", 0.5f), ("rotationSpeed", 1f), ("rotationStoppingSpeed", 1f), ("rotationStoppingFactor", 0.1f),
 				("rotationStoppingEpsilon", 0.01f), ("zoomMinDistanceFromCamera", 1.5f), ("zoomMaxDistanceFromCamera", 6f), ("inspectInactiveDelay", 3f),
 				("inspectResetDuration", 1f), ("inspectStuckTime", 10f), ("upgradePulseTime", 0.5f), ("zoomInIsLit", true));
-			Build.Add<WeaponEffectHandler>(display, ("levelingMaterial", Resources.Load<Material>("Materials/WeaponUpgrade")),
+			var weaponEffects = Build.Add<WeaponEffectHandler>(display, ("levelingMaterial", Resources.Load<Material>("Materials/WeaponUpgrade")),
 				("unlockMaterial", Resources.Load<Material>("Materials/WeaponUnlock")), ("weaponContainer", weaponParent));
-			Build.Add<SniperRifleStore>(weapons.gameObject, ("container", container), ("displayer", displayer));
+			var rifles = Build.Add<SniperRifleStore>(weapons.gameObject, ("container", container), ("displayer", displayer), ("effectHandler", weaponEffects));
+			equip.onClick.AddListener(rifles.Equip);
+			StoreButton("NextWeaponButton", weapons.transform, rifles.NextWeapon);
+			StoreButton("PreviousWeaponButton", weapons.transform, rifles.PreviousWeapon);
 			StoreButton("InspectBackButton", weapons.transform, displayer.OnBackPressed);
 
 			// pinch-point offers: PinchSystem has MenuManager.ShowPinchPoint open the SHOW_THE_PACKS pop-up and enable the offer menu's

@@ -61,6 +61,18 @@ namespace Tactical.Tests
 			Frames(2);
 		}
 
+		// spends a star on the tech tree's node NAME (tier 1), as the player does, and returns to the mission map
+		static void BuyTech(string name)
+		{
+			Stat("starCurrency", 1);
+			Run("tap Canvas/MissionMenu/TechTreeButton");
+			Frames(2);
+			Run("tap Canvas/techTreeMenu/Scroll View/Content/Tier1/" + name);
+			Run("tap Canvas/techTreeMenu/UpgradeButton");
+			Run("tap Canvas/TopMenu/BackButton");
+			Frames(2);
+		}
+
 		[Fact]
 		public void MenusPopUpQueueAndTopBar()
 		{
@@ -114,6 +126,8 @@ namespace Tactical.Tests
 			Assert.Equal(MenuField("popUpBuyEnergyMenu"), Menus.CurrentPopUpMenu);
 			Assert.Equal("", MenuManager.LevelToLoad);
 			Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
+			Run("tap Canvas/popUpBuyEnergyMenu/WatchAdButton"); // no ad is ready: no energy
+			Assert.Equal(0, GamePlayerStats.EnergyCurrency);
 		}
 
 		[Fact]
@@ -128,13 +142,19 @@ namespace Tactical.Tests
 			Assert.True(Active(Map + "003SniperMinigunCanyon/LockedOverlay"));
 			Run("tap " + Map + "002SniperCityNight");
 			Assert.False(Active(Briefing + "StartButton"));
+
+			BuyTech("NightVision");
+			Assert.True(GamePlayerStats.TechNightvisionUnlocked);
+			OpenMissionMenu();
+			Assert.False(Active(Map + "002SniperCityNight/LockedOverlay"));
+			Run("tap " + Map + "002SniperCityNight");
+			Assert.True(Active(Briefing + "StartButton"));
 		}
 
 		[Fact]
 		public void EnergyComesBackWithTimeAwayAndTheTechBonus()
 		{
 			Stat("energyCurrency", 0);
-			Stat("techEnergyRecovery", 0);
 			PlayerPrefs.SetString("oldDateTime", DateTime.Now.AddSeconds(-1500).ToBinary().ToString());
 			PlayerPrefs.SetString("oldTimerValue", "0");
 			OpenMissionMenu();
@@ -142,13 +162,15 @@ namespace Tactical.Tests
 			Run("tap Canvas/TopMenu/EnergyButton");
 			Frames(2);
 			Assert.Matches(@"\n.* 4:5\d$", TextAt("Canvas/popUpBuyEnergyMenu/EnergyText"));
+			Run("tap Canvas/popUpBuyEnergyMenu/CloseButton");
+			Frames(2);
+			BuyTech("Infrastructure"); // 5% less time a supply: 1710 s
 
 			EngineHost.Reset();
 			Program.Start(new Options { Platform = RuntimePlatform.Android });
 			Static(typeof(AccountTimer), "created", false);
 			PlayerPrefs.SetInt("daily1", 1);
-			Stat("techEnergyRecovery", 5);
-			PlayerPrefs.SetString("oldDateTime", DateTime.Now.AddSeconds(-1500).ToBinary().ToString());
+			PlayerPrefs.SetString("oldDateTime", DateTime.Now.AddSeconds(-1750).ToBinary().ToString());
 			PlayerPrefs.SetString("oldTimerValue", "0");
 			Load(Scenes.MainMenu);
 			Assert.Equal(1, GamePlayerStats.EnergyCurrency);
@@ -208,12 +230,12 @@ namespace Tactical.Tests
 			Frames(2);
 			Run("slider Canvas/optionsMenu/MusicSlider 0.25");
 			Run("slider Canvas/optionsMenu/EffectsSlider 0.5");
-			Run("toggle Canvas/optionsMenu/NotificationsToggle on");
+			Run("toggle Canvas/optionsMenu/NotificationsToggle off");
 			Run("tap Canvas/optionsMenu/QualityUltraButton");
 			Run("toggle Canvas/optionsMenu/SkipTutorialToggle on");
 			Assert.Equal(0.25f, GamePlayerStats.MusicVolume);
 			Assert.Equal(0.5f, GamePlayerStats.SfxVolume);
-			Assert.True(GamePlayerStats.ShowNotifications);
+			Assert.False(GamePlayerStats.ShowNotifications);
 			Assert.Equal(100, GamePlayerStats.TutorialStage);
 			Run("tap Canvas/optionsMenu/OkButton");
 			Assert.Equal(3, UnityEngine.QualitySettings.GetQualityLevel());
@@ -266,6 +288,16 @@ namespace Tactical.Tests
 			Assert.False(Active(Briefing + "StartButton"));
 			Run("tap " + Briefing + "WeaponStoreButton");
 			Assert.Equal("IAP Sniper WPN", Menus.CurrentMenu.name);
+
+			// the star of a cleared level buys the base damage (+10%): 003 (health 11) is then easy, 007 (12) hard but can be started
+			Run("tap Canvas/TopMenu/BackButton");
+			Frames(2);
+			BuyTech("BaseDamage");
+			Run("tap " + Map + "003SniperMinigunCanyon");
+			Assert.EndsWith("EASY</Color>", TextAt(Briefing + "DifficultyText"));
+			Run("tap " + Map + "007PredatorMountain");
+			Assert.EndsWith("HARD</Color>", TextAt(Briefing + "DifficultyText"));
+			Assert.True(Active(Briefing + "StartButton"));
 		}
 	}
 }

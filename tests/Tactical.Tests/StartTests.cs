@@ -108,13 +108,13 @@ namespace Tactical.Tests
 		{
 			Load(Scenes.Boot);
 			Wait(6f);
-			EngineHost.InternetReachability = NetworkReachability.NotReachable;
+			Run("network off");
 			Wait(4f);
 			Assert.Equal("IntroSplash", Scene);
 			Wait(3f);
 			Assert.Equal("ConnectionTestScene", Scene);
 			Assert.Equal("NO CONNECTION, TRYING TO RECONNECT", Text("Canvas/TryReconnect/Text"));
-			EngineHost.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			Run("network on");
 			Wait(1.5f);
 			Assert.Equal("MainMenu", Scene);
 		}

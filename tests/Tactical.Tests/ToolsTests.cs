@@ -225,13 +225,9 @@ namespace Tactical.Tests
 		public void GizmoToolsMarkTheBoxCornersAndTheForwardRay()
 		{
 			Load(Scenes.LevelTools);
-			Gizmos.Drawn.Clear();
-			GameObject.Find("Crate").SendMessage("OnDrawGizmosSelected");
-			GameObject.Find("SpawnPoint").SendMessage("OnDrawGizmos");
-			Assert.Equal(new[] { new Vector3(4f, 0f, 6f), new Vector3(6f, 0f, 6f), new Vector3(6f, 0f, 4f), new Vector3(4f, 0f, 4f) },
-				Gizmos.Drawn.Where(s => s.Kind == "Sphere").Select(s => s.From));
-			var ray = Gizmos.Drawn.Single(s => s.Kind == "Line");
-			Assert.Equal((new Vector3(0f, 0f, -5f), new Vector3(0f, 0f, 0f)), (ray.From, ray.To));
+			Assert.Matches(@"^Sphere \(4.0, 0.0, 6.0\) radius 0.2 .*\nSphere \(6.0, 0.0, 6.0\) radius 0.4 .*\nSphere \(6.0, 0.0, 4.0\) radius 0.6 .*\nSphere \(4.0, 0.0, 4.0\) radius 0.8 .*\n$",
+				Run("gizmos LevelTools/Crate").Replace("\r", ""));
+			Assert.StartsWith("Line (0.0, 0.0, -5.0) to (0.0, 0.0, 0.0)", Run("gizmos LevelTools/SpawnPoint"));
 		}
 	}
 }

@@ -116,6 +116,18 @@ namespace tactical.menu.store
 				SoundManager.instance.PlaySound("shopping_cash", 1.0f);
 				StorageManager.SaveData2(true);
 			}
+			else if (request.State == StoreInterface.RequestState.BUY_PRODUCT_CANCELLED)
+			{
+				pinch.PinchTypeNumber pinchNumber = pinch.PinchSystem.Instance && pinch.PinchSystem.Instance.enabled ? pinch.PinchSystem.Instance.GetPinch<pinch.PinchTypeNumber>(pinch.PinchTypeNumber.Kind.DeclinedBuying) : null;
+				if (pinchNumber != null)
+				{
+					pinchNumber.NumCurrent += 1;
+				}
+			}
+			else
+			{
+				misc.message.MessageManager.CreateInfoToast(SmartLocalization.LanguageManager.Instance.GetTextValue("M235"), 2.0f, false);
+			}
 		}
 	}
 }
