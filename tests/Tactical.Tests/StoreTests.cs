@@ -148,6 +148,11 @@ namespace Tactical.Tests
 			Assert.Equal((300, 0), (GamePlayerStats.CashCurrency, GamePlayerStats.RubyCurrency));
 			Assert.Equal("THE PURCHASE FAILED", Toast());
 			Assert.False(MenuManager.IsVoxelBusterPopupActive);
+
+			Open("CashButton");
+			Run("tap Canvas/IAP Cash Store/Products/cash_small/BuyButton");
+			Frames(2);
+			Assert.Equal((300, "THE PURCHASE FAILED"), (GamePlayerStats.CashCurrency, Toast()));
 		}
 
 		[Fact]
@@ -214,8 +219,10 @@ namespace Tactical.Tests
 			Frames(2);
 			Assert.Equal(1, GamePlayerStats.weaponLevels[1]);
 			Open("WeaponsButton");
+			Assert.Single(Live("WeaponParent(Clone)")); // the unlock effect
 			Assert.Equal("1", TextAt(stats + "Level"));
 			Assert.True(Program.Find<Transform>(stats + "EquipButton").gameObject.activeSelf);
+			Wait(0.6f); // the unlocked rifle lights up
 			Assert.Equal(1.5f, light.intensity, 3);
 			// a double tap on the rifle zooms in, a drag turns it
 			var rifle = Program.Find<Transform>("WeaponDisplay/WeaponParent");
@@ -231,11 +238,20 @@ namespace Tactical.Tests
 			Wait(1f);
 			Assert.Equal((1f, 0f), (rifle.localScale.x, rifle.rotation.eulerAngles.y));
 
-			UnityEngine.Object.FindObjectOfType<WeaponEffectHandler>().PlayUnlockEffect();
-			Frames(1);
-			Assert.Single(Live("WeaponParent(Clone)"));
-			Wait(2.5f);
 			Assert.Empty(Live("WeaponParent(Clone)"));
+
+			// the arrows move between the rifles; an owned one is equipped and saved
+			Run("tap Canvas/IAP Sniper WPN/NextWeaponButton");
+			Wait(1f);
+			Assert.Equal(("Protoge", "0", "0"), (TextAt(stats + "WeaponName"), TextAt(stats + "DamageLevel"), TextAt(stats + "Level")));
+			Assert.False(Program.Find<Transform>(stats + "Level").parent.Find("EquipButton").gameObject.activeSelf);
+			Run("tap Canvas/IAP Sniper WPN/PreviousWeaponButton");
+			Wait(1f);
+			Run("tap Canvas/IAP Sniper WPN/PreviousWeaponButton");
+			Wait(1f);
+			Assert.Equal(("Hunter", "EQUIP"), (TextAt(stats + "WeaponName"), TextAt(stats + "EquipButton/Text")));
+			Assert.True(Saves(() => Run("tap " + stats + "EquipButton")));
+			Assert.Equal((0, "EQUIPPED"), (GamePlayerStats.WeaponSelectedID, TextAt(stats + "EquipButton/Text")));
 		}
 
 		[Fact]
@@ -286,7 +302,10 @@ namespace Tactical.Tests
 			Assert.False(Program.Find<Button>(Soft + "FreeSupplyDrops/FreeAirStrike").interactable);
 			Assert.StartsWith("Next Supply Drop\n", TextAt(Soft + "FreeSupplyDrops/FreeAirStrike/Countdown"));
 
-			UnityEngine.Object.FindObjectOfType<ShowAds>().ShowEnergyAd();
+			Run("tap Canvas/TopMenu/BackButton");
+			Run("tap Canvas/TopMenu/EnergyButton");
+			Frames(2);
+			Run("tap Canvas/popUpBuyEnergyMenu/WatchAdButton");
 			Assert.Equal(1, GamePlayerStats.EnergyCurrency);
 
 			Assert.Equal("X 3", ChestKeysAfterAd());

@@ -132,6 +132,10 @@ namespace Tactical.Tests
 			Assert.True(Until(() => PopUp(popUp).IsOpen));
 			Assert.Equal(5, GamePlayerStats.WarEffortWeekCurrent);
 			Assert.Equal("0 of 10 enemies killed this week (week 5). Join the War Effort!", MissionText);
+			Frames(2);
+			Run("tap Canvas/" + popUp + "/CloseButton"); // the result is not asked for again
+			Assert.Equal(-1, GamePlayerStats.WarEffortWeekPlayed);
+			Assert.False(PopUp(popUp).IsOpen);
 		}
 
 		[Fact]
