@@ -71,7 +71,7 @@ namespace Tactical.Player
 				.Transition(null, "AimUp", a => a.GetBool("WeaponUp"))
 				.Transition(null, "ReloadDown", a => a.GetBool("ReloadDown"))
 				.Transition("ReloadUp", "Idle", null)
-				.Transition(null, "ReloadUp", a => a.GetBool("ReloadUp"))
+				.Transition("ReloadDown", "ReloadUp", a => a.GetBool("ReloadUp"))
 				.Transition("AimDown", "Idle", a => a.GetBool("Idle"));
 			Build.Object("Mesh", Build.Object("MeshContainer", mesh.transform).transform, typeof(MeshRenderer));
 			Build.Object("ArmsContainer", mesh.transform);

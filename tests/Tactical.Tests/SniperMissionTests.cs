@@ -160,7 +160,7 @@ namespace Tactical.Tests
 				Assert.Equal(Rifle.RifleState.RIFLESTATE_IN_SCOPE, Rifle.CurrentRifleState);
 				Assert.Equal(14f, Rifle.RifleProperties.General.HitDamage);
 				Assert.Equal(6, Rifle.CurrentClipSize);
-				AimAt(Soldier(1).transform.position + new Vector3(2f, 0f, 0f));
+				AimAt(new Vector3(0f, 30f, 60f)); // into the sky, unseen by the soldiers
 				Fire(0.1f);
 				Assert.Equal(Rifle.RifleState.RIFLESTATE_RELOAD, Rifle.CurrentRifleState);
 				Assert.Equal(5, Rifle.CurrentClipSize);
@@ -176,6 +176,18 @@ namespace Tactical.Tests
 				Assert.Equal(Rifle.RifleState.RIFLESTATE_NORMAL, Rifle.CurrentRifleState);
 				Assert.Equal(6, Rifle.CurrentClipSize);
 				Assert.Equal(1f, GameObject.Find(Hud + "BulletPanel/Bullet 6").GetComponent<Image>().color.a);
+
+				// the rifle scopes and fires again, and each change takes one of the level's four clips
+				for (int i = 2; i <= 4; i++)
+				{
+					Run("tap " + Controls + "AimPanel Container/Aim Panel/StartAimButton");
+					Wait(0.5f);
+					Fire();
+					Assert.Equal(5, Rifle.CurrentClipSize);
+					Run("tap " + Controls + "ChangeClipButton");
+					Wait(3.1f);
+					Assert.Equal(i, SniperGamePlayer.Reloads);
+				}
 			}
 			finally
 			{

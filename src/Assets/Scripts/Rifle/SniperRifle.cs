@@ -249,9 +249,6 @@ namespace tactical.objects.weapons
 
 				if (currentClipCount > 0)
 				{
-					if (!SniperSceneParameters.Instance.UnlimitedClipCount)
-						currentClipCount--;
-
 					currentClipChangeTimeLeft = RifleProperties.General.ClipChangeTime;
 					enterAimState = false;
 					SniperGamePlayer.Reloads++;
