@@ -140,8 +140,8 @@ namespace Tactical.Player
 					var d = Numbers(rest);
 					if (Application.isMobilePlatform)
 					{
-						// A one-finger swipe of DX, DY pixels from the screen's centre.
-						var start = new Vector2(Screen.width / 2f, Screen.height / 2f);
+						// A one-finger swipe of DX, DY pixels from X, Y (default: the screen's centre).
+						var start = d.Length > 3 ? new Vector2(d[2], d[3]) : new Vector2(Screen.width / 2f, Screen.height / 2f);
 						var delta = new Vector2(d[0], d[1]);
 						EngineHost.SetTouches(new Touch { fingerId = 0, position = start, phase = TouchPhase.Began });
 						Frames(1);

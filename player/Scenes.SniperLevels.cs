@@ -211,7 +211,7 @@ namespace Tactical.Player
 				Ui("Bullet " + i, bullets.transform, typeof(Image));
 			var zoom = Ui("ZoomSlider", overlay.transform, typeof(BoxCollider));
 			zoom.layer = LayerMask.NameToLayer("UI");
-			zoom.transform.position = HudCameraPosition + new Vector3(0f, 0f, 10f);
+			zoom.transform.position = HudCameraPosition + new Vector3(8f, 0f, 10f); // at the screen's right edge, half way up
 			zoom.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 0.1f);
 			Build.Add<ZoomHudKnob>(zoom, ("zoomImage", Ui("ZoomKnobImage", zoom.transform, typeof(RawImage)).GetComponent<RawImage>()));
 			var reload = Ui("ReloadIndicator", overlay.transform);

@@ -190,7 +190,7 @@ namespace Tactical.Tests
 			Assert.False(Find("Level/TutorialCanvas/Screen1").GetComponent<Menu>().IsOpen);
 			Assert.True(Find("Level/TutorialCanvas/Screen2").GetComponent<Menu>().IsOpen);
 			Assert.False(Shown("Level/TutorialCanvas/LookAtSecretTrigger"));
-			Run("drag 0 80");
+			Run("drag 0 80 1067 337"); // on the zoom knob
 			Wait(0.2f);
 			Assert.True(Shown("Level/TutorialCanvas/LookAtSecretTrigger"));
 			Assert.True(Shown("Level/TutorialCanvas/Subtitle3"));

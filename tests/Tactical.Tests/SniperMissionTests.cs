@@ -140,11 +140,13 @@ namespace Tactical.Tests
 			Assert.Equal(30f, Camera.main.fieldOfView, 3);
 			Wait(8f);
 			float yaw = Camera.main.transform.eulerAngles.y;
-			Swipe(new Vector2(100f, 0f), new Vector2(300f, 300f));
+			Run("drag 100 0");
 			Assert.Equal(100f * Program.FrameTime * 3.5f * 0.5f * 0.8f * 2.25f, Mathf.DeltaAngle(yaw, Camera.main.transform.eulerAngles.y), 2);
+			Assert.Equal(30f, Camera.main.fieldOfView, 3);
 
-			var center = new Vector2(Screen.width / 2f, Screen.height / 2f);
-			Swipe(new Vector2(0f, 60f), center);
+			// the zoom knob sits off centre, where the HUD camera shows it
+			var knob = GameObject.Find("HudCamera").GetComponent<Camera>().WorldToScreenPoint(GameObject.Find(Hud + "ZoomSlider").transform.position);
+			Run($"drag 0 60 {(int)knob.x} {(int)knob.y}");
 			Assert.True(Camera.main.fieldOfView < 30f);
 			Wait(0.2f);
 			Assert.Equal("X" + (60f / Camera.main.fieldOfView).ToString("F1"), Text(Hud + "ZoomPanel/ZoomText"));
