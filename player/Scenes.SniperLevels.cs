@@ -200,7 +200,7 @@ namespace Tactical.Player
 			var startAim = UiButton("StartAimButton", aimPanel.transform);
 			var stopAim = UiButton("StopAimButton", corner.transform);
 			var clip = UiButton("ChangeClipButton", corner.transform);
-			var breath = UiButton("HoldBreathButton", corner.transform);
+			var breath = UiButton("HoldBreathButton", corner.transform, GameHelpers.StartHoldBreath);
 			var night = UiButton("NightVisionButton", corner.transform);
 			var drone = UiButton("DeployDroneButton", overlay.transform);
 			var zoomPanel = Ui("ZoomPanel", overlay.transform, typeof(RawImage));

@@ -198,6 +198,20 @@ namespace Tactical.Tests
 		}
 
 		[Fact]
+		public void HoldingBreathInScopeSlowsTimeUntilTheBreathRunsOut()
+		{
+			ScopeIn();
+			Run("tap " + Controls + "HoldBreathButton");
+			Assert.True(GameHelpers.IsHoldingBreath);
+			Assert.Equal(0.5f, Time.timeScale);
+			Wait(3.8f);
+			Assert.Equal(0.5f, Time.timeScale);
+			Wait(0.3f);
+			Assert.False(GameHelpers.IsHoldingBreath);
+			Assert.Equal(1f, Time.timeScale);
+		}
+
+		[Fact]
 		public void BodyShotWoundsAndAHeadShotKillsThroughTheBulletCamera()
 		{
 			GamePlayerStats.EnemyHealthThisLevel = 20;

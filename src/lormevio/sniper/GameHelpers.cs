@@ -39,6 +39,9 @@ namespace tactical.gamemode.sniper
 		public static bool IsZooming { get; set; }
 		public static bool IsHoldingBreath { get; set; }
 		private static int buttonPressedFrame = -10;
+		private const float HoldBreathTime = 2.0f; // game time: 4 s at half speed
+		private const float HoldBreathTimeScale = 0.5f;
+		private static float holdBreathTimeLeft;
 
 		// a UI button press hides touches from the camera and zoom for the frame of the press and the next one
 		public static bool ButtonPressedLastFrame
@@ -81,8 +84,30 @@ namespace tactical.gamemode.sniper
 			IsWaveLevel = FindObjectOfType<EnemyWaveController>() != null && FindObjectOfType<BaseObjective>() == null;
 		}
 
+		// holding breath slows time (steadying the sway) for a while, longer with the hold breath tech
+		public static void StartHoldBreath()
+		{
+			if (IsHoldingBreath)
+				return;
+			IsHoldingBreath = true;
+			holdBreathTimeLeft = HoldBreathTime + HoldBreathTime * TechModifiers.holdBreathIncrease[GamePlayerStats.TechHoldBreathLevel];
+			TimeScaleManager.SetTimeScale(HoldBreathTimeScale);
+		}
+
+		void Update()
+		{
+			if (IsHoldingBreath)
+			{
+				holdBreathTimeLeft -= Time.deltaTime;
+				if (holdBreathTimeLeft <= 0f)
+					StopHoldBreath(true);
+			}
+		}
+
 		public static void StopHoldBreath(bool playSound)
 		{
+			if (IsHoldingBreath)
+				TimeScaleManager.SetTimeScale(1f);
 			IsHoldingBreath = false;
 		}
 
