@@ -1,7 +1,7 @@
 // The start scenes, in the order the game's scripts load them: Boot (the persistent managers and the connection test, which
 // sends a connected game to SignInScene) -> SignInScene (AccountManager) -> ProgressLoadScene (ProgressLoad, MainMenuLoader)
-// -> IntroSplash (the region globe of RegionSelection) -> DownloadScene (DownloadCanvas: the code that went on to MainMenu is
-// gone from it; the player types `load MainMenu`); ConnectionTestScene when the connection is lost.
+// -> IntroSplash (the region globe of RegionSelection) -> DownloadScene (LeaderBoardHandler; DownloadCanvas: the code that went
+// on to MainMenu is gone from it; the player types `load MainMenu`); ConnectionTestScene when the connection is lost.
 using tactical.menu;
 using tactical.misc;
 using tactical.misc.message;
@@ -40,7 +40,6 @@ namespace Tactical.Player
 			Build.Add<MessageManager>(messages, ("canvas", canvas.GetComponent<Canvas>()));
 			Build.Object("StorageManager", null, typeof(StorageManager));
 			Build.Object("NetworkConnectionTester", null, typeof(NetworkConnectionTester));
-			Build.Object("LeaderBoardHandler", null, typeof(LeaderBoardHandler), typeof(DontDestroyOnLoad));
 		}
 
 		static void BuildSignIn()
@@ -97,6 +96,8 @@ namespace Tactical.Player
 			var download = Screen("Download", "downloading");
 			var load = Screen("LoadScreen", "loading");
 			Build.Add<DownloadCanvas>(canvas.gameObject, ("CurrentMenu", download), ("Download", download), ("LoadScreen", load));
+			// it reads the region once, when the player is signed in: here the region is chosen
+			Build.Object("LeaderBoardHandler", null, typeof(LeaderBoardHandler), typeof(DontDestroyOnLoad));
 		}
 
 		static void BuildConnectionTest()

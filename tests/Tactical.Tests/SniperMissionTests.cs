@@ -41,10 +41,14 @@ namespace Tactical.Tests
 			Wait(0.5f);
 		}
 
+		// a first start: sign-in, the region chosen on the globe (Europe), the main menu
 		static void StartToMainMenu()
 		{
-			PlayerPrefs.SetInt("SelectedRegion", 0);
 			Load(Scenes.Boot);
+			for (int i = 0; i < 40 && Scene != "IntroSplash"; i++)
+				Wait(0.5f);
+			Run("touch 960 810");
+			Run("tap MessageManager/MessageCanvas/CustomDialog/Button1");
 			for (int i = 0; i < 40 && Scene != "MainMenu"; i++)
 				Wait(0.5f);
 			Wait(1f);
