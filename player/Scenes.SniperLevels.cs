@@ -409,11 +409,42 @@ namespace Tactical.Player
 			UiButton("RestartButton", root.transform, summary.OnRestartButtonPressed);
 			UiButton("ContinueButton", root.transform, summary.OnContinueButtonPressed);
 
-			var ranks = Ui("LevelRank", root.transform);
+			// the rank animation: as each rank comes in, its state's event shows the rank's text; in real time, as the summary stops time
+			var ranks = Ui("LevelRank", root.transform, typeof(Animator));
+			var rankAnimator = ranks.GetComponent<Animator>();
+			rankAnimator.updateMode = AnimatorUpdateMode.UnscaledTime;
+			var rankController = new RuntimeAnimatorController().State("Idle");
+			for (int i = 1; i <= 3; i++)
+			{
+				int rank = i;
+				rankController.State("Rank" + rank, 0.25f).Event("Rank" + rank, 0.5f, "activateRankText")
+					.Transition(rank == 1 ? "Idle" : "Rank" + (rank - 1), "Rank" + rank, a => a.transform.Cast<Transform>().Count(t => t.name == "SummaryRank(Clone)") >= rank);
+			}
+			rankAnimator.runtimeAnimatorController = rankController;
+			GameObject RankText(string name, string text)
+			{
+				var go = Ui(name, ranks.transform, typeof(Text));
+				go.GetComponent<Text>().text = text;
+				return go;
+			}
 			Build.Add<LevelRankAnimationDistributer>(ranks, ("rankSpawnAnhor", ranks.transform), ("rankContainer", ranks), ("rankOffset", 40f), ("untilFirst", 0.5f), ("timePadding", 0.25f),
 				("rankObject", Resources.Load<GameObject>("Menu/SummaryRank")), ("defeatObject", Resources.Load<GameObject>("Menu/SummaryDefeat")),
 				("fullRankEffect", Resources.Load<GameObject>("Effects/SummaryFullRank")),
-				("rank1", Ui("Rank1Text", ranks.transform, typeof(Text))), ("rank2", Ui("Rank2Text", ranks.transform, typeof(Text))), ("rank3", Ui("Rank3Text", ranks.transform, typeof(Text))));
+				("rank1", RankText("Rank1Text", "MISSION COMPLETE")), ("rank2", RankText("Rank2Text", "ALL OBJECTIVES")), ("rank3", RankText("Rank3Text", "ALL SECRETS")));
+
+			// the summary tutorial: the narrator's lines, which the summary's subtitle manager shows in turn, started by the tutorial button
+			BuildSubtitles(canvas.transform, null);
+			var narrator = Ui("Narrator", root.transform, typeof(Image));
+			var lines = new GameObject[3];
+			for (int i = 0; i < lines.Length; i++)
+			{
+				lines[i] = Ui("Subtitle" + (i + 1), narrator.transform);
+				Build.Add<Subtitle>(lines[i], ("subtitles", new System.Collections.Generic.List<SubtitlePart> { new SubtitlePart { textTag = "SUMMARY_TUT_" + (i + 1), timeToShow = 3f } }));
+				lines[i].SetActive(false);
+			}
+			narrator.SetActive(false);
+			var tutorial = Build.Add<SummaryTutorial>(Build.Object("SummaryTutorial", root.transform), ("narrator", narrator), ("subtitles", lines));
+			UiButton("TutorialButton", root.transform, tutorial.CheckOutTutorial);
 		}
 
 		static readonly string[] WaveResultFields = { "ExpEarnedText", "supplyDropText", "EnemyKilledText", "ExpearnedText", "ResultText", "SupplyText", "EnemyText" };

@@ -366,6 +366,14 @@ namespace Tactical.Tests
 			Assert.Equal(cash + SniperGamePlayer.CashReward, GamePlayerStats.CashCurrency);
 			Assert.Equal(SniperGamePlayer.CashReward.ToString(), Text(Summary + "CashGainedText"));
 			Assert.Equal("Eliminate the enemy soldiers", Text(Summary + "ObjectiveSummary/MissionSummaryObjectiveRow(Clone)/Label"));
+			// the rank animation shows the texts of the ranks earned: the mission and every objective, not the secrets
+			Wait(1.5f);
+			Assert.Equal("MISSION COMPLETE", Text(Summary + "LevelRank/Rank1Text"));
+			Assert.Equal("ALL OBJECTIVES", Text(Summary + "LevelRank/Rank2Text"));
+			Assert.Null(GameObject.Find(Summary + "LevelRank/Rank3Text"));
+			Run("tap " + Summary + "TutorialButton");
+			Wait(1f);
+			Assert.Equal(LanguageManager.Instance.GetTextValue("SUMMARY_TUT_1"), Text("SummaryCanvas/Subtitles/SubtitleText"));
 
 			Run("tap " + Summary + "ContinueButton");
 			Wait(1.5f);
