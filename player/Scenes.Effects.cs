@@ -77,7 +77,6 @@ namespace Tactical.Player
 		{
 			camera.AddComponent<MotionBlur>();
 			Build.Add<GeneralFullscreenEffect>(camera, ("material", Resources.Load<Material>("Materials/NightVision")));
-			camera.AddComponent<BloomOptimized>();
 			var nightVision = camera.AddComponent<EnableDisableNightvision>();
 			var warm = Resources.Load<Material>("Materials/ThermalWarm");
 			foreach (var soldier in root.GetComponentsInChildren<SoldierBaseController>(true))

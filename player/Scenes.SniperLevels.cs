@@ -66,6 +66,7 @@ namespace Tactical.Player
 			rifleProps.swayRotationCurveY = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(4f, 0.03f), new Keyframe(8f, 0f));
 			rifleProps.cameraPanAccelerationCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 			camera.AddComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>().enabled = false;
+			camera.AddComponent<UnityStandardAssets.ImageEffects.BloomOptimized>().enabled = false; // SetResolution turns it on with Bloom in the options
 			var bulletCams = new CameraSniperFollowBulletState.SniperFollowBulletProperties[3];
 			for (int i = 0; i < bulletCams.Length; i++)
 				bulletCams[i] = new CameraSniperFollowBulletState.SniperFollowBulletProperties

@@ -45,6 +45,18 @@ namespace Tactical.Tests
 		}
 
 		[Fact]
+		public void BloomSetInTheOptionsTurnsOnTheDayLevelsBloom()
+		{
+			Load(Scenes.MainMenu, 30);
+			Run("tap Canvas/StartMenu/PlayButton");
+			Run("tap Canvas/MissionMenu/OptionsButton");
+			Run("toggle Canvas/optionsMenu/BloomToggle on");
+			Run("tap Canvas/optionsMenu/OkButton");
+			Load("001SniperDesertDay", 10);
+			Assert.True(Camera.main.GetComponent<BloomOptimized>().enabled);
+		}
+
+		[Fact]
 		public void ExplosionsShakeTheCameraByDistanceAndMenuShakesTheOpenMenu()
 		{
 			Load(Scenes.PropsLevel, 10);
