@@ -41,10 +41,14 @@ namespace Tactical.Tests
 			Wait(0.5f);
 		}
 
+		// a first start: sign-in, the region chosen on the globe (Europe), the main menu
 		static void StartToMainMenu()
 		{
-			PlayerPrefs.SetInt("SelectedRegion", 0);
 			Load(Scenes.Boot);
+			for (int i = 0; i < 40 && Scene != "IntroSplash"; i++)
+				Wait(0.5f);
+			Run("touch 960 810");
+			Run("tap MessageManager/MessageCanvas/CustomDialog/Button1");
 			for (int i = 0; i < 40 && Scene != "MainMenu"; i++)
 				Wait(0.5f);
 			Wait(1f);
@@ -140,11 +144,13 @@ namespace Tactical.Tests
 			Assert.Equal(30f, Camera.main.fieldOfView, 3);
 			Wait(8f);
 			float yaw = Camera.main.transform.eulerAngles.y;
-			Swipe(new Vector2(100f, 0f), new Vector2(300f, 300f));
+			Run("drag 100 0");
 			Assert.Equal(100f * Program.FrameTime * 3.5f * 0.5f * 0.8f * 2.25f, Mathf.DeltaAngle(yaw, Camera.main.transform.eulerAngles.y), 2);
+			Assert.Equal(30f, Camera.main.fieldOfView, 3);
 
-			var center = new Vector2(Screen.width / 2f, Screen.height / 2f);
-			Swipe(new Vector2(0f, 60f), center);
+			// the zoom knob sits off centre, where the HUD camera shows it
+			var knob = GameObject.Find("HudCamera").GetComponent<Camera>().WorldToScreenPoint(GameObject.Find(Hud + "ZoomSlider").transform.position);
+			Run($"drag 0 60 {(int)knob.x} {(int)knob.y}");
 			Assert.True(Camera.main.fieldOfView < 30f);
 			Wait(0.2f);
 			Assert.Equal("X" + (60f / Camera.main.fieldOfView).ToString("F1"), Text(Hud + "ZoomPanel/ZoomText"));
@@ -160,7 +166,7 @@ namespace Tactical.Tests
 				Assert.Equal(Rifle.RifleState.RIFLESTATE_IN_SCOPE, Rifle.CurrentRifleState);
 				Assert.Equal(14f, Rifle.RifleProperties.General.HitDamage);
 				Assert.Equal(6, Rifle.CurrentClipSize);
-				AimAt(Soldier(1).transform.position + new Vector3(2f, 0f, 0f));
+				AimAt(new Vector3(0f, 30f, 60f)); // into the sky, unseen by the soldiers
 				Fire(0.1f);
 				Assert.Equal(Rifle.RifleState.RIFLESTATE_RELOAD, Rifle.CurrentRifleState);
 				Assert.Equal(5, Rifle.CurrentClipSize);
@@ -176,11 +182,37 @@ namespace Tactical.Tests
 				Assert.Equal(Rifle.RifleState.RIFLESTATE_NORMAL, Rifle.CurrentRifleState);
 				Assert.Equal(6, Rifle.CurrentClipSize);
 				Assert.Equal(1f, GameObject.Find(Hud + "BulletPanel/Bullet 6").GetComponent<Image>().color.a);
+
+				// the rifle scopes and fires again, and each change takes one of the level's four clips
+				for (int i = 2; i <= 4; i++)
+				{
+					Run("tap " + Controls + "AimPanel Container/Aim Panel/StartAimButton");
+					Wait(0.5f);
+					Fire();
+					Assert.Equal(5, Rifle.CurrentClipSize);
+					Run("tap " + Controls + "ChangeClipButton");
+					Wait(3.1f);
+					Assert.Equal(i, SniperGamePlayer.Reloads);
+				}
 			}
 			finally
 			{
 				GamePlayerStats.weaponLevels[0] = 1;
 			}
+		}
+
+		[Fact]
+		public void HoldingBreathInScopeSlowsTimeUntilTheBreathRunsOut()
+		{
+			ScopeIn();
+			Run("tap " + Controls + "HoldBreathButton");
+			Assert.True(GameHelpers.IsHoldingBreath);
+			Assert.Equal(0.5f, Time.timeScale);
+			Wait(3.8f);
+			Assert.Equal(0.5f, Time.timeScale);
+			Wait(0.3f);
+			Assert.False(GameHelpers.IsHoldingBreath);
+			Assert.Equal(1f, Time.timeScale);
 		}
 
 		[Fact]
@@ -334,6 +366,14 @@ namespace Tactical.Tests
 			Assert.Equal(cash + SniperGamePlayer.CashReward, GamePlayerStats.CashCurrency);
 			Assert.Equal(SniperGamePlayer.CashReward.ToString(), Text(Summary + "CashGainedText"));
 			Assert.Equal("Eliminate the enemy soldiers", Text(Summary + "ObjectiveSummary/MissionSummaryObjectiveRow(Clone)/Label"));
+			// the rank animation shows the texts of the ranks earned: the mission and every objective, not the secrets
+			Wait(1.5f);
+			Assert.Equal("MISSION COMPLETE", Text(Summary + "LevelRank/Rank1Text"));
+			Assert.Equal("ALL OBJECTIVES", Text(Summary + "LevelRank/Rank2Text"));
+			Assert.Null(GameObject.Find(Summary + "LevelRank/Rank3Text"));
+			Run("tap " + Summary + "TutorialButton");
+			Wait(1f);
+			Assert.Equal(LanguageManager.Instance.GetTextValue("SUMMARY_TUT_1"), Text("SummaryCanvas/Subtitles/SubtitleText"));
 
 			Run("tap " + Summary + "ContinueButton");
 			Wait(1.5f);
