@@ -8,9 +8,6 @@ public class NotificationsMaster : MonoBehaviour
 	private bool energyReminderPending;
 	private DateTime energyReminderTime;
 
-	public bool EnergyReminderPending { get { return energyReminderPending; } }
-	public DateTime EnergyReminderTime { get { return energyReminderTime; } }
-
 	public void TriggerEnergyReminder()
 	{
 		if (!GamePlayerStats.ShowNotifications)

@@ -15,9 +15,6 @@ public class ScrollSnapStation : MonoBehaviour, IBeginDragHandler, IEndDragHandl
 	private int currentPage;
 	private bool dragging;
 
-	public int CurrentPage { get { return currentPage; } }
-	public int PageCount { get { return pageCount; } }
-
 	void Awake()
 	{
 		scrollRect = GetComponent<ScrollRect>();
