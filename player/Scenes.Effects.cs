@@ -1,4 +1,4 @@
-// Scene effects and small scene components: the menu's dressing (version text, fader, menu soldier, camera shake, tech-point
+// Scene effects and small scene components: the menu's dressing (version text, fader, camera shake, tech-point
 // target) and each sniper level's effects (camera shake curves, depth texture, HUD camera, lightmap references, night vision
 // on the night level, moving props and artillery on the desert level).
 using tactical.camera;
@@ -24,12 +24,6 @@ namespace Tactical.Player
 			version.AddComponent<ShowAppVersion>();
 			if (Object.FindObjectOfType<FullscreenFader>() == null)
 				Build.Object("Image", Build.Object("FullscreenFader", null, typeof(Canvas), typeof(FullscreenFader)).transform, typeof(RectTransform), typeof(Image)).SetActive(false);
-			// the menu soldier and his backdrop are kept across scene loads by their own scripts: made once
-			if (GameObject.Find("MenuSoldier") == null)
-			{
-				Build.Object("MenuSoldier", null, typeof(Animator), typeof(SkinnedMeshRenderer), typeof(MenuSoldierScript));
-				Build.Object("MenuBackdrop", null, typeof(MeshRenderer), typeof(KeepAlive));
-			}
 			Build.Object("Analytics", null, typeof(GetLevelNameForAnalytics));
 			if (GameObject.FindWithTag("MainCamera") is GameObject camera)
 				Build.Add<MenuCameraShake>(camera, ("screenShakeX", FxShakeCurve(8f)), ("screenShakeY", FxShakeCurve(5f)), ("screenShakeZ", FxShakeCurve(0f)));

@@ -1,7 +1,7 @@
 // The start scenes, in the order the game's scripts load them: Boot (the persistent managers and the connection test, which
 // sends a connected game to SignInScene) -> SignInScene (AccountManager) -> ProgressLoadScene (ProgressLoad, MainMenuLoader)
-// -> IntroSplash (the region globe of RegionSelection) -> DownloadScene (DownloadCanvas: the code that went on to MainMenu is
-// gone from it; the player types `load MainMenu`); ConnectionTestScene when the connection is lost.
+// -> IntroSplash (the region globe of RegionSelection) -> DownloadScene (DownloadCanvas, which goes on to MainMenu);
+// ConnectionTestScene when the connection is lost.
 using tactical.menu;
 using tactical.misc;
 using tactical.misc.message;
@@ -34,6 +34,9 @@ namespace Tactical.Player
 		static void BuildBoot()
 		{
 			Build.Object("Boot", null, typeof(OBBFileCheck), typeof(LocalizationSystem));
+			// the main menu's soldier and his backdrop, kept across scene loads by their own scripts
+			Build.Object("MenuSoldier", null, typeof(Animator), typeof(SkinnedMeshRenderer), typeof(MenuSoldierScript));
+			Build.Object("MenuBackdrop", null, typeof(MeshRenderer), typeof(KeepAlive));
 			var messages = Build.Object("MessageManager");
 			Build.Add<DontDestroyOnLoad>(messages, ("forceSingleInstance", true));
 			var canvas = Build.Object("MessageCanvas", messages.transform, typeof(RectTransform), typeof(Canvas));
