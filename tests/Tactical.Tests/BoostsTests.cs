@@ -61,9 +61,8 @@ namespace Tactical.Tests
 			Assert.Equal(1, GamePlayerStats.AirStrikeCount);
 			Assert.Equal(1, SniperGamePlayer.AirStrikesUsed);
 			Assert.Equal(0, SniperGamePlayer.ShotsFired);
-			Assert.Equal(1, AirStrikeBoost.Instance.BombsFalling);
+			Assert.True(Health(1) > 0f);
 			Wait(6f);
-			Assert.Equal(0, AirStrikeBoost.Instance.BombsFalling);
 			Assert.Equal(0f, Health(1));
 			Assert.True(Health(2) > 0f);
 

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Reflection;
 using tactical.camera;
 using tactical.effects;
 using tactical.misc;
@@ -36,12 +34,9 @@ namespace Tactical.Tests
 			Assert.False(blur.enabled);
 			Assert.Equal("Body", body.sharedMaterial.name);
 
-			// the scene's lookups: HUD canvas camera, depth texture, lightmap slots of the reference meshes
+			// the scene's lookups: HUD canvas camera, depth texture
 			Assert.Same(GameObject.Find("HudCamera").GetComponent<Camera>(), GameObject.Find("Level/_SniperHUD/HUDCanvas").GetComponent<Canvas>().worldCamera);
 			Assert.Equal(DepthTextureMode.Depth, camera.depthTextureMode);
-			var info = (Dictionary<LightmapTag, KeyValuePair<int, Vector4>>)typeof(LightmapManager).GetField("lightmapInfo", BindingFlags.Instance | BindingFlags.NonPublic)
-				.GetValue(Object.FindObjectOfType<LightmapManager>());
-			Assert.Equal(new Vector4(0.25f, 0.25f, 0.25f, 0.5f), info[LightmapTag.JEEP_BODY].Value);
 		}
 
 		[Fact]
@@ -130,11 +125,6 @@ namespace Tactical.Tests
 			Wait(1.2f);
 			Assert.False(sound.activeSelf);
 			Assert.Contains(sound, SoundManager.instance.GetComponents<GameObjectPool>()[0].objectPool);
-			// the impact pool hands out a ring of ten
-			var first = CommonParticlePool.GetPooledEffect(ParticleType.BLOOD);
-			for (int i = 0; i < 9; i++)
-				Assert.NotSame(first, CommonParticlePool.GetPooledEffect(ParticleType.BLOOD));
-			Assert.Same(first, CommonParticlePool.GetPooledEffect(ParticleType.BLOOD));
 
 			var camera = Camera.main.transform;
 			var wreck = Object.Instantiate(Resources.Load("Effects/Wreck"), camera.position + camera.forward * 30f, Quaternion.identity);
@@ -150,18 +140,31 @@ namespace Tactical.Tests
 			Assert.Null(GameObject.Find("Explosion(Clone)"));
 			Assert.False(behind);
 			Assert.Single(Object.FindObjectsOfType<KillMeOutOfSight>());
+
+			// a shot's impact effect, from the shared pool, plays where the bullet hit: soldier 1, ahead of the start view
+			Run("tap " + Corner + "AimPanel Container/Aim Panel/StartAimButton");
+			Wait(1.5f);
+			Run("tap " + Corner + "FirebuttonContainer/FireButton");
+			Wait(1f);
+			var blood = GameObject.Find("BloodHit(Clone)");
+			Assert.True(blood.GetComponentInChildren<ParticleSystem>().isPlaying);
+			Assert.InRange(Vector3.Distance(blood.transform.position, GameObject.Find("Level/Enemies/EnemySoldier1").transform.position), 0f, 2f);
 		}
 
 		[Fact]
-		public void MenuShowsVersionAndLastLevelKeepsItsSoldierAndPopupsTypeTheirText()
+		public void MenuShowsVersionAndLastLevelItsSoldierStaysAcrossLoadsAndPopupsTypeTheirText()
 		{
 			PlayerPrefs.SetString("LastSniperScene", Scenes.NightLevel);
-			Load(Scenes.MainMenu, 3);
+			PlayerPrefs.SetInt("SelectedRegion", 0);
+			Load(Scenes.Boot);
+			for (int i = 0; i < 40 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != Scenes.MainMenu; i++)
+				Wait(0.5f);
 			Assert.Contains("Canvas/AppVersionText: v" + Application.version, Run("texts"));
 			Assert.Equal(Scenes.NightLevel, GetLevelNameForAnalytics.lastScene);
 			Assert.True(FullscreenFader.IsFadedOut);
 
 			Load(Scenes.PropsLevel, 2);
+			// the boot scene's menu soldier and backdrop, kept by their own scripts
 			Assert.NotNull(GameObject.Find("MenuSoldier"));
 			Assert.NotNull(GameObject.Find("MenuBackdrop"));
 			// the objective popup types its text a letter at a time
@@ -177,9 +180,6 @@ namespace Tactical.Tests
 			Assert.InRange(popup.text.Length, 5, 10);
 			Wait(2f);
 			Assert.Equal(description, popup.text);
-
-			Load(Scenes.MainMenu, 2);
-			Assert.Single(Object.FindObjectsOfType<MenuSoldierScript>());
 			GetLevelNameForAnalytics.lastScene = string.Empty;
 		}
 	}

@@ -33,6 +33,15 @@ namespace Tactical.Tests
 
 		protected static void Wait(float seconds) => Program.Frames((long)Math.Ceiling(seconds / Program.FrameTime));
 
+		/// <summary>Quits (Unity writes the PlayerPrefs) and starts the game again as a new process: fresh engine and game state, the same saves.</summary>
+		protected void Restart()
+		{
+			PlayerPrefs.Save();
+			ResetSwitches();
+			Program.Start(Program.Current);
+			EngineHost.PersistentDataPath = DataFolder;
+		}
+
 		/// <summary>Runs one typed player command and returns what it printed.</summary>
 		protected static string Run(string command)
 		{

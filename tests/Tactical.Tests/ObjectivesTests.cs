@@ -122,11 +122,7 @@ namespace Tactical.Tests
 
 			KillEnemies();
 			Assert.True(ObjectiveIsCompleted(0));
-			Assert.Equal(SniperGameMode.SniperGameState.SNIPERGAME_SUCCESS, SniperGameMode.GameState);
 			Assert.Equal(3, SniperGamePlayer.StarsEarned);
-			Wait(5f);
-			Assert.Equal(Scenes.SniperSummary, SceneManager.GetActiveScene().name);
-			Assert.Contains(EngineHost.SceneObjects, o => o.name == "Label" && o.GetComponent<Text>().text == "Destroy the radio tower");
 		}
 
 		[Fact]

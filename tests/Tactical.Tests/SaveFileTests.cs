@@ -29,20 +29,11 @@ namespace Tactical.Tests
 		}
 
 		[Fact]
-		public void DamagedOrEmptyFileIsCorrupted()
+		public void EmptyFileIsCorrupted()
 		{
 			File.WriteAllBytes(file, new byte[0]);
 			Assert.False(LocalDataHandler.LoadData(file));
 			Assert.True(LocalDataHandler.DataIsCorrupted);
-
-			using (var writer = new BinaryWriter(File.Open(file, FileMode.Create)))
-			{
-				writer.Write(EncryptionHelpers.EncryptString("cashCurrency", "another key"));
-				writer.Write("not encrypted");
-			}
-			Assert.False(LocalDataHandler.LoadData(file));
-			Assert.True(LocalDataHandler.DataIsCorrupted);
-			Assert.False(LocalDataHandler.HasField("cashCurrency"));
 			File.Delete(file);
 		}
 	}

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using SmartLocalization;
 using tactical.gamemode;
 using tactical.menu;
@@ -72,19 +71,22 @@ namespace Tactical.Tests
 		[Fact]
 		public void ChangedProgressIsSavedAndRestoredOnTheNextStart()
 		{
-			var cash = typeof(GamePlayerStats).GetField("cashCurrency", BindingFlags.Static | BindingFlags.NonPublic);
-			object before = cash.GetValue(null);
 			Load(Scenes.Boot);
 			Wait(6f);
-			cash.SetValue(null, 4321);
+			Run("touch 960 810");
+			Run("tap " + Dialog + "Button1");
+			for (int i = 0; i < 20 && Scene != "MainMenu"; i++)
+				Wait(0.5f);
+			int cash = GamePlayerStats.CashCurrency;
+			Run("tap Canvas/StartMenu/PlayButton");
+			Wait(0.5f);
+			Run("tap Canvas/popUpDailySwagMenu/CollectButton");
 			Wait(3f);
-			cash.SetValue(null, 0);
-			Program.Start(new Options());
-			EngineHost.PersistentDataPath = DataFolder;
+			Restart();
 			Load(Scenes.Boot);
 			Wait(6f);
-			Assert.Equal(4321, GamePlayerStats.CashCurrency);
-			cash.SetValue(null, before);
+			Assert.Equal("MainMenu", Scene);
+			Assert.Equal(cash + 500, GamePlayerStats.CashCurrency);
 		}
 
 		[Fact]

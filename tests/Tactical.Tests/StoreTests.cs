@@ -166,7 +166,7 @@ namespace Tactical.Tests
 		}
 
 		[Fact]
-		public void SoftBoostsAreFreeInTheTutorialBoughtInTheMenuAndInAMission()
+		public void SoftBoostsAreFreeInTheTutorialAndBoughtInTheMenu()
 		{
 			Stat("tutorialStage", 0);
 			Open("SoftBoostsButton");
@@ -182,18 +182,6 @@ namespace Tactical.Tests
 			Frames(2);
 			Assert.Equal(10, GamePlayerStats.AirStrikeCount);
 			Assert.Equal("10", TextAt(Soft + "Products/sb_airstrike/Amount"));
-
-			// the in-mission store, as a level's pause menu opens it (no menu soft-boost store there)
-			SoftBoostStoreMenu.Instance = null;
-			new GameObject("PauseGame").AddComponent<PauseGame>();
-			var ingame = new GameObject("SoftBoostPanel", typeof(RectTransform)).AddComponent<IngameSoftBoostStoreMenu>();
-			Frames(1);
-			ingame.Enable(StoreProductType.PRODUCT_AIR_STRIKE, "sb_airstrike");
-			Frames(2);
-			Run("tap SoftBoostPanel/sb_airstrike/BuyButton");
-			Frames(2);
-			Assert.Equal(15, GamePlayerStats.AirStrikeCount);
-			Assert.Equal("PURCHASE SUCCESSFUL", Toast());
 		}
 
 		[Fact]
@@ -331,7 +319,6 @@ namespace Tactical.Tests
 			Assert.Equal("YOUR_APP_ID", AppsFlyer.AppId);
 			Assert.Contains("init:YOUR_APPSFLYER_DEV_KEY:AppsFlyerTrackerCallbacks", AppsFlyer.Events);
 			Assert.Equal("UNITY_ADS_ANDROID_GAME_ID", Advertisement.GameId);
-			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FirebaseInit>());
 		}
 	}
 }

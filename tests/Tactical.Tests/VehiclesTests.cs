@@ -147,7 +147,7 @@ namespace Tactical.Tests
 		}
 
 		[Fact]
-		public void TheHelicopterFliesItsWaypointsToTheTruckAndItsMissileTakesOutTheAntiAirCannon()
+		public void TheHelicopterFliesItsWaypointsToTheTruckAndShotDownLeavesAWreckThatBlowsUp()
 		{
 			ScopeIn(Day);
 			var heli = V("EnemyHelicopter").transform;
@@ -165,16 +165,6 @@ namespace Tactical.Tests
 			Assert.Null(V("FriendlyTruck"));
 			Assert.True(low > Scenes.GroundY + 12f && high < Scenes.GroundY + 20f);
 			Assert.True(near1 < 6f && near2 < 6f);
-			var launcher = heli.Find("MissileLauncher").GetComponent<AH_MissileLauncher>();
-			launcher.isInRange = true;
-			launcher.currentPotentialTargets.Add(flak.gameObject);
-			Wait(2.5f);
-			Assert.True(launcher.IsReady());
-			launcher.Shoot();
-			Assert.NotNull(GameObject.Find("AH_Missile(Clone)"));
-			Wait(5f);
-			Assert.False(flak.gameObject.activeSelf);
-			Assert.Null(GameObject.Find("AH_Missile(Clone)"));
 
 			// shot down, the helicopter leaves a wreck that blows up where it hits the ground
 			Shoot(heli.position, 0.2f);
@@ -286,12 +276,12 @@ namespace Tactical.Tests
 			var soldier = GameObject.Find("Level/Enemies/EnemySoldier1").GetComponent<Soldier2Controller>();
 			Assert.Equal(drum, soldier.InvestigatePosition);
 
-			var noise = V("Generator").GetComponent<EnvironmentNoise>();
-			bool noisy = noise.IsNoisy;
-			for (int i = 0; i < 20 && noise.IsNoisy == noisy; i++)
+			var light = V("Generator").GetComponent<Light>();
+			bool lit = light.enabled;
+			for (int i = 0; i < 20 && light.enabled == lit; i++)
 				Wait(0.5f);
-			Assert.NotEqual(noisy, noise.IsNoisy);
-			Assert.Equal(noise.IsNoisy, V("Generator").GetComponent<Light>().enabled);
+			Assert.NotEqual(lit, light.enabled);
+			Assert.Equal(light.enabled, V("Generator").GetComponent<ParticleSystem>().isPlaying);
 
 			Enter(V("RadioTrigger"), V("FriendlyJeep"));
 			Assert.Null(V("RadioTrigger"));

@@ -15,17 +15,11 @@ namespace tactical.softboost
 		[SerializeField] private float fallVelocity = 60.0f;
 
 		private bool isActive;
-		private int bombsFalling;
 		private SoftBoostActivation activator;
 
 		public bool IsActive
 		{
 			get { return isActive; }
-		}
-
-		public int BombsFalling
-		{
-			get { return bombsFalling; }
 		}
 
 		void Start()
@@ -77,7 +71,6 @@ namespace tactical.softboost
 			bomb.EnableWaitTime = timeToImpact * (1.0f - TechModifiers.airStrikeWaitTimeDecrease[GamePlayerStats.TechAirStrikeTimeToImpact]);
 			bomb.FallVelocity = fallVelocity;
 			bomb.CallbackReceiver = this;
-			bombsFalling++;
 
 			GamePlayerStats.AirStrikeCount--;
 			SniperGamePlayer.AirStrikesUsed++;
@@ -86,7 +79,6 @@ namespace tactical.softboost
 
 		public void OnBombHit(AirStrikeBomb bomb)
 		{
-			bombsFalling = Mathf.Max(0, bombsFalling - 1);
 			SoundManager.instance.PlaySound("missile_explosion_distant", 1.0f, bomb.transform.position, 1000.0f);
 		}
 	}

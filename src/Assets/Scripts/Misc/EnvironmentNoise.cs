@@ -6,11 +6,6 @@ namespace tactical.misc
 	{
 		private int noiseCount;
 
-		public bool IsNoisy
-		{
-			get { return noiseCount > 0; }
-		}
-
 		public void AddNoise()
 		{
 			noiseCount++;

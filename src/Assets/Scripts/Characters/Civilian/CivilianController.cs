@@ -22,8 +22,6 @@ namespace tactical.characters.civilian
 
 		private Animator animatorComponent;
 
-		public bool IsPanicking { get; private set; }
-
 		private void Start()
 		{
 			healthComponent = GetComponent<CharacterHealth>();
@@ -86,7 +84,6 @@ namespace tactical.characters.civilian
 			{
 				return;
 			}
-			IsPanicking = true;
 			if (animatorComponent != null)
 			{
 				animatorComponent.SetBool("Panic", true);
