@@ -108,6 +108,15 @@ namespace Tactical.Player
 					Find<Toggle>(rest.Substring(0, at)).isOn = rest.Substring(at + 1) == "on";
 					break;
 				}
+				case "press":
+					// a finger put down on the object at PATH and held, across frames, until `release PATH`
+					foreach (var handler in Find<Transform>(rest).GetComponents<UnityEngine.EventSystems.IPointerDownHandler>())
+						handler.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+					break;
+				case "release":
+					foreach (var handler in Find<Transform>(rest).GetComponents<UnityEngine.EventSystems.IPointerUpHandler>())
+						handler.OnPointerUp(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+					break;
 				case "slider":
 				{
 					int at = rest.LastIndexOf(' ');

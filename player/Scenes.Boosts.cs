@@ -100,8 +100,9 @@ namespace Tactical.Player
 			var hud = root.transform.Find("_SniperHUD/HUDCanvas/MinigunHUDOverlay");
 			var heat = Ui("Slider", Ui("OverheatSliderPanel", hud).transform, typeof(Slider)).GetComponent<Slider>();
 			heat.fillRect = Ui("Fill", heat.transform, typeof(Image)).GetComponent<RectTransform>();
-			var fire = Ui("FireButton", hud, typeof(Image), typeof(Toggle)).GetComponent<Toggle>();
-			fire.onValueChanged.AddListener(on => { if (on) activator.Fire(); else activator.StopFire(); });
+			var fire = Ui("FireButton", hud, typeof(Image), typeof(UnityEngine.UI.Extensions.UISelectableExtension)).GetComponent<UnityEngine.UI.Extensions.UISelectableExtension>();
+			fire.OnButtonPress.AddListener(_ => activator.Fire());
+			fire.OnButtonRelease.AddListener(_ => activator.StopFire());
 			var zoom = Ui("ZoomSlider", hud, typeof(Slider), typeof(MinigunZoomHelper)).GetComponent<Slider>();
 			zoom.maxValue = 1.4f;
 			var helper = zoom.GetComponent<MinigunZoomHelper>();

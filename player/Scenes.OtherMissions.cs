@@ -110,10 +110,8 @@ namespace Tactical.Player
 			var root = Build.Object("Level");
 			Build.Add<tactical.scene.SceneCommon>(root, ("sceneType", tactical.scene.SceneCommon.SceneType.SCENE_GUNSHIP));
 			var hud = Ui("_CanvasGunShip", root.transform, typeof(Canvas));
-			var fire = UiButton("FireButton", hud.transform);
-			var press = fire.gameObject.AddComponent<UnityEngine.UI.Extensions.UISelectableExtension>();
-			// a tap on the hold-to-fire button: pressed, held for a moment, released
-			fire.onClick.AddListener(() => { var d = new UnityEngine.EventSystems.PointerEventData(null); press.OnPointerDown(d); press.OnButtonHeld.Invoke(d.button); press.OnPointerUp(d); });
+			// the hold-to-fire button: GunShip listens to its press, hold and release
+			UiButton("FireButton", hud.transform).gameObject.AddComponent<UnityEngine.UI.Extensions.UISelectableExtension>();
 			foreach (var gun in new[] { "25", "40", "105" })
 			{
 				UiButton("SwitchGun" + gun, hud.transform);

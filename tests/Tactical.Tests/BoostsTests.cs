@@ -145,7 +145,7 @@ namespace Tactical.Tests
 			var heat = Program.Find<Slider>(Minigun + "OverheatSliderPanel/Slider");
 			var barrel = gun.RifleMeshObject.GetComponentInChildren<tactical.misc.RotateObject>();
 
-			Run("toggle " + Minigun + "FireButton on");
+			Run("press " + Minigun + "FireButton");
 			Frames(2);
 			Assert.Equal(0, SniperGamePlayer.ShotsFired);
 			Assert.True(barrel.RotationSpeed > 0f);
@@ -158,7 +158,7 @@ namespace Tactical.Tests
 			int shots = SniperGamePlayer.ShotsFired;
 			Wait(1f);
 			Assert.Equal(shots, SniperGamePlayer.ShotsFired);
-			Run("toggle " + Minigun + "FireButton off");
+			Run("release " + Minigun + "FireButton");
 			Wait(3.5f);
 			Assert.Equal(0f, heat.value);
 

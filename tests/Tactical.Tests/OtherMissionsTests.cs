@@ -202,8 +202,10 @@ namespace Tactical.Tests
 			EngineHost.SetTouches();
 			Assert.Equal(10f, camera.fieldOfView);
 
-			Run("touch 600 300");
-			Run("touch 600 300");
+			// the fire button held for half a second: one shot at the 105 mm's rate
+			Run("press Level/_CanvasGunShip/FireButton");
+			Wait(0.5f);
+			Run("release Level/_CanvasGunShip/FireButton");
 			Assert.Equal(1, SniperGamePlayer.ShotsFired105);
 			Wait(1f);
 			Assert.Equal(3, GameHelpers.DeadEnemySoldierList.Count);
