@@ -48,6 +48,7 @@ namespace UnityEngine
 			PlayerPrefs.Unload();
 			Time.Reset();
 			Input.Reset();
+			Screen.SetResolution(1920, 1080, true);
 			Resources.ResetAssets();
 			QuitRequested = false;
 			dataPath = null;
