@@ -36,6 +36,10 @@ namespace Tactical.Player
 				Dodger(t);
 				Civilians(t);
 				Deer(t);
+				// covers from the player beside the level's soldiers: alerted, they run there and fire from them
+				var covers = Build.Object("Covers", t).transform;
+				Cover(covers, "PlayerCover1", Ground(4f, 62f), CoverObject.TypeOfCover.COVER_FROM_PLAYER, true);
+				Cover(covers, "PlayerCover2", Ground(-10f, 84f), CoverObject.TypeOfCover.COVER_FROM_PLAYER, false);
 			}
 			else if (scene == CharactersNight)
 			{
@@ -81,7 +85,7 @@ namespace Tactical.Player
 				a => a.GetCurrentAnimatorStateInfo(0).IsName(TurnL) ? -120f : a.GetCurrentAnimatorStateInfo(0).IsName(TurnR) ? 120f : 0f);
 
 		/// <summary>A rifleman of the level builder's kind, facing FACING, starting BEHAVIOUR, seeing other soldiers within 30 m, walking by
-		/// root motion, with a ragdoll.</summary>
+		/// root motion, with a ragdoll (BuildSoldier's).</summary>
 		public static Soldier2Controller Rifleman(Transform parent, string name, Vector3 at, Vector3 facing, TeamIdentifier.Team team, Soldier2BehaviourType behaviour)
 		{
 			var go = BuildSoldier(parent, name, at, team);
@@ -94,7 +98,6 @@ namespace Tactical.Player
 			var movement = go.GetComponent<MovementController>();
 			Build.Set(movement, "walkMovementSpeed", 0.5f);
 			Build.Set(movement, "sprintMovementSpeed", 1.5f);
-			Ragdoll(go);
 			return soldier;
 		}
 

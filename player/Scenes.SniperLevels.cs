@@ -114,6 +114,10 @@ namespace Tactical.Player
 			var enemies = Build.Object("Enemies", root.transform);
 			for (int i = 0; i < soldiers.Length; i++)
 				BuildSoldier(enemies.transform, "EnemySoldier" + (i + 1), soldiers[i], TeamIdentifier.Team.TEAM_ENEMY);
+			// the helpers' visibility points, in the open before the player: a soldier without sight of him moves to one
+			var sight = Build.Object("VisibilityPoints", root.transform).transform;
+			Build.Set(root.transform.Find("_GameHelpers").GetComponent<GameHelpers>(), "visibilityPoints",
+				new[] { Point(sight, "VisibilityPoint1", new Vector3(-10f, GroundY, 70f)), Point(sight, "VisibilityPoint2", new Vector3(10f, GroundY, 70f)) });
 
 			if (killObjective)
 				BuildKillObjective(root.transform, soldiers.Length);
@@ -321,10 +325,12 @@ namespace Tactical.Player
 			return slider;
 		}
 
-		// the soldiers' animator: the stance changes the AI actions wait on, and the hit reaction (its layer is the sixth the controller asks for)
+		// the soldiers' animator: the stance changes the AI actions wait on, the hit reaction (its layer is the sixth the controller asks for)
+		// and the root motion of the locomotion (Horizontal/Vertical), as the riflemen's
 		static readonly RuntimeAnimatorController SoldierAnimator = Stance(Stance(new RuntimeAnimatorController().State("Base Layer.Standing.Idle"), "Crouching", "Crouch", "IsCrouching"), "Proning", "Prone", "IsProning")
 			.State("HitReaction.Empty").State("HitReaction.TakeDamage", 0.4f)
-			.Transition(null, "HitReaction.TakeDamage", a => a.GetBool("StartHitReaction"), 6).Transition("HitReaction.TakeDamage", "HitReaction.Empty", null, 6);
+			.Transition(null, "HitReaction.TakeDamage", a => a.GetBool("StartHitReaction"), 6).Transition("HitReaction.TakeDamage", "HitReaction.Empty", null, 6)
+			.RootMotion(a => new Vector3(a.GetFloat("Horizontal"), 0f, a.GetFloat("Vertical")) * 3f);
 
 		static RuntimeAnimatorController Stance(RuntimeAnimatorController c, string stance, string pose, string flag)
 		{
@@ -334,7 +340,7 @@ namespace Tactical.Player
 		}
 
 		/// <summary>An AI soldier (Soldier2Controller with its behaviours: patrolling idle until alerted; combat starts idle, as no covers exist)
-		/// with body-part colliders the bullets hit, facing -z.</summary>
+		/// with body-part colliders the bullets hit and, under a parent, a ragdoll; facing -z.</summary>
 		public static GameObject BuildSoldier(Transform parent, string name, Vector3 position, TeamIdentifier.Team team)
 		{
 			var go = Build.Object(name, parent, typeof(Rigidbody), typeof(NavMeshAgent));
@@ -359,6 +365,16 @@ namespace Tactical.Player
 			BodyPartCollider(go.transform, "LowerArm", BodyPart.BodyPartId.BODYPART_LOWER_ARM, new Vector3(-0.35f, 1.05f, 0f), new Vector3(0.12f, 0.3f, 0.12f));
 			BodyPartCollider(go.transform, "UpperLeg", BodyPart.BodyPartId.BODYPART_UPPER_LEG, new Vector3(0.12f, 0.6f, 0f), new Vector3(0.18f, 0.4f, 0.18f));
 			BodyPartCollider(go.transform, "LowerLeg", BodyPart.BodyPartId.BODYPART_LOWER_LEG, new Vector3(-0.12f, 0.2f, 0f), new Vector3(0.15f, 0.4f, 0.15f));
+			if (parent != null) // the body it leaves beside it in the scene (a prefab has no scene to hold one)
+				Ragdoll(go);
+			// its trigger (shots and sight lines pass) hands what enters it on to the soldier, which falls when a danger-layer object hits it
+			var danger = Build.Object("DangerTrigger", go.transform, typeof(BoxCollider));
+			danger.layer = 2;
+			var dangerBox = danger.GetComponent<BoxCollider>();
+			dangerBox.isTrigger = true;
+			dangerBox.center = new Vector3(0f, 0.9f, 0f);
+			dangerBox.size = new Vector3(0.6f, 1.8f, 0.6f);
+			danger.AddComponent<RoutePhysicsEvent>().Receiver = soldier;
 			return go;
 		}
 

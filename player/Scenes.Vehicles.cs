@@ -84,6 +84,8 @@ namespace Tactical.Player
 			var route = day ? VRoute(t, "ConvoyRoute", 200f, (VGround(160f, 430f), 0f, 10f), (VGround(160f, 350f), 0f, 8f)) : null;
 			var jeep = Prefabs.VVehicle("FriendlyJeep", t, VGround(160f, 445f), Quaternion.LookRotation(Vector3.back), Team.TEAM_FRIENDLY, 20f, route);
 			jeep.tag = "Friendly";
+			// its body on the danger layer (inside its collider, so shots hit the jeep): a soldier it runs into falls
+			VBox(Build.Object("DangerZone", jeep.transform, typeof(DangerObject)), new Vector3(1.8f, 1.2f, 3.8f), new Vector3(0f, 1.1f, 0f), true).gameObject.layer = LayerMask.NameToLayer("DangerObject");
 			if (day)
 			{
 				var radio = VAt("RadioTrigger", t, VGround(160f, 400f, 1.5f));

@@ -156,6 +156,9 @@ namespace Tactical.Tests
 			Fire();
 			Assert.Equal(Soldier2BehaviourType.BEHAVIOUR_COMBAT_PLAYER, first.ActiveBehaviour.Type);
 			Assert.False(progression.gameObject.activeSelf);
+			// out of range of the player, it runs towards a visibility point until it has him in range and sight
+			Wait(12f);
+			Assert.True(first.transform.position.magnitude < first.PlayerTargetRange && first.HasLineOfSightToTarget);
 		}
 
 		[Fact]
@@ -172,13 +175,11 @@ namespace Tactical.Tests
 			Assert.Equal(kills + 1, Achievement(eAchivementType.EnemyKilled));
 			Assert.Equal(daily + 1, GamePlayerStats.DailyValueList[(int)DailyMission.DailyMissionTypes.EnemyKilled]);
 
-			// a vehicle on the danger layer runs into the blind sentry: the body is thrown along its velocity
-			var truck = new GameObject("Truck", typeof(BoxCollider), typeof(Rigidbody), typeof(DangerObject)) { layer = LayerMask.NameToLayer("DangerObject") };
-			truck.GetComponent<Rigidbody>().velocity = new Vector3(10f, 0f, 0f);
-			Frames(1);
+			// the jeep (on the danger layer) runs into the blind sentry: its trigger hands the contact on, and it falls as its body
 			var blind = Soldier("Sentries/BlindSentry");
-			blind.OnRoutedTriggerEnter(truck.GetComponent<BoxCollider>());
-			Assert.True(Get<CharacterBoneInfo>("Sentries/BlindSentryRagdoll").UpperBody.GetComponent<Rigidbody>().velocity.x > 10f);
+			Run("trigger Level/Characters/Sentries/BlindSentry/DangerTrigger|Level/Vehicles/FriendlyJeep/DangerZone");
+			Assert.False(blind.gameObject.activeSelf);
+			Assert.True(Get<CharacterDead>("Sentries/BlindSentryRagdoll").gameObject.activeSelf);
 
 			// beyond three bodies the oldest goes: it sinks and is removed
 			Soldier("ScriptedSquad/ScriptedSoldier1").TakeDamage(10f, Vector3.zero);

@@ -190,6 +190,7 @@ namespace Tactical.Tests
 			try
 			{
 				ScopeIn();
+				var soldier = Soldier(1);
 				Assert.Equal(20f, Health(1));
 				AimAt(Part(1, "UpperBody"));
 				Fire(3f);
@@ -198,7 +199,7 @@ namespace Tactical.Tests
 
 				Build.Set(Camera.main.GetComponent<CameraController>(), "bulletCameraActivationSniper",
 					new CameraController.BulletCameraActivationProperties(CameraController.BulletCameraActivationType.ACTIVATE_ALWAYS, 1f));
-				AimAt(Part(1, "Head"));
+				AimAt(soldier.transform.Find("Head").position);
 				var music = GameObject.Find("Music").GetComponent<AudioSource>();
 				int headShots = GamePlayerStats.AchivementValueList[(int)eAchivementType.HeadShoot];
 				Fire(1f);
@@ -206,7 +207,10 @@ namespace Tactical.Tests
 				Assert.True(music.volume < 0.5f);
 				Wait(3f);
 				Assert.False(Rifle.InBulletCamera);
-				Assert.Equal(0f, Health(1));
+				// the killed soldier is switched off for the body it leaves
+				Assert.Equal(0f, soldier.GetComponent<CharacterHealth>().Health);
+				Assert.False(soldier.activeSelf);
+				Assert.True(GameObject.Find("Level/Enemies/EnemySoldier1Ragdoll").activeSelf);
 				Assert.Equal(1, SniperGamePlayer.bodypartHitCounter.headCounter);
 				Assert.Equal(headShots + 1, GamePlayerStats.AchivementValueList[(int)eAchivementType.HeadShoot]);
 				Assert.Equal(2, SniperGamePlayer.ShotsHit);
@@ -227,7 +231,14 @@ namespace Tactical.Tests
 			Assert.Equal(1, SniperGamePlayer.ShotsFired);
 			Assert.Equal(0, SniperGamePlayer.ShotsHit);
 			Assert.True(Health(1) > 0f && Health(2) > 0f && Health(3) > 0f);
-			Assert.True(Soldier(1).GetComponent<Soldier2Controller>().AboutToPerceptPlayer);
+			var soldier = Soldier(1).GetComponent<Soldier2Controller>();
+			Assert.True(soldier.AboutToPerceptPlayer);
+			// alerted, it runs to the cover from the player beside it and fires from there
+			for (int i = 0; i < 20 && !(soldier.OwnedCover && soldier.OwnedCover.ContainsPoint(soldier.transform.position)); i++)
+				Wait(0.5f);
+			Assert.Equal("PlayerCover1", soldier.OwnedCover.name);
+			Assert.True(soldier.OwnedCover.ContainsPoint(soldier.transform.position));
+			Assert.True(SniperGameMode.PlayerHealth < 5f);
 		}
 
 		[Fact]

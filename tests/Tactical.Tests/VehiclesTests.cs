@@ -285,6 +285,9 @@ namespace Tactical.Tests
 			Shoot(drum);
 			var soldier = GameObject.Find("Level/Enemies/EnemySoldier1").GetComponent<Soldier2Controller>();
 			Assert.Equal(drum, soldier.InvestigatePosition);
+			float away = (soldier.transform.position - drum).magnitude;
+			Wait(2f);
+			Assert.True((soldier.transform.position - drum).magnitude < away - 2f); // it walks there
 
 			var noise = V("Generator").GetComponent<EnvironmentNoise>();
 			bool noisy = noise.IsNoisy;
