@@ -41,7 +41,8 @@ namespace Tactical.Player
 				officer ??= marker;
 			}
 			var objectives = Build.Object("Objectives", root.transform).transform;
-			var drop = BuildSecrets(root.transform, new Vector3(night ? -12f : -10f, GroundY, night ? 40f : 35f), new Vector3(night ? 12f : 10f, GroundY, night ? 28f : 30f));
+			var drop = BuildSecrets(root.transform, new Vector3(night ? -12f : -10f, GroundY, night ? 40f : 35f), new Vector3(night ? 12f : 10f, GroundY, night ? 28f : 30f),
+				new Vector3(night ? 4f : 3f, GroundY, night ? 20f : 22f));
 			if (night)
 				BuildCityNight(root.transform, objectives, drop);
 			else
@@ -189,9 +190,9 @@ namespace Tactical.Player
 		}
 
 		/// <summary>The secrets: "_Secrets" (outside the level root, so it sees the summary) holds the SecretHelper with its observer, key
-		/// counter, the collector drone and its waypoints; under LEVEL a crate hiding key 0 (shoot it open) and the supply drop with key 1,
-		/// inactive until the level's scripting switches it on (the drone picks it up at once). Returns the supply drop.</summary>
-		static GameObject BuildSecrets(Transform level, Vector3 crateAt, Vector3 dropAt)
+		/// counter, the collector drone and its waypoints; under LEVEL a crate hiding key 0 (shoot it open), the supply drop with key 1,
+		/// inactive until the level's scripting switches it on (the drone picks it up at once), and a second crate with key 2. Returns the supply drop.</summary>
+		static GameObject BuildSecrets(Transform level, Vector3 crateAt, Vector3 dropAt, Vector3 crate2At)
 		{
 			// the helper's Update runs before the drone's (it sees a delivered key destroyed)
 			var helper = Build.Object("_Secrets", null, typeof(Observer), typeof(SecretHelper));
@@ -216,6 +217,7 @@ namespace Tactical.Player
 			Build.Set(secrets, "deliverPoint", deliver.transform);
 			Build.Add<GainKeyOnNotified>(helper);
 			Secret(level, "SecretCrate", 0, crateAt, false, true);
+			Secret(level, "SecretCrate2", 2, crate2At, false, true);
 			return Secret(level, "SecretSupplyDrop", 1, dropAt, true, false);
 		}
 
@@ -289,10 +291,14 @@ namespace Tactical.Player
 			return go;
 		}
 
+		// a civilian: his body's collider (for the triggers he enters; shots pass it) and the hitboxes the rifle damages him through
 		static GameObject Civilian(string name, Transform parent, Vector3 position)
 		{
-			var go = At(name, parent, position + new Vector3(0f, 0.9f, 0f), typeof(BoxCollider), typeof(CharacterHealth));
+			var go = At(name, parent, position, typeof(BoxCollider), typeof(CharacterHealth));
+			go.layer = 2;
+			go.GetComponent<BoxCollider>().center = new Vector3(0f, 0.9f, 0f);
 			go.GetComponent<BoxCollider>().size = new Vector3(0.6f, 1.8f, 0.4f);
+			Body(go.transform, 0, true);
 			Build.Set(go.GetComponent<CharacterHealth>(), "health", 2f);
 			Build.Add<CivilianController>(go, ("objectType", InteractiveObject.InteractiveObjectType.CIVILIAN), ("attackTransform", go.transform), ("headTransform", go.transform));
 			return go;

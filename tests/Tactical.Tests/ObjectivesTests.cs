@@ -132,7 +132,7 @@ namespace Tactical.Tests
 		[Fact]
 		public void SpottedSideObjectiveFailsAloneAndTheInformantsDeathFailsTheMission()
 		{
-			Load(Desert);
+			ScopeIn(Desert);
 			Until(() => ObjectiveIsActive(4));
 			SniperGameMode.PlayerDetected = true;
 			Frames(2);
@@ -142,8 +142,8 @@ namespace Tactical.Tests
 			Assert.True(ObjectiveIsActive(6));
 			Assert.Equal(FontStyle.Italic, Row("Stay undetected").fontStyle);
 
-			Find("Level/Informant").GetComponent<CivilianController>().TakeDamage(5f);
-			Frames(3);
+			AimAt(Find("Level/Informant/Head").transform.position); // shot through his hitboxes
+			Fire();
 			Assert.False(Find("Level/Objectives/InformantObjective/InformantAlive").activeSelf);
 			Assert.True(ObjectiveIsFailed(4));
 			Assert.Equal(SniperGameMode.SniperGameState.SNIPERGAME_FAILED, SniperGameMode.GameState);
@@ -305,27 +305,31 @@ namespace Tactical.Tests
 		[Fact]
 		public void UncoveredSecretIsDeliveredByTheDroneSavedWithTheWinAndItsKeyReachesTheChests()
 		{
-			GamePlayerStats.SetKeyProgressForScene(Desert, 0);
+			GamePlayerStats.SetKeyProgressForScene(Desert, 3); // keys 0 and 1 found before: the third secret earns the third star
 			try
 			{
+				PlayerPrefs.SetInt("SelectedRegion", 0); // started as a returning player, so the summary's leaderboard is in place
+				Load(Scenes.Boot);
+				Until(() => SceneManager.GetActiveScene().name == "MainMenu");
+				Wait(1f);
 				ScopeIn(Desert);
 				var drone = Find("_Secrets/SecretDrone");
 				Assert.False(drone.activeSelf);
-				AimAt(Find("Level/SecretCrate/Cover").transform.position);
+				AimAt(Find("Level/SecretCrate2/Cover").transform.position);
 				Fire(1f);
 				Assert.True(drone.activeSelf);
 				Assert.NotNull(drone.GetComponent<SecretDroneController>().secretToPickUp);
 				Wait(15f);
 				Assert.False(drone.activeSelf);
-				Assert.False(Find("Level/SecretCrate").activeSelf);
+				Assert.False(Find("Level/SecretCrate2").activeSelf);
 				Assert.Equal(1, Count("_Secrets"));
 
 				KillEnemies();
 				Wait(5f);
-				Assert.Equal(1, GamePlayerStats.GetKeyProgressForScene(Desert));
-				Assert.Equal(new[] { 0 }, SniperGamePlayer.SecretIDs);
+				Assert.Equal(7, GamePlayerStats.GetKeyProgressForScene(Desert));
 				Assert.Equal(1, SniperGamePlayer.KeysCollected);
-				Assert.Equal("1/3", Program.Find<Text>("SummaryCanvas/SummaryRoot/KeysFoundText").text);
+				Assert.Equal("3/3", Program.Find<Text>("SummaryCanvas/SummaryRoot/KeysFoundText").text);
+				Assert.Equal(1, GamePlayerStats.GetProgressForScene(Desert) & 0xFF);
 				Run("tap SummaryCanvas/SummaryRoot/ContinueButton");
 				Wait(1.5f);
 				Assert.Equal("X 1", Program.Find<Text>("Canvas/Keys").text);
@@ -333,6 +337,7 @@ namespace Tactical.Tests
 			finally
 			{
 				GamePlayerStats.SetKeyProgressForScene(Desert, 0);
+				GamePlayerStats.SetProgressForScene(Desert, 0);
 			}
 		}
 
