@@ -275,6 +275,9 @@ namespace Tactical.Tests
 			Shoot(drum);
 			var soldier = GameObject.Find("Level/Enemies/EnemySoldier1").GetComponent<Soldier2Controller>();
 			Assert.Equal(drum, soldier.InvestigatePosition);
+			float away = (soldier.transform.position - drum).magnitude;
+			Wait(2f);
+			Assert.True((soldier.transform.position - drum).magnitude < away - 2f); // it walks there
 
 			var light = V("Generator").GetComponent<Light>();
 			bool lit = light.enabled;
