@@ -156,11 +156,12 @@ namespace Tactical.Tests
 			// a shot's impact effect, from the shared pool, plays where the bullet hit: soldier 1, ahead of the start view
 			Run("tap " + Corner + "AimPanel Container/Aim Panel/StartAimButton");
 			Wait(1.5f);
+			var soldier = GameObject.Find("Level/Enemies/EnemySoldier1").transform.position;
 			Run("tap " + Corner + "FirebuttonContainer/FireButton");
 			Wait(1f);
 			var blood = GameObject.Find("BloodHit(Clone)");
 			Assert.True(blood.GetComponentInChildren<ParticleSystem>().isPlaying);
-			Assert.InRange(Vector3.Distance(blood.transform.position, GameObject.Find("Level/Enemies/EnemySoldier1").transform.position), 0f, 2f);
+			Assert.InRange(Vector3.Distance(blood.transform.position, soldier), 0f, 2f);
 		}
 
 		[Fact]
