@@ -10,7 +10,6 @@ namespace Tactical.Player
 		{
 			EngineHost.RegisterPrefab("Menu/LevelSelectButton", () => LevelButton("LevelSelectButton", null, Resources.Load<LevelInfoScriptableObject>("Levels/001SniperDesertDay")).gameObject);
 			EngineHost.RegisterPrefab("Menu/LevelUnlockEffect", () => Build.Object("LevelUnlockEffect", null, typeof(ParticleSystem)));
-			EngineHost.RegisterPrefab("Menu/TechpointProjectile", () => Build.Object("TechpointProjectile", null, typeof(ParticleSystem)));
 		}
 
 		/// <summary>A level-select button for INFO: name, thumbnail, mission-type icon, lock, direction arrows and rank stars.</summary>
@@ -36,7 +35,7 @@ namespace Tactical.Player
 			var b = Build.Add<LevelSelectButton>(go, ("levelInfoScriptableObject", info),
 				("arrowRight", Scenes.UI("ArrowRight", go.transform, typeof(Image))), ("arrowLeft", Scenes.UI("ArrowLeft", go.transform, typeof(Image))),
 				("arrowUp", Scenes.UI("ArrowUp", go.transform, typeof(Image))), ("arrowDown", Scenes.UI("ArrowDown", go.transform, typeof(Image))),
-				("unlockEffect", Resources.Load<GameObject>("Menu/LevelUnlockEffect")), ("techpointProjectile", Resources.Load<GameObject>("Menu/TechpointProjectile")));
+				("unlockEffect", Resources.Load<GameObject>("Menu/LevelUnlockEffect")), ("techpointProjectile", Resources.Load<GameObject>("Effects/TechpointProjectile")));
 			foreach (var (field, value) in fields)
 				Build.Set(b, field, value);
 			go.GetComponent<Button>().onClick.AddListener(b.ButtonClicked);

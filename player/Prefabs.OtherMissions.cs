@@ -58,8 +58,9 @@ namespace Tactical.Player
 			});
 			EngineHost.RegisterPrefab("Prefabs/Parachute", () =>
 			{
-				var go = Build.Object("Parachute", null, typeof(Rigidbody), typeof(SupplyDrop));
+				var go = Build.Object("Parachute", null, typeof(Rigidbody), typeof(BoxCollider), typeof(SupplyDrop));
 				go.GetComponent<Rigidbody>().drag = 2f;
+				go.GetComponent<Rigidbody>().collisionDetectionMode = CollisionDetectionMode.Continuous;
 				var canopy = Build.Object("Canopy", go.transform, typeof(MeshRenderer), typeof(Animator));
 				canopy.transform.localPosition = new Vector3(0f, 3f, 0f);
 				var crate = Build.Object("SupplyCrate", go.transform, typeof(BoxCollider), typeof(VehicleHealth), typeof(SupplyDropSelfDestruct));

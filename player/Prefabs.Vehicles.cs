@@ -69,7 +69,8 @@ namespace Tactical.Player
 			{
 				var go = new GameObject("HelicopterWreck", typeof(Rigidbody), typeof(BoxCollider));
 				go.GetComponent<BoxCollider>().size = new Vector3(3f, 2f, 8f);
-				Scenes.Serialized(Build.Add<DestroyOnImpact>(go, ("debrisToSpawnOnImpact", new[] { VLoad(VExplosion) }), ("timeToSpawnDebris", new[] { 0f })));
+				go.GetComponent<Rigidbody>().collisionDetectionMode = CollisionDetectionMode.Continuous;
+				Scenes.Serialized(Build.Add<DestroyOnImpact>(go, ("debrisToSpawnOnImpact", new[] { VLoad(VExplosion), VLoad("Effects/Wreck") }), ("timeToSpawnDebris", new[] { 0f, 0f })));
 				return go;
 			});
 			EngineHost.RegisterPrefab(VMissile, () =>

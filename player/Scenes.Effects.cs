@@ -36,6 +36,7 @@ namespace Tactical.Player
 			// the tech points a level button's rank-up sends (techpointProjectileMover) fly to the object tagged "jas": the tech tree button
 			var techTree = canvas.transform.Find("MissionMenu/TechTreeButton")?.gameObject ?? Build.Object("TechTreeButton", canvas.transform, typeof(RectTransform));
 			techTree.tag = "jas";
+			techTree.transform.localPosition = new Vector3(4f, -2f, 0f); // off the level map: the points fly there
 		}
 
 		static partial void AddLevelEffects(string scene, GameObject root)

@@ -109,7 +109,7 @@ namespace Tactical.Player
 			Build.Add<SittingOfficer>(officer, ("objectiveObject", Build.Object("OfficerMarker", officer.transform)), ("animator", officer.GetComponent<Animator>()));
 			Build.Set(jeep, "killOneToStopVehicle", new[] { officerHealth });
 			var mine = VAt("Mine", t, VGround(112f, 309f, 0.1f));
-			VBox(mine, new Vector3(2f, 0.2f, 2f), default, true);
+			VBox(mine, new Vector3(2f, 1f, 2f), default, true);
 			Prefabs.VHealth(mine, 1f, 40f, 6f, Prefabs.VLoad(Prefabs.VExplosion));
 			Build.Add<MineTrigger>(mine).clip = Resources.Load<AudioClip>("Sounds/missile_explosion_combined");
 		}
@@ -149,14 +149,15 @@ namespace Tactical.Player
 			VDrone(t, "EnemyDrone", new Vector3(40f, 10f, 200f), new Vector3(60f, 10f, 215f), 8f, 8f);
 			VDrone(t, "AttackDrone", new Vector3(-85f, 8f, 235f), new Vector3(-90f, 8f, 240f), 1000f, 20f);
 			// the older drone on its patrol, bobbing on its hover effect
-			var drone = VAt("PatrolDrone", t, new Vector3(120f, 14f, 220f), typeof(Rigidbody), typeof(BoxCollider), typeof(TeamIdentifier));
+			var drone = VAt("PatrolDrone", t, new Vector3(80f, 14f, 220f), typeof(Rigidbody), typeof(BoxCollider), typeof(TeamIdentifier));
 			drone.GetComponent<Rigidbody>().useGravity = false;
+			drone.GetComponent<Rigidbody>().collisionDetectionMode = CollisionDetectionMode.Continuous;
 			Prefabs.VHealth(drone, 3f, 0f, 0f, Prefabs.VLoad(Prefabs.VExplosion));
 			Build.Add<HoverEffect>(Build.Object("DroneBody", drone.transform, typeof(MeshRenderer)));
 			Build.Object("RotorPlanes", drone.transform);
 			VDroneGun(drone.transform);
 			var points = new List<DroneController.WaypointInfo>();
-			foreach (var at in new[] { new Vector3(120f, 14f, 220f), new Vector3(140f, 14f, 230f), new Vector3(130f, 14f, 250f) })
+			foreach (var at in new[] { new Vector3(80f, 14f, 220f), new Vector3(95f, 14f, 230f), new Vector3(85f, 14f, 245f) })
 				points.Add(new DroneController.WaypointInfo { WaypointTransform = VAt("PatrolDronePoint" + (points.Count + 1), t, at).transform, MinIdleTime = 1f, MaxIdleTime = 1f });
 			Serialized(Build.Add<DroneController>(drone, ("objectType", Kind.DRONE), ("patrolPoints", points.ToArray()), ("forceStrength", 6f), ("accelerationPerSec", 3f)));
 		}
@@ -166,6 +167,7 @@ namespace Tactical.Player
 		{
 			var drone = VAt(name, t, at, typeof(Rigidbody), typeof(TeamIdentifier));
 			drone.GetComponent<Rigidbody>().useGravity = false;
+			drone.GetComponent<Rigidbody>().collisionDetectionMode = CollisionDetectionMode.Continuous;
 			VBox(drone, new Vector3(1.2f, 0.4f, 1.2f));
 			Prefabs.VHealth(drone, 1f, 10f, 4f, Prefabs.VLoad(Prefabs.VExplosion));
 			var rotors = Build.Object("Rotors", Build.Object("RenderObjects", drone.transform, typeof(MeshRenderer)).transform);
@@ -208,8 +210,9 @@ namespace Tactical.Player
 			Build.Add<NoiseMaker>(VAt("Generator", t, VGround(70f, 230f, 1f), typeof(ParticleSystem), typeof(Light), typeof(EnvironmentNoise)), ("soundName", "generator"));
 			Build.Add<InvestigateObject>(VBox(VAt("OilDrum", t, VGround(-8f, 45f, 0.5f)), Vector3.one).gameObject);
 			// a supply crate coming down on its parachute
-			var chute = VAt("SupplyParachute", t, new Vector3(75f, 20f, 225f), typeof(Rigidbody));
+			var chute = VAt("SupplyParachute", t, new Vector3(75f, 20f, 225f), typeof(Rigidbody), typeof(BoxCollider));
 			chute.GetComponent<Rigidbody>().drag = 2f;
+			chute.GetComponent<Rigidbody>().collisionDetectionMode = CollisionDetectionMode.Continuous;
 			var canopy = Build.Object("Canopy", chute.transform, typeof(MeshRenderer), typeof(Animator));
 			canopy.transform.localPosition = new Vector3(0f, 3f, 0f);
 			var box = Build.Object("SupplyCrate", chute.transform, typeof(Rigidbody), typeof(SupplyDropSelfDestruct));

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using tactical.camera;
 using tactical.effects;
+using tactical.gamemode;
 using tactical.misc;
 using tactical.scene;
 using tactical.sound;
@@ -105,14 +106,19 @@ namespace Tactical.Tests
 			Assert.False(GameObject.Find("Props/HelicopterWreck/RotorBlur"));
 			Assert.False(GameObject.Find("Props/Bird"));
 
-			// a level button's rank-up sends a tech point flying to the tech tree button
+			// back in the menu after a level's first star, its button's rank-up sends a tech point flying to the tech tree button
+			MenuManager.lastSceneName = "001SniperDesertDay";
+			GamePlayerStats.SetProgressForScene(MenuManager.lastSceneName, 1 << 16);
 			Load(Scenes.MainMenu, 2);
-			var from = Object.FindObjectOfType<LevelSelectButton>().transform;
-			var point = Object.Instantiate(Resources.Load("Effects/TechpointProjectile"), from.position, from.rotation);
-			Frames(2);
-			Assert.Same(GameObject.FindWithTag("jas"), ((GameObject)point).GetComponent<techpointProjectileMover>().projectileTarget);
+			Run("tap Canvas/StartMenu/PlayButton");
+			techpointProjectileMover point = null;
+			for (int i = 0; i < 150 && !point; i++, Frames(1))
+				point = Object.FindObjectOfType<techpointProjectileMover>();
 			for (int i = 0; i < 150 && point; i++)
 				Frames(1);
+			GamePlayerStats.SetProgressForScene(MenuManager.lastSceneName, 0);
+			MenuManager.lastSceneName = "";
+			Assert.Same(GameObject.FindWithTag("jas"), point.projectileTarget);
 			Assert.False(point);
 			Assert.NotNull(GameObject.Find("TechpointHit(Clone)"));
 			Wait(1f);
@@ -137,17 +143,13 @@ namespace Tactical.Tests
 			Assert.Same(first, CommonParticlePool.GetPooledEffect(ParticleType.BLOOD));
 
 			var camera = Camera.main.transform;
-			var wreck = Object.Instantiate(Resources.Load("Effects/Wreck"), camera.position + camera.forward * 30f, Quaternion.identity);
 			var shell = Object.Instantiate(Resources.Load("Effects/ShellImpact"), camera.position + camera.forward * 30f, Quaternion.identity);
 			var behind = (GameObject)Object.Instantiate(Resources.Load("Effects/Smoke"), camera.position - camera.forward * 30f, Quaternion.identity);
 			Wait(1f);
 			Assert.Equal(2, Object.FindObjectsOfType<KillMeOutOfSight>().Length);
 			Wait(2.5f);
 			Assert.False(shell);
-			Assert.False(wreck);
-			Assert.NotNull(GameObject.Find("Explosion(Clone)"));
 			Wait(3f);
-			Assert.Null(GameObject.Find("Explosion(Clone)"));
 			Assert.False(behind);
 			Assert.Single(Object.FindObjectsOfType<KillMeOutOfSight>());
 		}

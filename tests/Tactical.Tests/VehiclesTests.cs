@@ -107,14 +107,12 @@ namespace Tactical.Tests
 			Shoot(jeep.transform.position + new Vector3(0f, 1f, -1f));
 			Assert.Equal(15f, Health("EnemyJeep").health);
 			var mine = V("Mine").transform.position;
-			for (int i = 0; i < 40 && (jeep.transform.position - mine).magnitude > 3f; i++)
+			for (int i = 0; i < 40 && jeep.activeSelf; i++)
 				Wait(0.5f);
-			Assert.True(jeep.activeSelf);
-			Assert.Equal(2, jeep.GetComponent<Vehicle>().currentWaypointIndex);
-			Enter(V("Mine"), jeep);
-			Frames(3);
-			Assert.Null(V("Mine"));
 			Assert.False(jeep.activeSelf);
+			Assert.True((jeep.transform.position - mine).magnitude < 3f);
+			Assert.Equal(2, jeep.GetComponent<Vehicle>().currentWaypointIndex);
+			Assert.Null(V("Mine"));
 		}
 
 		[Fact]
@@ -176,13 +174,18 @@ namespace Tactical.Tests
 			Assert.False(flak.gameObject.activeSelf);
 			Assert.Null(GameObject.Find("AH_Missile(Clone)"));
 
-			// shot down, the helicopter leaves a wreck that blows up where it hits the ground
+			// shot down, the helicopter leaves a wreck that blows up where it hits the ground and burns out there
 			Shoot(heli.position, 0.2f);
 			Assert.Null(V("EnemyHelicopter"));
 			var wreck = GameObject.Find("HelicopterWreck(Clone)");
-			Land(wreck);
+			for (int i = 0; i < 50 && wreck.transform.position.y > Scenes.GroundY + 0.01f; i++)
+				Wait(0.2f);
 			Frames(2);
 			Assert.Contains(Object.FindObjectsOfType<ExplosiveForce>(), e => (e.transform.position - wreck.transform.position).magnitude < 1f);
+			var burning = GameObject.Find("Wreck(Clone)");
+			Wait(3f);
+			Assert.False(burning);
+			Assert.Contains(EngineHost.SceneObjects, o => o.name == "Explosion(Clone)" && o.GetComponent<ParticleDestroy>());
 		}
 
 		[Fact]
@@ -196,8 +199,7 @@ namespace Tactical.Tests
 			float height = drone.transform.position.y;
 			Wait(1f);
 			Assert.True(drone.transform.position.y < height - 1f);
-			Land(drone);
-			Frames(2);
+			Wait(1f);
 			Assert.False(drone.activeSelf);
 			Assert.Equal(kills + 1, Achievement(eAchivementType.DroneKills));
 			Assert.Equal(daily + 1, Daily(DailyMission.DailyMissionTypes.TakeOutDrone));
@@ -293,11 +295,10 @@ namespace Tactical.Tests
 			Assert.NotEqual(noisy, noise.IsNoisy);
 			Assert.Equal(noise.IsNoisy, V("Generator").GetComponent<Light>().enabled);
 
-			Enter(V("RadioTrigger"), V("FriendlyJeep"));
-			Assert.Null(V("RadioTrigger"));
+			Assert.Null(V("RadioTrigger")); // the friendly jeep drove through it
 
 			var chute = V("SupplyParachute");
-			Land(chute);
+			Wait(5f);
 			Assert.Equal(1f, Health("SupplyParachute/SupplyCrate").health);
 			Assert.True(chute.transform.Find("Canopy").GetComponent<Animator>().GetBool("touchdown"));
 			Assert.True(V("SupplyParachute/SupplyCrate/CrateMarker").activeSelf);

@@ -238,7 +238,7 @@ namespace UnityEngine
 			while (Time.ft + Time.fdt <= target + 1e-5f && steps++ < 10)
 			{
 				Time.ft += Time.fdt; Time.inFixed = true;
-				try { Phase("FixedUpdate"); ResumeWhere(r => r.wait is WaitForFixedUpdate); }
+				try { Phase("FixedUpdate"); Physics.SimulateTriggers(); ResumeWhere(r => r.wait is WaitForFixedUpdate); }
 				finally { Time.inFixed = false; }
 			}
 			if (Time.ft + Time.fdt <= target) Time.ft = target;

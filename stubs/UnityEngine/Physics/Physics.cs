@@ -116,5 +116,37 @@ namespace UnityEngine
         }
         public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => OverlapBox(center, halfExtents, orientation, layerMask, queryTriggerInteraction).Length > 0;
+
+        // the engine's trigger messages, each physics step once the bodies have moved: a trigger collider and another collider (wheels
+        // aside) whose bounds start or stop overlapping, one of them with a Rigidbody on it or a parent (not both the same one);
+        // OnTriggerEnter/OnTriggerExit go to both objects and to each one's body's object
+        static HashSet<(Collider, Collider)> overlapping = new HashSet<(Collider, Collider)>();
+        internal static void SimulateTriggers()
+        {
+            var live = new HashSet<Collider>(Runtime.comps.OfType<Collider>().Where(c => !(c is WheelCollider) && !c.destroyed && c.enabled && c.go.activeInHierarchy));
+            var now = new HashSet<(Collider, Collider)>();
+            if (live.Any(c => c.isTrigger))
+            {
+                var body = live.ToDictionary(c => c, c => c.attachedRigidbody);
+                var triggers = live.Where(c => c.isTrigger).Select(c => (c, c.bounds)).ToList();
+                bool movingTrigger = triggers.Any(t => body[t.c] != null);
+                var others = live.Where(c => movingTrigger || body[c] != null).Select(c => (c, c.bounds)).ToList();
+                foreach (var (t, tb) in triggers)
+                    foreach (var (o, ob) in others)
+                        if ((object)o != t && (object)body[t] != body[o] && tb.Intersects(ob) && !now.Contains((o, t))) now.Add((t, o));
+            }
+            foreach (var (a, b) in now) if (!overlapping.Contains((a, b)) && !overlapping.Contains((b, a))) TriggerMessage("OnTriggerEnter", a, b);
+            foreach (var (a, b) in overlapping) if (!now.Contains((a, b)) && !now.Contains((b, a)) && live.Contains(a) && live.Contains(b)) TriggerMessage("OnTriggerExit", a, b);
+            overlapping = now;
+        }
+        static void TriggerMessage(string message, Collider a, Collider b)
+        {
+            foreach (var (c, other) in new[] { (a, b), (b, a) })
+            {
+                var rb = c.attachedRigidbody;
+                c.go.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+                if (rb != null && rb.go != c.go) rb.go.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+            }
+        }
     }
 }

@@ -100,7 +100,7 @@ namespace UnityEngine
             var own = GetComponent<Collider>();
             if (own == null || !own.enabled || step.sqrMagnitude == 0f) return false;
             RaycastHit? first = null;
-            foreach (var h in Physics.RaycastAll(transform.position, step.normalized, step.magnitude))
+            foreach (var h in Physics.RaycastAll(transform.position, step.normalized, step.magnitude, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
                 if (h.collider.attachedRigidbody != this && (first == null || h.distance < first.Value.distance)) first = h;
             if (first == null) { touching = null; return false; }
             var hit = first.Value;
