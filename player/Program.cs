@@ -159,6 +159,21 @@ namespace Tactical.Player
 					EngineHost.SetAxis("Mouse Y", 0f);
 					break;
 				}
+				case "pinch":
+				{
+					// Two fingers 200 pixels apart at the screen's centre move apart by D pixels (together when negative).
+					var step = new Vector2(Numbers(rest)[0] / 2f, 0f);
+					Vector2 a = new Vector2(Screen.width / 2f - 100f, Screen.height / 2f), b = a + new Vector2(200f, 0f);
+					EngineHost.SetTouches(new Touch { fingerId = 0, position = a, phase = TouchPhase.Began }, new Touch { fingerId = 1, position = b, phase = TouchPhase.Began });
+					Frames(1);
+					EngineHost.SetTouches(new Touch { fingerId = 0, position = a - step, deltaPosition = -step, deltaTime = FrameTime, phase = TouchPhase.Moved },
+						new Touch { fingerId = 1, position = b + step, deltaPosition = step, deltaTime = FrameTime, phase = TouchPhase.Moved });
+					Frames(1);
+					EngineHost.SetTouches(new Touch { fingerId = 0, position = a - step, phase = TouchPhase.Ended }, new Touch { fingerId = 1, position = b + step, phase = TouchPhase.Ended });
+					Frames(1);
+					EngineHost.SetTouches();
+					break;
+				}
 				case "wait":
 					Frames((long)Math.Ceiling(float.Parse(rest, CultureInfo.InvariantCulture) / FrameTime));
 					return;
@@ -182,7 +197,7 @@ namespace Tactical.Player
 					var t = Find<Transform>(rest);
 					output.WriteLine(PathOf(t) + ": position " + t.position + ", rotation " + t.eulerAngles + ", scale " + t.localScale);
 					foreach (var c in t.GetComponents<Component>())
-						output.WriteLine("  " + c.GetType().Name + (c is Behaviour b && !b.enabled ? " (disabled)" : ""));
+						output.WriteLine("  " + c.GetType().Name + (c is Behaviour b && !b.enabled ? " (disabled)" : "") + (c is Camera cam ? ": field of view " + cam.fieldOfView : ""));
 					return;
 				}
 				case "scene":

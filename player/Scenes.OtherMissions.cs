@@ -321,6 +321,7 @@ namespace Tactical.Player
 			drone.GetComponent<Rigidbody>().isKinematic = true;
 			drone.GetComponent<Rigidbody>().useGravity = false;
 			drone.GetComponent<BoxCollider>().size = new Vector3(8f, 1f, 4f);
+			drone.GetComponent<BoxCollider>().isTrigger = true; // Predator.OnTriggerEnter: it crashes into what it meets
 			var predator = Build.Add<tactical.objects.vehicles.Predator>(drone, ("moveVelocity", 100f), ("orientationSpeed", new Vector3(40f, 40f, 40f)),
 				("orientationAngularDampening", new Vector3(3f, 3f, 3f)), ("movementDisabled", false), ("crashedParticleSystemPrefab", Resources.Load<GameObject>("Effects/MissileCrash")),
 				("explosionParticleSystemPrefab", Resources.Load<GameObject>("Effects/MissileExplosion")));
@@ -335,7 +336,7 @@ namespace Tactical.Player
 			mode.AddComponent<tactical.gamemode.predator.PredatorGamePlayer>();
 			var camera = controller.GetComponent<Camera>();
 			Build.Set(controller, "initialState", CameraStateType.STATE_PREDATOR);
-			Build.Set(controller, "predatorProperties", new CameraPredatorState.PredatorProperties { camera = camera, vehicle = predator, followOffset = new Vector3(0f, 4f, -15f), lookOffset = new Vector3(0f, 0f, 30f), moveSpeed = 8f, lookSpeed = 8f });
+			Build.Set(controller, "predatorProperties", new CameraPredatorState.PredatorProperties { camera = camera, vehicle = predator, predatorGameMode = mode.GetComponent<tactical.gamemode.predator.PredatorGameMode>(), followOffset = new Vector3(0f, 4f, -15f), lookOffset = new Vector3(0f, 0f, 30f), moveSpeed = 8f, lookSpeed = 8f });
 			camera.transform.position = PredatorStart + new Vector3(0f, 4f, -15f);
 			AddLevelDebug(PredatorLevel, root);
 		}

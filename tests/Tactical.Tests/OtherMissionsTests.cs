@@ -101,10 +101,9 @@ namespace Tactical.Tests
 			Assert.Contains(Scenes.SupplyPoints, p => p == flare);
 			Assert.True(parachute.transform.position.y > flare.y + 70f);
 			Assert.StartsWith("ETA: ", Text("SupplyDropFlareParticle(Clone)/Marker Objective/MarkerIcon/MarkerText"));
-			for (int i = 0; i < 900 && parachute.transform.position.y > flare.y + 1f; i++)
+			for (int i = 0; i < 900 && parachute.transform.position.y > flare.y + 0.01f; i++)
 				Frames(1);
 			Assert.False(Shown("SupplyDropFlareParticle(Clone)"));
-			parachute.SendMessage("OnCollisionEnter");
 			Frames(2);
 			Assert.StartsWith("Self destruct: ", Text("Parachute(Clone)/SupplyCrate/Marker Objective/MarkerIcon/MarkerText"));
 			int cash = waves.cashRewardGained, drops = GamePlayerStats.WaveSupplyDrop;
@@ -194,12 +193,7 @@ namespace Tactical.Tests
 			Assert.True(Shown("Activated105"));
 			Assert.False(Shown("Activated40"));
 			// a pinch outwards zooms in as far as the 25 mm's view
-			EngineHost.SetTouches(new Touch { fingerId = 0, position = new Vector2(500f, 300f), phase = TouchPhase.Began }, new Touch { fingerId = 1, position = new Vector2(700f, 300f), phase = TouchPhase.Began });
-			Frames(1);
-			EngineHost.SetTouches(new Touch { fingerId = 0, position = new Vector2(450f, 300f), deltaPosition = new Vector2(-50f, 0f), phase = TouchPhase.Moved },
-				new Touch { fingerId = 1, position = new Vector2(750f, 300f), deltaPosition = new Vector2(50f, 0f), phase = TouchPhase.Moved });
-			Frames(1);
-			EngineHost.SetTouches();
+			Run("pinch 100");
 			Assert.Equal(10f, camera.fieldOfView);
 
 			Run("touch 600 300");
@@ -290,6 +284,8 @@ namespace Tactical.Tests
 			Assert.Equal(PredatorGameMode.PredatorGameState.FAILED, mode.GameState);
 			Assert.False(PredatorGamePlayer.Succeeded);
 			Assert.True(PredatorGamePlayer.GameTime > 10.0);
+			Wait(3.5f);
+			Assert.Equal(Scenes.MissileSummary, Scene);
 		}
 	}
 }

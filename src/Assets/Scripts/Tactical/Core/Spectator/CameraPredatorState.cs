@@ -11,6 +11,7 @@ namespace tactical.camera
         {
             public Camera camera;
             public tactical.objects.vehicles.Predator vehicle;
+            public tactical.gamemode.predator.PredatorGameMode predatorGameMode;
             public Vector3 followOffset;
             public Vector3 lookOffset;
             public float cameraFieldOfView = 60.0f;
@@ -57,6 +58,11 @@ namespace tactical.camera
         {
             if (Properties.camera == null || Properties.vehicle == null)
                 return;
+
+            if (Properties.predatorGameMode != null && Properties.vehicle.CurrentState != tactical.objects.vehicles.Predator.PredatorState.InFlight)
+            {
+                Properties.predatorGameMode.WaitForCameraState = false;
+            }
 
             var camera = Properties.camera;
 
