@@ -282,8 +282,9 @@ namespace Tactical.Player
 			Build.Set(grass.GetComponent<DeerWPGraceTrigger>(), "graceTime", 5f);
 			for (int i = 0; i < 2; i++)
 			{
-				var go = Build.Object("Deer" + (i + 1), herd, typeof(NavMeshAgent), typeof(Animator), typeof(CapsuleCollider));
+				var go = Build.Object("Deer" + (i + 1), herd, typeof(NavMeshAgent), typeof(Animator), typeof(CapsuleCollider), typeof(Rigidbody));
 				go.transform.position = Ground(-22f + 3f * i, 148f);
+				go.GetComponent<Rigidbody>().isKinematic = true;
 				go.GetComponent<NavMeshAgent>().speed = 1.5f;
 				go.GetComponent<CapsuleCollider>().center = new Vector3(0f, 0.8f, 0f);
 				Build.Add<DeerBrain>(go, ("waypoints", new List<GameObject>(waypoints)), ("waypointsStorage", new List<GameObject>()), ("escapeWaypoint", escape.gameObject),

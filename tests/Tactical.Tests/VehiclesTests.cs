@@ -203,6 +203,13 @@ namespace Tactical.Tests
 			Assert.False(drone.activeSelf);
 			Assert.Equal(kills + 1, Achievement(eAchivementType.DroneKills));
 			Assert.Equal(daily + 1, Daily(DailyMission.DailyMissionTypes.TakeOutDrone));
+			// the patrol drone bobs on its patrol within the rifle's reach and is shot down while it waits at a patrol point
+			Assert.NotEqual(0f, V("PatrolDrone/DroneBody").transform.localPosition.y);
+			for (int i = 0; i < 100 && (V("PatrolDrone").transform.position - V("PatrolDronePoint2").transform.position).magnitude > 1.5f; i++)
+				Wait(0.2f);
+			Assert.True((V("PatrolDrone").transform.position - V("PatrolDronePoint1").transform.position).magnitude > 1f);
+			Shoot(V("PatrolDrone").transform.position);
+			Assert.Null(V("PatrolDrone"));
 
 			float health = SniperGameMode.PlayerHealth;
 			var attacker = V("AttackDrone");
@@ -212,9 +219,6 @@ namespace Tactical.Tests
 				Wait(0.5f);
 			Assert.True(SniperGameMode.PlayerHealth < health);
 			Assert.True(attacker.transform.position.magnitude < 25f);
-			var hover = V("PatrolDrone/DroneBody").transform;
-			Assert.NotEqual(0f, hover.localPosition.y);
-			Assert.True((V("PatrolDrone").transform.position - V("PatrolDronePoint1").transform.position).magnitude > 1f);
 		}
 
 		[Fact]
