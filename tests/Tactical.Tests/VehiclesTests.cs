@@ -107,14 +107,12 @@ namespace Tactical.Tests
 			Shoot(jeep.transform.position + new Vector3(0f, 1f, -1f));
 			Assert.Equal(15f, Health("EnemyJeep").health);
 			var mine = V("Mine").transform.position;
-			for (int i = 0; i < 40 && (jeep.transform.position - mine).magnitude > 3f; i++)
+			for (int i = 0; i < 40 && jeep.activeSelf; i++)
 				Wait(0.5f);
-			Assert.True(jeep.activeSelf);
-			Assert.Equal(2, jeep.GetComponent<Vehicle>().currentWaypointIndex);
-			Enter(V("Mine"), jeep);
-			Frames(3);
-			Assert.Null(V("Mine"));
 			Assert.False(jeep.activeSelf);
+			Assert.True((jeep.transform.position - mine).magnitude < 3f);
+			Assert.Equal(2, jeep.GetComponent<Vehicle>().currentWaypointIndex);
+			Assert.Null(V("Mine"));
 		}
 
 		[Fact]
@@ -166,13 +164,18 @@ namespace Tactical.Tests
 			Assert.True(low > Scenes.GroundY + 12f && high < Scenes.GroundY + 20f);
 			Assert.True(near1 < 6f && near2 < 6f);
 
-			// shot down, the helicopter leaves a wreck that blows up where it hits the ground
+			// shot down, the helicopter leaves a wreck that blows up where it hits the ground and burns out there
 			Shoot(heli.position, 0.2f);
 			Assert.Null(V("EnemyHelicopter"));
 			var wreck = GameObject.Find("HelicopterWreck(Clone)");
-			Land(wreck);
+			for (int i = 0; i < 50 && wreck.transform.position.y > Scenes.GroundY + 0.01f; i++)
+				Wait(0.2f);
 			Frames(2);
 			Assert.Contains(Object.FindObjectsOfType<ExplosiveForce>(), e => (e.transform.position - wreck.transform.position).magnitude < 1f);
+			var burning = GameObject.Find("Wreck(Clone)");
+			Wait(3f);
+			Assert.False(burning);
+			Assert.Contains(EngineHost.SceneObjects, o => o.name == "Explosion(Clone)" && o.GetComponent<ParticleDestroy>());
 		}
 
 		[Fact]
@@ -186,11 +189,17 @@ namespace Tactical.Tests
 			float height = drone.transform.position.y;
 			Wait(1f);
 			Assert.True(drone.transform.position.y < height - 1f);
-			Land(drone);
-			Frames(2);
+			Wait(1f);
 			Assert.False(drone.activeSelf);
 			Assert.Equal(kills + 1, Achievement(eAchivementType.DroneKills));
 			Assert.Equal(daily + 1, Daily(DailyMission.DailyMissionTypes.TakeOutDrone));
+			// the patrol drone bobs on its patrol within the rifle's reach and is shot down while it waits at a patrol point
+			Assert.NotEqual(0f, V("PatrolDrone/DroneBody").transform.localPosition.y);
+			for (int i = 0; i < 100 && (V("PatrolDrone").transform.position - V("PatrolDronePoint2").transform.position).magnitude > 1.5f; i++)
+				Wait(0.2f);
+			Assert.True((V("PatrolDrone").transform.position - V("PatrolDronePoint1").transform.position).magnitude > 1f);
+			Shoot(V("PatrolDrone").transform.position);
+			Assert.Null(V("PatrolDrone"));
 
 			float health = SniperGameMode.PlayerHealth;
 			var attacker = V("AttackDrone");
@@ -200,9 +209,6 @@ namespace Tactical.Tests
 				Wait(0.5f);
 			Assert.True(SniperGameMode.PlayerHealth < health);
 			Assert.True(attacker.transform.position.magnitude < 25f);
-			var hover = V("PatrolDrone/DroneBody").transform;
-			Assert.NotEqual(0f, hover.localPosition.y);
-			Assert.True((V("PatrolDrone").transform.position - V("PatrolDronePoint1").transform.position).magnitude > 1f);
 		}
 
 		[Fact]
@@ -286,11 +292,10 @@ namespace Tactical.Tests
 			Assert.NotEqual(lit, light.enabled);
 			Assert.Equal(light.enabled, V("Generator").GetComponent<ParticleSystem>().isPlaying);
 
-			Enter(V("RadioTrigger"), V("FriendlyJeep"));
-			Assert.Null(V("RadioTrigger"));
+			Assert.Null(V("RadioTrigger")); // the friendly jeep drove through it
 
 			var chute = V("SupplyParachute");
-			Land(chute);
+			Wait(5f);
 			Assert.Equal(1f, Health("SupplyParachute/SupplyCrate").health);
 			Assert.True(chute.transform.Find("Canopy").GetComponent<Animator>().GetBool("touchdown"));
 			Assert.True(V("SupplyParachute/SupplyCrate/CrateMarker").activeSelf);
