@@ -1,7 +1,7 @@
 using System;
 
-[Serializable]
 // One level-up step of a rifle (WeaponScriptableObject.levelUpProperties): no code or data reads its values.
+[Serializable]
 public class LevelUpDesc
 {
 }
