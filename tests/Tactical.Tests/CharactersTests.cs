@@ -264,9 +264,9 @@ namespace Tactical.Tests
 			Assert.True(squad[0].transform.position.z > Scenes.SquadStart.z + 3f);
 			Assert.True(Vector3.Distance(agentStart, agent.transform.position) > 3f);
 
-			var trigger = GameObject.Find("Level/Characters/SquadTrigger");
-			trigger.SendMessage("OnTriggerEnter", squad[1].GetComponent<Collider>());
-			Frames(1);
+			// the squad walks into its trigger by itself
+			for (int i = 0; i < 40 && GameObject.Find("Level/Characters/SquadTrigger") != null; i++)
+				Wait(0.5f);
 			Assert.All(squad, s => Assert.Equal(Scenes.SquadStart + new Vector3(0f, 0f, 30f), s.targetPosition));
 			Assert.Null(GameObject.Find("Level/Characters/SquadTrigger"));
 		}
@@ -275,6 +275,11 @@ namespace Tactical.Tests
 		public void CiviliansPanicAndFallDeerGrazeAndFleeTheReload()
 		{
 			ScopeIn(Scenes.CharactersDay);
+			// the deer walk into their grazing area and stop there
+			var deer = Get<DeerBrain>("Herd/Deer1");
+			for (int i = 0; i < 60 && !deer.stopToGrace; i++)
+				Wait(0.5f);
+			Assert.True(deer.stopToGrace);
 			var civilian = Get<CivilianController>("Civilian1");
 			var start = civilian.transform.position;
 			AimAt(start + new Vector3(-2f, 0f, 0f));
@@ -287,10 +292,7 @@ namespace Tactical.Tests
 			Assert.False(other.IsAlive);
 			Assert.True(other.GetComponent<CivilianHelper>().IsRagdoll);
 
-			var deer = Get<DeerBrain>("Herd/Deer1");
 			Assert.True(deer.GetComponent<UnityEngine.AI.NavMeshAgent>().destination == GameObject.Find("Level/Characters/Herd/EscapeWaypoint").transform.position);
-			GameObject.Find("Level/Characters/Herd/GrazingArea").SendMessage("OnTriggerEnter", deer.GetComponent<Collider>());
-			Assert.True(deer.stopToGrace);
 		}
 	}
 }
