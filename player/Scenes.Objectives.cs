@@ -113,13 +113,11 @@ namespace Tactical.Player
 			Build.Add<SetBoolAnimationOnNotified>(gate, ("boolName", "Open"), ("ExpectedTriggerCount", 2));
 			Build.Add<ActivateAnimationSequenceOnNotified>(gate, ("ExpectedTriggerCount", new[] { 1, 2 }));
 			Build.Add<ActivateAnimationOnNotified>(gate);
-			var truck = At("ArmoredTruck", level, new Vector3(25f, GroundY + 1.5f, 70f), typeof(Rigidbody), typeof(BoxCollider), typeof(Observer));
-			truck.layer = LayerMask.NameToLayer("Vehicles");
+			// once the generator is down it drives its road south past the road block
+			var truck = Prefabs.VVehicle("ArmoredTruck", level, VGround(25f, 70f), Quaternion.LookRotation(Vector3.back), TeamIdentifier.Team.TEAM_ENEMY, 30f,
+				VRoute(level, "TruckRoute", 200f, (VGround(25f, 30f), 0f, 8f)), InteractiveObject.InteractiveObjectType.TRUCK, 6f).gameObject;
+			truck.AddComponent<Observer>();
 			truck.tag = "Enemy";
-			truck.GetComponent<Rigidbody>().isKinematic = true;
-			Build.Add<TeamIdentifier>(truck, ("teamId", TeamIdentifier.Team.TEAM_ENEMY));
-			Serialized(Build.Add<VehicleHealth>(truck, ("health", 30f)));
-			Serialized(Build.Add<Vehicle>(truck, ("objectType", InteractiveObject.InteractiveObjectType.TRUCK), ("attackTransform", truck.transform)));
 			Build.Add<ActivateVehicleComponentOnNotified>(truck, ("waitForCount", true), ("ExpectedTriggerCount", 1), ("deacivateComponentOnStart", true));
 			var generator = Target("Generator", level, new Vector3(-18f, GroundY + 1f, 75f), new Vector3(2f, 2f, 2f), gate, truck);
 			var fuel = Target("FuelTruck", level, new Vector3(18f, GroundY + 1.5f, 85f), new Vector3(2.5f, 3f, 6f), gate);
@@ -175,7 +173,7 @@ namespace Tactical.Player
 			Build.Add<CompleteObjectiveOnTrigger>(checkpoint, ("evaluationObjectList", new List<GameObject> { informant }), ("objectiveId", 8));
 
 			Build.Add<TeleportGameObject>(Zone("Tunnel", level, new Vector3(35f, GroundY + 2f, 60f), new Vector3(6f, 4f, 4f))).destination = At("TunnelExit", level, new Vector3(35f, GroundY + 1.5f, 20f));
-			var mine = Zone("Mine", level, new Vector3(25f, GroundY + 0.25f, 66f), new Vector3(3f, 0.5f, 3f));
+			var mine = Zone("Mine", level, new Vector3(30f, GroundY + 0.25f, 68f), new Vector3(3f, 0.5f, 3f));
 			Serialized(Build.Add<VehicleHealth>(mine, ("health", 1f), ("radiusToDamageOnDeath", 6f), ("explosiveDamageToDealOnDeath", 40f)));
 			Build.Add<MineTrigger>(mine).clip = Resources.Load<AudioClip>("Sounds/missile_explosion_combined");
 			Build.Add<DetectPlayerTrigger>(Zone("Tripwire", level, new Vector3(-6f, GroundY + 0.5f, 78f), new Vector3(8f, 1f, 1f)));
