@@ -176,8 +176,8 @@ namespace Tactical.Tests
 			Assert.True(ObjectiveIsFailed(5));
 			Assert.Equal(SniperGameMode.SniperGameState.SNIPERGAME_NORMAL, SniperGameMode.GameState);
 
-			Enter("Level/Objectives/SafehouseObjective", "Level/ArmoredTruck");
-			Until(() => ObjectiveIsActive(7));
+			Until(() => ObjectiveIsActive(7)); // the truck, set off by the generator's end, drove through the street trigger into the escort zone
+			Assert.False(Find("Level/StreetLight").activeSelf);
 			Enter("Level/Safehouse", "Level/Informant");
 			Frames(2);
 			Assert.True(ObjectiveIsCompleted(7));
