@@ -157,10 +157,17 @@ namespace Tactical.Player
 			Build.Add<ManualObjectiveFailure>(attention);
 			Build.Add<TimedObjectiveFailure>(attention, ("duration", 60f));
 
+			// the informant walks (root motion of the nav-agent walk) through the alley and the checkpoint into the safehouse, and back
 			var informant = Civilian("Informant", level, new Vector3(-8f, GroundY, 30f));
+			informant.AddComponent<Rigidbody>().useGravity = false;
+			informant.AddComponent<CivilianHelper>(); // shot, he falls where he is
+			informant.AddComponent<UnityEngine.AI.NavMeshAgent>();
+			informant.AddComponent<Animator>().runtimeAnimatorController = NavTestAnimator;
+			Build.Add<NavAgentMovementTest>(informant, ("moveSpeed", 0.4f), ("moveToTransform", Point(level, "InformantMoveTo", informant.transform.position)), ("lookAtTransform", Point(level, "InformantLookAt", informant.transform.position)),
+				("waypointArray", new[] { Point(level, "InformantWaypoint1", Ground(-12f, 32f)), Point(level, "InformantWaypoint2", Ground(-22f, 34f)), Point(level, "InformantWaypoint3", Ground(-30f, 35f)) }));
 			var safehouse = Zone("Safehouse", level, new Vector3(-30f, GroundY + 1.5f, 35f), new Vector3(4f, 3f, 4f));
 			AddMarker(safehouse.transform, 1f, MarkerTypes.MARKER_OBJECTIVE, "SAFEHOUSE");
-			// the armored truck driving past the road block sends the informant off to the safehouse; an enemy at the checkpoint before him fails it
+			// the armored truck driving past the road block starts the escort objective; an enemy at the checkpoint before him fails it
 			var escort = Zone("SafehouseObjective", objectives, new Vector3(25f, GroundY + 1.5f, 45f), new Vector3(8f, 3f, 4f));
 			Build.Add<BaseObjective>(escort, ("objectiveId", 7), ("isMainObjective", false), ("failEndsGame", false), ("objectiveDescription", "Get the informant to the safehouse"));
 			Build.Add<TriggerObjectiveActivation>(escort, ("evaluationObject", truck));

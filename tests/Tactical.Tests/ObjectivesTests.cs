@@ -178,10 +178,7 @@ namespace Tactical.Tests
 
 			Until(() => ObjectiveIsActive(7)); // the truck, set off by the generator's end, drove through the street trigger into the escort zone
 			Assert.False(Find("Level/StreetLight").activeSelf);
-			Enter("Level/Safehouse", "Level/Informant");
-			Frames(2);
-			Assert.True(ObjectiveIsCompleted(7));
-			Enter("Level/Objectives/CheckpointObjective", "Level/Informant");
+			Until(() => ObjectiveIsCompleted(7)); // the informant walked the alley, the checkpoint (after its start at 8 s) and into the safehouse
 			Assert.True(ObjectiveIsCompleted(8));
 			Enter("Level/Objectives/CheckpointObjective", "Level/ArmoredTruck");
 			Frames(2);
