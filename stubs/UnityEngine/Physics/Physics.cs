@@ -123,7 +123,7 @@ namespace UnityEngine
         static HashSet<(Collider, Collider)> overlapping = new HashSet<(Collider, Collider)>();
         internal static void SimulateTriggers()
         {
-            var live = new HashSet<Collider>(Runtime.comps.OfType<Collider>().Where(c => !(c is WheelCollider) && !c.destroyed && c.enabled && c.go.activeInHierarchy));
+            var live = new HashSet<Collider>(Colliders(AllLayers, QueryTriggerInteraction.Collide).Where(c => !(c is WheelCollider)));
             var now = new HashSet<(Collider, Collider)>();
             if (live.Any(c => c.isTrigger))
             {
