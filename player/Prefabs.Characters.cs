@@ -17,6 +17,7 @@ namespace Tactical.Player
 				var go = new GameObject("Grenade", typeof(SphereCollider), typeof(Rigidbody), typeof(MeshRenderer));
 				go.GetComponent<SphereCollider>().radius = 0.1f;
 				go.GetComponent<Rigidbody>().isKinematic = true;
+				go.GetComponent<Rigidbody>().collisionDetectionMode = CollisionDetectionMode.Continuous;
 				Scenes.Serialized(go.AddComponent<VehicleHealth>());
 				go.AddComponent<Grenade>();
 				return go;

@@ -59,6 +59,7 @@ namespace Tactical.Player
 			EngineHost.RegisterPrefab("Prefabs/Parachute", () =>
 			{
 				var go = Build.Object("Parachute", null, typeof(Rigidbody), typeof(BoxCollider), typeof(SupplyDrop));
+				go.layer = 2; // Ignore Raycast: the landing body, out of the bullet's way to the crate
 				go.GetComponent<Rigidbody>().drag = 2f;
 				go.GetComponent<Rigidbody>().collisionDetectionMode = CollisionDetectionMode.Continuous;
 				var canopy = Build.Object("Canopy", go.transform, typeof(MeshRenderer), typeof(Animator));

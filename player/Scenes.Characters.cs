@@ -356,8 +356,8 @@ namespace Tactical.Player
 
 		public static readonly Vector3 ScriptedStart = Ground(20f, 170f), ScriptedStart2 = Ground(30f, 180f), WaitBoxCenter = Ground(30f, 170f);
 
-		// two scripted soldiers: the first walks forward, turns, throws a grenade, lies prone for a while, waits for the second to
-		// enter the trigger box and syncs with it; the second runs into the box and syncs; both then look around
+		// two scripted soldiers: the first walks forward, turns, throws a grenade (beyond the 25 m its blast alerts), lies prone for a
+		// while, waits for the second to enter the trigger box and syncs with it; the second runs into the box and syncs; both then look around
 		static void ScriptedSoldiers(Transform level)
 		{
 			var group = Build.Object("ScriptedSquad", level).transform;
@@ -374,7 +374,7 @@ namespace Tactical.Player
 			var events = Progression(group, first);
 			Event<MoveToPositionEvent>(events, "MoveForward", ("destinationTransform", Point(group, "Checkpoint", ScriptedStart + new Vector3(0f, 0f, -6f))), ("movementSpeed", MoveSpeed.MOVEMENT_WALK), ("aimTargetArray", new[] { lookAt }));
 			Event<TurnTowardsPositionEvent>(events, "TurnToCrossroads", ("aimTarget", lookAt), ("minTimeToAim", 1f), ("maxTimeToAim", 1.5f));
-			Event<ThrowGrenadeEvent>(events, "ThrowGrenade", ("impactTransform", Point(group, "GrenadeTarget", Ground(20f, 152f))), ("airTime", 1f));
+			Event<ThrowGrenadeEvent>(events, "ThrowGrenade", ("impactTransform", Point(group, "GrenadeTarget", Ground(5f, 140f))), ("airTime", 1f));
 			Event<IdleProningEvent>(events, "LieProne", ("attackTransform", lookAt), ("minIdleTime", 1.5f), ("maxIdleTime", 2f));
 			Event<WaitTriggerEvent>(events, "WaitForPartner", ("aimTargetTransform", lookAt), ("boxTrigger", box.GetComponent<BoxCollider>()), ("triggerObject", second.gameObject));
 			Event<SyncEvent>(events, "Sync", ("eventId", (short)1), ("aimTargetTransform", lookAt));

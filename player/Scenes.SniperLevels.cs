@@ -446,6 +446,7 @@ namespace Tactical.Player
 			{
 				var go = Ui(name, ranks.transform, typeof(Text));
 				go.GetComponent<Text>().text = text;
+				go.SetActive(false);
 				return go;
 			}
 			Build.Add<LevelRankAnimationDistributer>(ranks, ("rankSpawnAnhor", ranks.transform), ("rankContainer", ranks), ("rankOffset", 40f), ("untilFirst", 0.5f), ("timePadding", 0.25f),

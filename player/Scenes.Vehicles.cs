@@ -213,6 +213,7 @@ namespace Tactical.Player
 			Build.Add<InvestigateObject>(VBox(VAt("OilDrum", t, VGround(-8f, 45f, 0.5f)), Vector3.one).gameObject);
 			// a supply crate coming down on its parachute
 			var chute = VAt("SupplyParachute", t, new Vector3(75f, 20f, 225f), typeof(Rigidbody), typeof(BoxCollider));
+			chute.layer = 2; // Ignore Raycast: the landing body, out of the bullet's way to the crate
 			chute.GetComponent<Rigidbody>().drag = 2f;
 			chute.GetComponent<Rigidbody>().collisionDetectionMode = CollisionDetectionMode.Continuous;
 			var canopy = Build.Object("Canopy", chute.transform, typeof(MeshRenderer), typeof(Animator));

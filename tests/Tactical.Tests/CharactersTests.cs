@@ -59,32 +59,6 @@ namespace Tactical.Tests
 			Wait(wait);
 		}
 
-		static void Touch(Vector2 at, TouchPhase phase)
-		{
-			EngineHost.SetTouches(new Touch { fingerId = 0, position = at, phase = phase });
-			Frames(1);
-		}
-
-		// swipes the view until the crosshair (the camera's forward) is on TARGET
-		static void AimAt(Vector3 target)
-		{
-			for (int i = 0; i < 10; i++)
-			{
-				var cam = Camera.main.transform;
-				var want = Quaternion.LookRotation(target - cam.position).eulerAngles;
-				float yaw = Mathf.DeltaAngle(cam.eulerAngles.y, want.y), pitch = Mathf.DeltaAngle(cam.eulerAngles.x, want.x);
-				if (Mathf.Abs(yaw) < 0.01f && Mathf.Abs(pitch) < 0.01f)
-					return;
-				float degreesPerPixel = Program.FrameTime * 3.5f * Camera.main.fieldOfView / 60f * PlayerPrefs.GetFloat("SniperCameraSense", 0.5f) * 2.25f;
-				var from = new Vector2(300f, 300f);
-				Touch(from, TouchPhase.Began);
-				Touch(from + new Vector2(yaw, -pitch) / degreesPerPixel, TouchPhase.Moved);
-				Touch(from + new Vector2(yaw, -pitch) / degreesPerPixel, TouchPhase.Ended);
-				EngineHost.SetTouches();
-				Frames(1);
-			}
-		}
-
 		[Fact]
 		public void FriendliesAndEnemyPatrolTakeCoverAndShootEachOther()
 		{
@@ -138,15 +112,20 @@ namespace Tactical.Tests
 			var first = Soldier("ScriptedSquad/ScriptedSoldier1");
 			var progression = Get<EventProgression>("ScriptedSquad/ScriptedSoldier1Events");
 			var order = new List<string>();
+			var landed = Vector3.zero;
 			for (int i = 0; i < 600 && order.LastOrDefault() != "LookAround"; i++)
 			{
 				if (progression.CurrentEvent != null && order.LastOrDefault() != progression.CurrentEvent.name)
 					order.Add(progression.CurrentEvent.name);
+				if (GameObject.Find("Grenade(Clone)") is GameObject grenade && grenade)
+					landed = grenade.transform.position;
 				Frames(1);
 			}
 			Assert.Equal(new[] { "MoveForward", "TurnToCrossroads", "ThrowGrenade", "LieProne", "WaitForPartner", "Sync", "LookAround" }, order);
-			var grenade = GameObject.Find("Grenade(Clone)");
-			Assert.True(grenade.transform.position.z < first.transform.position.z - 3f);
+			// the grenade came down at its target, out of the squad's alert range, and blew up
+			Assert.True((landed - Get<Transform>("ScriptedSquad/GrenadeTarget").position).magnitude < 1f);
+			Assert.Null(GameObject.Find("Grenade(Clone)"));
+			Assert.False(first.AboutToPerceptPlayer || first.PerceptedPlayer);
 			Assert.Equal(Soldier2BehaviourType.BEHAVIOUR_SCRIPTED, first.ActiveBehaviour.Type);
 
 			AimAt(first.transform.position + new Vector3(3f, 0f, 0f));

@@ -75,28 +75,6 @@ namespace Tactical.Tests
 			}
 		}
 
-		// one-finger swipes until the crosshair is on TARGET (degrees per pixel follow the field of view and the sensitivity)
-		static void AimAt(Vector3 target)
-		{
-			for (int i = 0; i < 10; i++)
-			{
-				var cam = Camera.main.transform;
-				var want = Quaternion.LookRotation(target - cam.position).eulerAngles;
-				var turn = new Vector2(Mathf.DeltaAngle(cam.eulerAngles.y, want.y), -Mathf.DeltaAngle(cam.eulerAngles.x, want.x));
-				if (turn.magnitude < 0.01f)
-					return;
-				var from = new Vector2(300f, 300f);
-				var to = from + turn / (Program.FrameTime * 3.5f * Camera.main.fieldOfView / 60f * PlayerPrefs.GetFloat("SniperCameraSense", 0.5f) * 2.25f);
-				foreach (var (at, phase) in new[] { (from, TouchPhase.Began), (to, TouchPhase.Moved), (to, TouchPhase.Ended) })
-				{
-					EngineHost.SetTouches(new Touch { fingerId = 0, position = at, phase = phase });
-					Frames(1);
-				}
-				EngineHost.SetTouches();
-				Frames(1);
-			}
-		}
-
 		[Fact]
 		public void ObjectivesActivateOneByOneCompleteByTheirConditionsAndTheKillsWinTheMission()
 		{

@@ -107,8 +107,12 @@ namespace Tactical.Tests
 			Frames(2);
 			Assert.StartsWith("Self destruct: ", Text("Parachute(Clone)/SupplyCrate/Marker Objective/MarkerIcon/MarkerText"));
 			int cash = waves.cashRewardGained, drops = GamePlayerStats.WaveSupplyDrop;
-			parachute.GetComponentInChildren<VehicleHealth>().TakeDamage(5f, Vector3.zero);
-			Frames(2);
+			const string controls = "Level/_SniperHUD/HUDCanvas/SniperHUDOverlay/RightCornerControls/";
+			Run("tap " + controls + "AimPanel Container/Aim Panel/StartAimButton");
+			Wait(0.5f);
+			AimAt(parachute.transform.Find("SupplyCrate").position);
+			Run("tap " + controls + "FirebuttonContainer/FireButton");
+			Wait(1.5f);
 			Assert.Equal(cash + 200, waves.cashRewardGained);
 			Assert.Equal(drops + 1, GamePlayerStats.WaveSupplyDrop);
 		}

@@ -60,39 +60,6 @@ namespace Tactical.Tests
 			Wait(wait);
 		}
 
-		static void Touches(params Touch[] touches)
-		{
-			EngineHost.SetTouches(touches);
-			Frames(1);
-		}
-
-		static Touch Finger(Vector2 at, TouchPhase phase) => new Touch { fingerId = 0, position = at, phase = phase };
-
-		// a one-finger swipe from FROM, as the player turns the view or moves the zoom knob
-		static void Swipe(Vector2 delta, Vector2 from)
-		{
-			Touches(Finger(from, TouchPhase.Began));
-			Touches(Finger(from + delta, TouchPhase.Moved));
-			Touches(Finger(from + delta, TouchPhase.Ended));
-			Touches();
-		}
-
-		// swipes until the crosshair (the camera's forward) is on TARGET; a swipe's degrees per pixel follow the field of view and sensitivity
-		static void AimAt(Vector3 target)
-		{
-			for (int i = 0; i < 10; i++)
-			{
-				var cam = Camera.main.transform;
-				var want = Quaternion.LookRotation(target - cam.position).eulerAngles;
-				float yaw = Mathf.DeltaAngle(cam.eulerAngles.y, want.y), pitch = Mathf.DeltaAngle(cam.eulerAngles.x, want.x);
-				if (Mathf.Abs(yaw) < 0.01f && Mathf.Abs(pitch) < 0.01f)
-					return;
-				Swipe(new Vector2(yaw, -pitch) / DegreesPerPixel(), new Vector2(300f, 300f));
-			}
-		}
-
-		static float DegreesPerPixel() => Program.FrameTime * 3.5f * Camera.main.fieldOfView / 60f * PlayerPrefs.GetFloat("SniperCameraSense", 0.5f) * 2.25f;
-
 		[Fact]
 		public void KillingEveryEnemyWinsTheMissionAndOpensTheSummary()
 		{
@@ -127,6 +94,7 @@ namespace Tactical.Tests
 			string reason = LanguageManager.Instance.GetTextValue("001SKillAllObjective_" + typeof(tactical.objectivesystem.failure.PlayerDiedObjectiveFailure));
 			Assert.NotEmpty(reason);
 			Assert.Equal(reason.ToUpper(), Text(Summary + "MissionFailureReasonText"));
+			Assert.Null(GameObject.Find(Summary + "LevelRank/Rank1Text"));
 
 			Run("tap " + Summary + "RestartButton");
 			Wait(1.5f);
