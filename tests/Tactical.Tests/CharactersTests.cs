@@ -117,7 +117,7 @@ namespace Tactical.Tests
 			{
 				if (progression.CurrentEvent != null && order.LastOrDefault() != progression.CurrentEvent.name)
 					order.Add(progression.CurrentEvent.name);
-				if (GameObject.Find("Grenade(Clone)") is GameObject grenade && grenade)
+				if (GameObject.Find("Grenade(Clone)") is GameObject grenade)
 					landed = grenade.transform.position;
 				Frames(1);
 			}
