@@ -33,15 +33,15 @@ namespace Tactical.Tests
 
 		protected static void Wait(float seconds) => Program.Frames((long)Math.Ceiling(seconds / Program.FrameTime));
 
-		// one-finger swipes until the crosshair is on TARGET, within TOLERANCE degrees (degrees per pixel follow the field of view and the sensitivity)
-		protected static void AimAt(Vector3 target, float tolerance = 0.01f)
+		// one-finger swipes until the crosshair is on TARGET (degrees per pixel follow the field of view and the sensitivity)
+		protected static void AimAt(Vector3 target)
 		{
 			for (int i = 0; i < 10; i++)
 			{
 				var cam = Camera.main.transform;
 				var want = Quaternion.LookRotation(target - cam.position).eulerAngles;
 				var turn = new Vector2(Mathf.DeltaAngle(cam.eulerAngles.y, want.y), -Mathf.DeltaAngle(cam.eulerAngles.x, want.x));
-				if (turn.magnitude < tolerance)
+				if (turn.magnitude < 0.01f)
 					return;
 				var from = new Vector2(300f, 300f);
 				var to = from + turn / (Program.FrameTime * 3.5f * Camera.main.fieldOfView / 60f * PlayerPrefs.GetFloat("SniperCameraSense", 0.5f) * 2.25f);

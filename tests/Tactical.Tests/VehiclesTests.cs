@@ -32,6 +32,7 @@ namespace Tactical.Tests
 		static VehicleHealth Health(string path) => V(path).GetComponent<VehicleHealth>();
 		static int Achievement(eAchivementType type) => GamePlayerStats.AchivementValueList[(int)type];
 		static int Daily(DailyMission.DailyMissionTypes type) => GamePlayerStats.DailyValueList[(int)type];
+		static void Touch(Vector2 at, TouchPhase phase) { EngineHost.SetTouches(new Touch { fingerId = 0, position = at, phase = phase }); Frames(1); }
 
 		// the level after its fade-in, looking through the scope, with the rifle's damage untouched by the hard-target tech
 		static void ScopeIn(string level)
@@ -46,7 +47,21 @@ namespace Tactical.Tests
 		// swipes the crosshair onto TARGET as the player does, fires, and waits for the bullet to get there and AFTER seconds more
 		static void Shoot(Vector3 target, float after = 0.5f)
 		{
-			AimAt(target, 0.005f);
+			for (int i = 0; i < 10; i++)
+			{
+				var cam = Camera.main.transform;
+				var want = Quaternion.LookRotation(target - cam.position).eulerAngles;
+				float yaw = Mathf.DeltaAngle(cam.eulerAngles.y, want.y), pitch = Mathf.DeltaAngle(cam.eulerAngles.x, want.x);
+				if (Mathf.Abs(yaw) < 0.005f && Mathf.Abs(pitch) < 0.005f)
+					break;
+				var delta = new Vector2(yaw, -pitch) / (Program.FrameTime * 3.5f * Camera.main.fieldOfView / 60f * PlayerPrefs.GetFloat("SniperCameraSense", 0.5f) * 2.25f);
+				var from = new Vector2(300f, 300f);
+				Touch(from, TouchPhase.Began);
+				Touch(from + delta, TouchPhase.Moved);
+				Touch(from + delta, TouchPhase.Ended);
+				EngineHost.SetTouches();
+				Frames(1);
+			}
 			Run("tap " + Controls + "FirebuttonContainer/FireButton");
 			Wait(target.magnitude / ActiveSniperRifle.Instance.RifleProperties.General.Velocity + after);
 		}
