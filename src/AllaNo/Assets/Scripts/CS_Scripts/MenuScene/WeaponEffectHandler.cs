@@ -99,7 +99,7 @@ namespace tactical.menu{
 			Vector3 endScale = startScale * scaleMultiplier;
 
 			Color color = unlockMaterial.GetColor("_TintColor");
-			color.a = 255;
+			color.a = 1f;
 			float startAlpha = color.a;
 
 			// If the weapon doesn't scale up, the material won't appear
@@ -146,7 +146,7 @@ namespace tactical.menu{
 			Vector3 endScale = startScale * scaleMultiplier;
 
 			Color color = levelingMaterial.GetColor (kTintColor);
-			color.a = 255f;
+			color.a = 1f;
 			float startAlpha = color.a;
 
 			// If the weapon doesn't scale up, the material won't appear
