@@ -85,6 +85,7 @@ public class AchivementManager : MonoBehaviour {
 				AlphaValue = 0.0f;
 				IsAchivementCanvasActive = false;
 				HideCanvas = false;
+				ElapsedTime = 0.0f;
 
 				// Remove last achivement in que
 				AchivementQue.RemoveAt(AchivementQue.Count-1);
@@ -102,8 +103,8 @@ public class AchivementManager : MonoBehaviour {
 					IsAchivementCanvasActive = true;
 
 					AchivmentImage.sprite 			= AchivementQue[AchivementQue.Count -1].DispayData.AchivementImage;
-					AchivmentName.text 				= AchivementQue[AchivementQue.Count -1].DispayData.AchivementName;
-					AchivmentDescription.text 		= AchivementQue[AchivementQue.Count -1].DispayData.AchivementDescription;
+					AchivmentName.text 				= LanguageManager.Instance.GetTextValue(AchivementQue[AchivementQue.Count -1].DispayData.AchivementNameLanguageID);
+					AchivmentDescription.text 		= LanguageManager.Instance.GetTextValue(AchivementQue[AchivementQue.Count -1].DispayData.AchivementDescriptionLanguageID);
 				}
 
 				CanvasColor = new Color(1,1,1,AlphaValue);
