@@ -77,7 +77,7 @@ public class DifficultyTutorial : MonoBehaviour
 			{
 				narratorTimer += Time.deltaTime;
 
-				if (narratorTimer > 5.0f && narratorScrollText.done)
+				if (narratorTimer > 5.0f && (!narratorScrollText || narratorScrollText.done))
 				{
 					ShowNarrator();
 					NarratorTalk("diffyTut02");
@@ -89,7 +89,7 @@ public class DifficultyTutorial : MonoBehaviour
 			{
 				narratorTimer += Time.deltaTime;
 
-				if (narratorTimer > 5.0f && narratorScrollText.done)
+				if (narratorTimer > 5.0f && (!narratorScrollText || narratorScrollText.done))
 				{
 					CloseNarrator();
 					narratorTimer = 0;
