@@ -58,7 +58,10 @@ public class Billboard : MonoBehaviour {
 			scaleMultiplier = sizeAtMinZoom-(sizeAtMinZoom-sizeAtMaxZoom)*percentage;
 		}
 
-		rect.localScale = new Vector3(startScale.x * scaleMultiplier, startScale.y * scaleMultiplier, startScale.z * scaleMultiplier);
+		if(rect)
+		{
+			rect.localScale = new Vector3(startScale.x * scaleMultiplier, startScale.y * scaleMultiplier, startScale.z * scaleMultiplier);
+		}
 
 		if(!inverseFaceDirection)
 		{
