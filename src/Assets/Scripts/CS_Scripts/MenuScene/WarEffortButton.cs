@@ -148,7 +148,7 @@ public class WarEffortButton : MonoBehaviour
 
 		if (myContinent == WarEffortHeatMapParticleController.Instance.currentUnderdog)
 		{
-			GamePlayerStats.HelpingTheWarEffort = false;
+			GamePlayerStats.HelpingTheWarEffort = true;
 		}
 		else
 		{
