@@ -46,7 +46,7 @@ namespace tactical.camera
 			{
 				Setup();
 			} 
-			else if (useSpecificIndexes == false && startAtIndex == true)
+			else if (useSpecificIndexes == false)
 			{
 				setNextScene();
 				Setup();
