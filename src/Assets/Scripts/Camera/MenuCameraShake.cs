@@ -82,8 +82,8 @@ namespace tactical.camera
 		}
 
 		public static void StartShake( float shakeAmount ) {
-			instance.activeMenu = instance.menuManager.CurrentMenu;
-			if ( instance.activeMenu == null ) {
+			Menu newMenu = instance.menuManager.CurrentMenu;
+			if ( newMenu == null ) {
 				return;
 			}
 			
@@ -103,6 +103,7 @@ namespace tactical.camera
 				}
 			}
 			
+			instance.activeMenu = newMenu;
 			instance.currentMaxShakeTime = instance.maxShakeTime * shakeAmount;
 			instance.currentMaxShakeFactor = instance.maxShakeFactor * shakeAmount;
 
