@@ -140,7 +140,7 @@ namespace tactical.characters.soldier2.actions.defend
 
 
                     float distance = Vector3.SqrMagnitude(coverObject.transform.position - SoldierController.AlertPosition);
-                    if (distance <= Properties.MaxImpactDistanceToAbortCover && distance < currDistance)
+                    if (distance <= Properties.MaxImpactDistanceToAbortCover * Properties.MaxImpactDistanceToAbortCover && distance < currDistance)
                     {
                         continue;
                     }
