@@ -43,7 +43,7 @@ public class BaseAchivement : ScriptableObject
 		
 		fullName = fullName.Remove(6, fullName.Length - 6);
 		
-		fullName += DateTime.Now.Date.ToString();
+		fullName += DateTime.Now.Date.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		
 		fullName = fullName.Replace("/",string.Empty);
 		
