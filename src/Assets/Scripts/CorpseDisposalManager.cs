@@ -31,6 +31,7 @@ namespace tactical.characters {
 
         //Destroy instantlty
         public static void ImmediateDisposal(CharacterDead cd) {
+            instance.activeCorpseList.Remove(cd);
             cd.StartDisposal();
         }
 
