@@ -487,6 +487,10 @@ namespace tactical.objects.vehicles.drone
                     {
                         CalculateNewPathToOwner();
                     }
+                    else
+                    {
+                        SwitchState(DroneState.STATE_PATROL);
+                    }
                     myCurrentWaypoint = myCurrentWaypoint.GetClosestWaypointExceptMe(myFinalDestination);
                     myCurrentDestination = myCurrentWaypoint.transform.position;
                     myTimer = 0;
