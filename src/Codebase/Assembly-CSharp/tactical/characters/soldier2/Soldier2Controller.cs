@@ -606,7 +606,10 @@ namespace tactical.characters.soldier2
 			if (Soldier2Controller.numFireSounds < 4)
 			{
 				this.rifleFireAudioSource = tactical.sound.SoundManager.instance.PlaySound("assault_rifle", 0.5f, this.AimTransform.position, 70f, 128);
-				Soldier2Controller.numFireSounds++;
+				if (this.rifleFireAudioSource)
+				{
+					Soldier2Controller.numFireSounds++;
+				}
 			}
 			this.fireBurstTimeLeft = UnityEngine.Random.Range(this.minFireBurstTime, this.maxFireBurstTime);
 			this.isFiringRifle = true;

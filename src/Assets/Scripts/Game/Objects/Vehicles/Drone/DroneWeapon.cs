@@ -63,6 +63,7 @@ namespace tactical
 					AudioClip fireSoundFile;
 					static int numFireSounds = 0;
 					AudioSource shootAudioSource;
+					bool myHoldsFireSound = false;
 
 					private bool isAttackingPlayer = false;
 
@@ -266,7 +267,11 @@ namespace tactical
 								if ( numFireSounds < 4 )
 								{
 									shootAudioSource = SoundManager.instance.PlaySound(fireSoundFile, .5f, muzzleFlashEmitter.transform.position, 70f);
-									++numFireSounds;
+									myHoldsFireSound = shootAudioSource != null;
+									if ( myHoldsFireSound )
+									{
+										++numFireSounds;
+									}
 								}
 							}
 							
@@ -291,13 +296,27 @@ namespace tactical
 								myCurrentState = DroneWeaponState.STATE_FIND_NEW_TARGET;
 							}
 
+							ReleaseFireSound();
+						}
+					}
+
+					private void ReleaseFireSound()
+					{
+						if ( myHoldsFireSound )
+						{
 							if ( shootAudioSource )
 							{
 								shootAudioSource.Stop();
-								shootAudioSource = null;
-								--numFireSounds;
 							}
+							shootAudioSource = null;
+							myHoldsFireSound = false;
+							--numFireSounds;
 						}
+					}
+
+					void OnDestroy()
+					{
+						ReleaseFireSound();
 					}
 
 					void Fire()
