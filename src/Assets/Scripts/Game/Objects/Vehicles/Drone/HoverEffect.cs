@@ -55,7 +55,7 @@ namespace tactical
 							ray.direction = -Vector3.up;
 							ray.origin = transform.position;
 
-							LayerMask layerMask = (-2 << LayerMask.NameToLayer("DroneWeakspot")|LayerMask.NameToLayer("Drone"));
+							LayerMask layerMask = ~((1 << LayerMask.NameToLayer("DroneWeakspot")) | (1 << LayerMask.NameToLayer("Drone")));
 
 							foreach( RaycastHit hit in Physics.RaycastAll( ray, 100.0f, layerMask ) )
 							{
