@@ -227,6 +227,8 @@ namespace tactical.gamemode.missile
 			}
 			else
 			{
+				this.shootDownTimer = 0.0f;
+
 				if (!lastMissileVulnerable && antiAirCannon != null)
 				{
 					antiAirCannon.SetActiveRecursively(false);
