@@ -16,7 +16,12 @@ public class ParachuteImpact : MonoBehaviour {
 		sdsd = gameObject.GetComponentInChildren<SupplyDropSelfDestruct>();
 		vh.health = 999999;
 		myRigidbody = gameObject.GetComponent<Rigidbody> ();
-		myChildRidigBody = gameObject.GetComponentInChildren<Rigidbody> ();
+		foreach (Rigidbody rb in gameObject.GetComponentsInChildren<Rigidbody> ()) {
+			if (rb != myRigidbody) {
+				myChildRidigBody = rb;
+				break;
+			}
+		}
 		myChildsMeshRender = gameObject.GetComponentInChildren<MeshRenderer> ();
 	}
 	void Update(){
@@ -39,7 +44,9 @@ public class ParachuteImpact : MonoBehaviour {
 				markerToActivate.SetActive (true);
 			}
 
-			myChildRidigBody.isKinematic = false;
+			if (myChildRidigBody) {
+				myChildRidigBody.isKinematic = false;
+			}
 			parachuteAnimator.SetBool ("touchdown", true);
 		}
 	}
