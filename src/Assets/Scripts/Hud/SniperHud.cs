@@ -187,7 +187,8 @@ namespace tactical.hud.sniper
 			}
 
 			float start=holdBreathVignetteCurve.keys[0].value;
-			scopeVignetteImage.transform.localScale=new Vector3(start,start,1);
+			if (scopeVignetteImage!=null)
+				scopeVignetteImage.transform.localScale=new Vector3(start,start,1);
 
 
 			Transform sniperRifleMesh=ActiveSniperRifle.Instance.RifleMeshObject.transform;
