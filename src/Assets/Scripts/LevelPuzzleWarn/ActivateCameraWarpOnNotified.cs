@@ -22,7 +22,7 @@ public class ActivateCameraWarpOnNotified : MonoBehaviour {
             observer = this.gameObject.GetComponent<Observer>();
         }
 
-        if (observer.triggerCount == ExpectedTriggerCount)
+        if (waitForCount && observer.triggerCount == ExpectedTriggerCount)
         {
             WarpCamera();
             triggered = true;
