@@ -212,7 +212,6 @@ namespace tactical.misc
 					if (bodyPart != null) {
 						if (foundCharacter == false) {
 							foundCharacter = true;
-							staticAimProperties.CharacterIndex = staticAimProperties.AimHitPointList.Count;
 						}
 
 						if (bodyPart.CivilianController != null && bodyPart.CivilianController.IsAlive == true) {
@@ -259,7 +258,7 @@ namespace tactical.misc
 				staticAimProperties.AimHitPointList.Add (hitProperties);
 
 				// Make sure the character index is within the added character.
-				if (foundCharacter && staticAimProperties.CharacterIndex > staticAimProperties.AimHitPointList.Count-1) {
+				if (foundCharacter) {
 					staticAimProperties.CharacterIndex = staticAimProperties.AimHitPointList.Count-1;
 				}
 
