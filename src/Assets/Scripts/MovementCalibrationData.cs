@@ -15,7 +15,7 @@ namespace tactical.characters
 			float[] data = new float[361];
 			for (int angle = 0; angle <= 360; angle++)
 			{
-				data[angle] = maxDrift * Mathf.Sin(angle * 4f * Mathf.Deg2Rad);
+				data[angle] = maxDrift * Mathf.Sin(angle * 8f * Mathf.Deg2Rad);
 			}
 			return data;
 		}
