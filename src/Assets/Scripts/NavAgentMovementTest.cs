@@ -194,7 +194,10 @@ namespace tactical.characters
 					}
 				}
 			}	
-			lookAtTransform.position = closestSoldier.transform.position;
+			if(closestSoldier != null)
+			{
+				lookAtTransform.position = closestSoldier.transform.position;
+			}
 
 			// Manage waypoints
 			if(Vector3.Distance(transform.position, waypointArray[nextWaypoint].position) < 1.0f)
