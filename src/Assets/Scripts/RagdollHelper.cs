@@ -462,7 +462,7 @@ namespace tactical.characters
 			Transform[] allTransforms = transform.GetComponentsInChildren<Transform>();
 			foreach(Transform currTransform in allTransforms)
 			{
-				Transform ragdollBodyPart = ragdollObject.transform.Find(currTransform.name);
+				Transform ragdollBodyPart = SceneHelpers.FindChildRecursive(ragdollObject, currTransform.name);
 				if(ragdollBodyPart != null)
 				{
 					currTransform.position = ragdollBodyPart.gameObject.transform.position;
