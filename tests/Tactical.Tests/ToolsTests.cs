@@ -190,7 +190,7 @@ namespace Tactical.Tests
 			var cables = Component<CableScript>("Cables").cableList;
 			Assert.Equal(2, cables.Count);
 			Assert.Equal(10, cables[0].positionCount);
-			Assert.Equal(new Vector3(19f, 5f, 15f), cables[0].GetPosition(5));
+			Assert.True(Vector3.Distance(new Vector3(19f, 10f, 30f), cables[0].GetPosition(9)) < 0.001f);
 
 			Wait(0.3f);
 			var marker = GameObject.Find("NormalMarker(Clone)").transform;

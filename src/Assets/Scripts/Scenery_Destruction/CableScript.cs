@@ -72,7 +72,7 @@ public class CableScript : MonoBehaviour
         for (int i = 0; i < CableAnchorList.Count - cableAmount2; i++)
         {
             distance.Add((CableAnchorList[i].transform.position - CableAnchorList[i + cableAmount2].transform.position).magnitude);
-            spacing.Add(distance[i] / (cableResolution));
+            spacing.Add(distance[i] / (cableResolution - 1));
             direction.Add((CableAnchorList[i+ cableAmount2].transform.position - CableAnchorList[i].transform.position).normalized);
         }
 
@@ -81,13 +81,13 @@ public class CableScript : MonoBehaviour
             cableList[i].SetVertexCount((cableResolution) * (pylonList.Count - 1));
         }
 
-        for (int y = 0; y < pylonList.Count; y++)
+        for (int y = 0; y < pylonList.Count - 1; y++)
         {
             for (int x = 0; x < cableAmount2; x++)
             {
                 for (int i = 0; i < cableResolution; i++)
                 {
-                    float tTest = ((float)i * 0.5f) / (float)cableResolution;
+                    float tTest = ((float)i * 0.5f) / (float)(cableResolution - 1);
 
                     float rad = tTest * Mathf.PI * 2.0f;
 
@@ -95,7 +95,8 @@ public class CableScript : MonoBehaviour
 
                     Vector3 thanksForTheRope = new Vector3(0, sinus, 0);
 
-                    cableList[x].SetPosition(i, CableAnchorList[x].transform.position + ((float)i) * direction[x] * (spacing[x]) - (thanksForTheRope));
+                    int a = y * cableAmount2 + x;
+                    cableList[x].SetPosition(y * cableResolution + i, CableAnchorList[a].transform.position + ((float)i) * direction[a] * (spacing[a]) - (thanksForTheRope));
                 }
             }
         }
