@@ -32,6 +32,8 @@ namespace tactical.characters.sniper.actions
 			if (SoldierController.OutputDebugInformation)
 				Debug.Log("Sniper: Start lay-down-action");
 			
+			layDownState = LayDownState.LAYDOWN_LAYDOWN;
+			
 			if(SoldierController.AboutToPerceptPlayer)
 				SoldierController.AnimatorComponent.speed = (1.0f + (1.0f/4.0f));
 			
