@@ -105,7 +105,6 @@ public class Helicopter : MonoBehaviour {
                 {
                     distanceAhead = 1000;
                 }
-                distanceAhead = hit.distance;
             }
 
             if (distanceAhead > safeDistance)
@@ -192,7 +191,7 @@ public class Helicopter : MonoBehaviour {
             float rollAmount = Vector3.Dot(vecToTarget.normalized, transform.right);
             rollAngle = Mathf.Lerp(rollAngle, (rollAmount * -35f), Time.deltaTime);
 
-            if (Mathf.Abs(velocity) > 0.1f)
+            if (helicopterMeshTransform && Mathf.Abs(velocity) > 0.1f)
             {
 				helicopterMeshTransform.eulerAngles = new Vector3(Mathf.Clamp(pitchAngle, -15, 15), helicopterMeshTransform.eulerAngles.y, rollAngle);
             }
