@@ -61,7 +61,7 @@ namespace tactical.objects.vehicles.helicopter
                 GetComponent<Collider>().isTrigger = false;
             }
 
-            if (currentTarget != null)
+            if (!ReferenceEquals(currentTarget, null))
             {
                 transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(currentTargetPos - transform.position), turnSpeed * Time.deltaTime);
                 transform.position += transform.forward * speed * Time.deltaTime;
