@@ -145,7 +145,7 @@ namespace tactical.menu
                     var levelValue = int.Parse(node.Attributes.GetNamedItem("Level").Value);
                     if (levelValue == weaponLevel - 1)
                     {
-                        currentWeaponLevelDamage = float.Parse(node.Attributes.GetNamedItem("Damage").Value);
+                        currentWeaponLevelDamage = float.Parse(node.Attributes.GetNamedItem("Damage").Value, System.Globalization.CultureInfo.InvariantCulture);
                     }                    
                 }
             }

@@ -3,6 +3,7 @@ using tactical.gamemode;
 using tactical.gamemode.sniper;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 using tactical.softboost;
 using UnityEngine.UI;
 using tactical.scene;
@@ -166,15 +167,15 @@ namespace tactical.objects.weapons
                     {
                         if (int.Parse(child.Attributes.GetNamedItem("Level").Value) == (weaponLevel - 1))
                         {
-                            ActiveSniperRifle.Instance.RifleProperties.General.ClipChangeTime = float.Parse(child.Attributes.GetNamedItem("ClipChange").Value);
+                            ActiveSniperRifle.Instance.RifleProperties.General.ClipChangeTime = float.Parse(child.Attributes.GetNamedItem("ClipChange").Value, CultureInfo.InvariantCulture);
                             ActiveSniperRifle.Instance.RifleProperties.General.ClipSize = int.Parse(child.Attributes.GetNamedItem("ClipSize").Value);
-                            ActiveSniperRifle.Instance.RifleProperties.General.HitDamage = float.Parse(child.Attributes.GetNamedItem("Damage").Value);
-                            ActiveSniperRifle.Instance.RifleProperties.General.ReloadTime = float.Parse(child.Attributes.GetNamedItem("Reload").Value);
-                            ActiveSniperRifle.Instance.RifleProperties.General.SwayFactor = float.Parse(child.Attributes.GetNamedItem("Sway").Value);
-                            ActiveSniperRifle.Instance.RifleProperties.General.Velocity = float.Parse(child.Attributes.GetNamedItem("BulletVelocity").Value);
-                            ActiveSniperRifle.Instance.RifleProperties.General.RecoilFactor = float.Parse(child.Attributes.GetNamedItem("Recoil").Value);
-                            ActiveSniperRifle.Instance.RifleProperties.Scope.ZoomFactor = float.Parse(child.Attributes.GetNamedItem("Zoom").Value);
-                            ActiveSniperRifle.Instance.RifleProperties.General.MinZoom = float.Parse(child.Attributes.GetNamedItem("MinZoom").Value); 
+                            ActiveSniperRifle.Instance.RifleProperties.General.HitDamage = float.Parse(child.Attributes.GetNamedItem("Damage").Value, CultureInfo.InvariantCulture);
+                            ActiveSniperRifle.Instance.RifleProperties.General.ReloadTime = float.Parse(child.Attributes.GetNamedItem("Reload").Value, CultureInfo.InvariantCulture);
+                            ActiveSniperRifle.Instance.RifleProperties.General.SwayFactor = float.Parse(child.Attributes.GetNamedItem("Sway").Value, CultureInfo.InvariantCulture);
+                            ActiveSniperRifle.Instance.RifleProperties.General.Velocity = float.Parse(child.Attributes.GetNamedItem("BulletVelocity").Value, CultureInfo.InvariantCulture);
+                            ActiveSniperRifle.Instance.RifleProperties.General.RecoilFactor = float.Parse(child.Attributes.GetNamedItem("Recoil").Value, CultureInfo.InvariantCulture);
+                            ActiveSniperRifle.Instance.RifleProperties.Scope.ZoomFactor = float.Parse(child.Attributes.GetNamedItem("Zoom").Value, CultureInfo.InvariantCulture);
+                            ActiveSniperRifle.Instance.RifleProperties.General.MinZoom = float.Parse(child.Attributes.GetNamedItem("MinZoom").Value, CultureInfo.InvariantCulture); 
                         }
                     }
                 }
