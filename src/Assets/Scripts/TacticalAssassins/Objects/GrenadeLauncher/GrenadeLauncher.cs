@@ -47,7 +47,7 @@ namespace tactical.objects.grenadeLauncher
                
                 Vector3 GrenadeLaunchVector = new Vector3();
 
-                if (UnityEngine.Random.Range(0, 1) >= accuracy)
+                if (UnityEngine.Random.Range(0.0f, 1.0f) >= accuracy)
                 {
                     GrenadeLaunchVector = CalculateThrowTrajectory(this.transform.position, target.position, 1.0f);
                 }
