@@ -96,8 +96,8 @@ namespace tactical.objects.grenadeLauncher
 				if(currentSmokeTimer >= smokeLifeTime)
 				{
 					smokeEmitter.Stop();
-					GameObject.Destroy(this,2.0f);
-					GameObject.Destroy(smokeEmitter, 10.0f);
+					GameObject.Destroy(this.gameObject,2.0f);
+					GameObject.Destroy(smokeEmitter.gameObject, 10.0f);
 				}
 				
 			}
