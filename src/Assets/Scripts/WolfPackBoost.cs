@@ -516,7 +516,7 @@ namespace tactical.softboost
 
 		public void UpdateMaxNumberOfSnipers()
 		{
-			myMaxNumberOfSnipers = GamePlayerStats.TechWolfPackSniperLevel;
+			myMaxNumberOfSnipers = System.Convert.ToInt32(TechModifiers.numberOfWolfPackSnipers[GamePlayerStats.TechWolfPackSniperLevel]);
 		}
 	}
 }
