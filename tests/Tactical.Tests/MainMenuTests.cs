@@ -131,6 +131,17 @@ namespace Tactical.Tests
 		}
 
 		[Fact]
+		public void BackFromALevelWonWithTwoStarsItsButtonRanksUpToBoth()
+		{
+			MenuManager.lastSceneName = "001SniperDesertDay";
+			GamePlayerStats.SetProgressForScene(MenuManager.lastSceneName, 1 << 16 | 1);
+			OpenMissionMenu();
+			Wait(1.5f);
+			Assert.True(Active(Map + "001SniperDesertDay/Rank2/RankFill1"));
+			Assert.True(Active(Map + "001SniperDesertDay/Rank2/RankFill2"));
+		}
+
+		[Fact]
 		public void LevelMapShowsStarsAndLocks()
 		{
 			GamePlayerStats.SetProgressForScene("001SniperDesertDay", 1 << 16 | 1);

@@ -407,6 +407,7 @@ public class LevelSelectButton : MonoBehaviour {
                         GameObject rank2Fill1 = GameHelpers.FindChildRecursive(rank2, "RankFill1", true);
                         if(!rank2Fill1.activeSelf)
                         {
+                            rank2Fill1.SetActive(true);
                             rank2Fill1.GetComponentInChildren<ParticleSystem>().Play();
                             rank2Fill1.GetComponentInChildren<AudioSource>().Play();
                             Instantiate(techpointProjectile, transform.position, transform.rotation);
@@ -434,6 +435,7 @@ public class LevelSelectButton : MonoBehaviour {
                         GameObject rank3Fill1 = GameHelpers.FindChildRecursive(rank3, "RankFill1", true);
                         if(!rank3Fill1.activeSelf)
                         {
+                            rank3Fill1.SetActive(true);
                             rank3Fill1.GetComponentInChildren<ParticleSystem>().Play();
                             rank3Fill1.GetComponentInChildren<AudioSource>().Play();
                             rank3Fill1.SetActive(true);
