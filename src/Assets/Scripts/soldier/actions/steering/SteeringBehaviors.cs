@@ -259,7 +259,7 @@ namespace tactical.characters.soldier.actions
                 if (distance < minDist)
                 {
                     avg.x += otherAgent.position.x - agent.position.x;
-                    avg.y += otherAgent.position.y - agent.position.y;
+                    avg.z += otherAgent.position.z - agent.position.z;
                     total++;
                 }
             }
@@ -271,7 +271,7 @@ namespace tactical.characters.soldier.actions
 
 
             avg.x = avg.x / total;
-            avg.y = avg.y / total;
+            avg.z = avg.z / total;
             avg *= -1;
 
             return avg.normalized;
@@ -296,7 +296,7 @@ namespace tactical.characters.soldier.actions
                 {
                     Vector3 direction = soldier.MovementVector.normalized;
                     avg.x += direction.x;
-                    avg.y += direction.y;
+                    avg.z += direction.z;
                     total++;
                 }
             }
@@ -307,7 +307,7 @@ namespace tactical.characters.soldier.actions
             }
 
             avg.x = avg.x / total;
-            avg.y = avg.y / total;
+            avg.z = avg.z / total;
 
             avg.Normalize();
 
@@ -332,7 +332,7 @@ namespace tactical.characters.soldier.actions
                 if (Vector3.Distance(agent.position, otherAgent.position) < 30.0f)
                 {
                     avg.x += otherAgent.position.x;
-                    avg.y += otherAgent.position.y;
+                    avg.z += otherAgent.position.z;
                     total++;
                 }
             }
@@ -342,8 +342,8 @@ namespace tactical.characters.soldier.actions
                 return avg;
             }
 
-            avg.x = avg.x / total;
-            avg.y = avg.y / total;
+            avg.x = avg.x / total - agent.position.x;
+            avg.z = avg.z / total - agent.position.z;
 
             avg.Normalize();
 
