@@ -42,7 +42,7 @@ namespace tactical.objects.vehicles
     
         private void OnCollisionEnter(Collision coll)
         {
-            if (coll.collider.transform.parent != null)
+            if (impacted || coll.collider.transform.parent != null)
             {
                 if ((coll.collider.transform.parent == transform.parent) || impacted)
                 {
