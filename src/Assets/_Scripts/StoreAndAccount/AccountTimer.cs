@@ -269,6 +269,7 @@ namespace tactical.storeandaccount
     {
       timeDifference = 0;
 
+      System.DateTime advancedTo = currentDate;
       currentDate = System.DateTime.Now;
 
       long oldTimeBinary = currentDate.ToBinary();
@@ -316,11 +317,12 @@ namespace tactical.storeandaccount
 
       timer = deltaTime.TotalSeconds + oldTimerValue;
 
-      airStrikeTimer = deltaTime.TotalSeconds + oldTimerValue;
-      autoScannerTimer = deltaTime.TotalSeconds + oldTimerValue;
-      damageBoostTimer = deltaTime.TotalSeconds + oldTimerValue;
-      wolfPackTimer = deltaTime.TotalSeconds + oldTimerValue;
-      piercingBulletsTimer = deltaTime.TotalSeconds + oldTimerValue;
+      double boostDelta = currentDate.Subtract(oldTime > advancedTo ? oldTime : advancedTo).TotalSeconds;
+      airStrikeTimer += boostDelta;
+      autoScannerTimer += boostDelta;
+      damageBoostTimer += boostDelta;
+      wolfPackTimer += boostDelta;
+      piercingBulletsTimer += boostDelta;
 
       CalculateDays(oldDay, currentDate);
     }
