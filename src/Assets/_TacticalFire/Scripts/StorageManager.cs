@@ -225,19 +225,19 @@ namespace tactical.persistentstorage
                 {
                     TargetFieldInfo.SetValue(TargetObject, LocalDataHandler.GetFieldValue<List<int>>("PS" + Name));
 
-                    lastSavedLocalIntListValue = (List<int>)Value;
+                    lastSavedLocalIntListValue = Value == null ? null : new List<int>((List<int>)Value);
                 }
                 else if (TargetFieldInfo.FieldType == typeof(List<float>))
                 {
                     TargetFieldInfo.SetValue(TargetObject, LocalDataHandler.GetFieldValue<List<float>>("PS" + Name));
 
-                    lastSavedLocalFloatListValue = (List<float>)Value;
+                    lastSavedLocalFloatListValue = Value == null ? null : new List<float>((List<float>)Value);
                 }
                 else if (TargetFieldInfo.FieldType == typeof(List<sbyte>))
                 {
                     TargetFieldInfo.SetValue(TargetObject, LocalDataHandler.GetFieldValue<List<sbyte>>("PS" + Name));
 
-                    lastSavedLocalSByteListValue = (List<sbyte>)Value;
+                    lastSavedLocalSByteListValue = Value == null ? null : new List<sbyte>((List<sbyte>)Value);
                 }
             }
             public bool SaveToLocalData()
@@ -268,15 +268,15 @@ namespace tactical.persistentstorage
                 }
                 else if (TargetFieldInfo.FieldType == typeof(List<int>))
                 {
-                    lastSavedLocalIntListValue = (List<int>)Value;
+                    lastSavedLocalIntListValue = Value == null ? null : new List<int>((List<int>)Value);
                 }
                 else if (TargetFieldInfo.FieldType == typeof(List<float>))
                 {
-                    lastSavedLocalFloatListValue = (List<float>)Value;
+                    lastSavedLocalFloatListValue = Value == null ? null : new List<float>((List<float>)Value);
                 }
                 else if (TargetFieldInfo.FieldType == typeof(List<sbyte>))
                 {
-                    lastSavedLocalSByteListValue = (List<sbyte>)Value;
+                    lastSavedLocalSByteListValue = Value == null ? null : new List<sbyte>((List<sbyte>)Value);
                 }
 
                 return LocalDataHandler.SaveDataItem("PS" + Name, Value);
@@ -567,7 +567,7 @@ namespace tactical.persistentstorage
         {
             Debug.Log("LoadSave: StorageManager:OnApplicationQuit()");
 
-            if (Application.platform != RuntimePlatform.WindowsEditor)
+            if (Application.isMobilePlatform)
             {
                 return;
             }
