@@ -185,7 +185,9 @@ public class TankTurret : MonoBehaviour {
         bulletPool = gameObject.AddComponent<GameObjectPool>();
         muzzleFlashPool = gameObject.AddComponent<GameObjectPool>();
         bulletPool.Init(projectile, 5);
-        muzzleFlashPool.Init(Instantiate(muzzleFlash, aimTransform.position, Quaternion.FromToRotation(muzzleFlash.transform.forward, aimTransform.forward)), 5);
+        if(muzzleFlash) {
+            muzzleFlashPool.Init(Instantiate(muzzleFlash, aimTransform.position, Quaternion.FromToRotation(muzzleFlash.transform.forward, aimTransform.forward)), 5);
+        }
 
         if(scaleDamageAgainstEnemySoldiers) {
             if(teamIdComponent.TeamId == TeamIdentifier.Team.TEAM_FRIENDLY) {
@@ -403,7 +405,7 @@ public class TankTurret : MonoBehaviour {
             var baseComp = colliders[i].GetComponent<SoldierBaseController>();
             var bodypart = colliders[i].GetComponent<BodyPart>();
             if(baseComp && !corpsesHit.Contains(baseComp)) {
-                baseComp.IsHitBy(parentInteractiveObject, new Ray(pos, baseComp.transform.position - pos), damageDealt, BodyPart.BodyPartId.BODYPART_NOT_SET);
+                baseComp.IsHitBy(parentInteractiveObject, new Ray(pos, baseComp.transform.position - pos), damageDealtToSoldiers, BodyPart.BodyPartId.BODYPART_NOT_SET);
                 corpsesHit.Add(baseComp);
             } else if(bodypart && !corpsesHit.Contains(bodypart.SoldierController)) {
                 bodypart.SoldierController.IsHitBy(parentInteractiveObject, new Ray(pos, bodypart.transform.position - pos), damageDealtToSoldiers, BodyPart.BodyPartId.BODYPART_NOT_SET);
