@@ -363,8 +363,8 @@ namespace tactical.objects.vehicles.missile {
 					UpdateOrientation(this.horizontalInputRatio, this.verticalInputRatio, Vector3.one);
 					UpdateTranslation();
 
-					Vector3 toTarget = this.targetCenter.transform.position - this.transform.position;
-					if (toTarget.sqrMagnitude <= this.targetLockDistanceThreshold * this.targetLockDistanceThreshold) {
+					Vector3 toTarget = this.targetCenter != null ? this.targetCenter.transform.position - this.transform.position : Vector3.zero;
+					if (this.targetCenter != null && toTarget.sqrMagnitude <= this.targetLockDistanceThreshold * this.targetLockDistanceThreshold) {
 
 						Debug.Log("Missile: ********* Target within distance *********");
 
