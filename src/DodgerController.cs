@@ -369,13 +369,13 @@ namespace tactical.characters.dodger
     
     		if (isPlayingShootAnim)
     		{
-    			muzzleFlashEmitter.Stop();
+    			if (muzzleFlashEmitter != null) muzzleFlashEmitter.Stop();
     			playingShootAnim += Time.deltaTime;
     		}
     
     		if (playingShootAnim > 1.0f)
     		{
-    			muzzleFlashEmitter.Stop();
+    			if (muzzleFlashEmitter != null) muzzleFlashEmitter.Stop();
     			isPlayingShootAnim = false;
     			playingShootAnim = 0.0f;
     
@@ -405,7 +405,7 @@ namespace tactical.characters.dodger
     			if (shootTime >= timeBetweenShots)
     			{
     				// This is the actual shoot position for the player
-    				muzzleFlashEmitter.Play();
+    				if (muzzleFlashEmitter != null) muzzleFlashEmitter.Play();
     				shootingPlayer = true;
     				isPlayingShootAnim = true;
     				shootTime = 0;
@@ -454,7 +454,7 @@ namespace tactical.characters.dodger
     				if (shootTime >= timeBetweenShots)
     				{
     					// This is the actual shoot position
-    					muzzleFlashEmitter.Play();
+    					if (muzzleFlashEmitter != null) muzzleFlashEmitter.Play();
     
     					Vector3 hitPosition = new Vector3(0, 0, 0);
     					shootTime = 0;
@@ -527,7 +527,7 @@ namespace tactical.characters.dodger
     			}
     			case eDodgerState.PATROL_STATE:
     			{
-    				agent.SetDestination(patrolPositions[currentWaypointIndex].WaypointTransform.position);
+    				if (patrolPositions.Length > 0) agent.SetDestination(patrolPositions[currentWaypointIndex].WaypointTransform.position);
     				break;
     			}
     			case eDodgerState.DODGE_STATE:
@@ -611,7 +611,7 @@ namespace tactical.characters.dodger
             	{
             		for (int i = 0; i < dodgeFlashEmitters.Length; i++)
     	    		{
-    	    			dodgeFlashEmitters[i].Play();
+    	    			if (dodgeFlashEmitters[i] != null) dodgeFlashEmitters[i].Play();
     	    		}
             	}
     		}
@@ -621,7 +621,7 @@ namespace tactical.characters.dodger
     			{
     				for (int i = 0; i < dodgeFlashEmitters.Length; i++)
     				{
-    					dodgeFlashEmitters[i].Stop();
+    					if (dodgeFlashEmitters[i] != null) dodgeFlashEmitters[i].Stop();
     				}
     			}
     		}
