@@ -93,7 +93,7 @@ namespace tactical
 
             private void ShowLeaderboardInternal(LeaderboardType type)
             {
-                if (!Application.isMobilePlatform)
+                if (!Application.isMobilePlatform || region < RegionType.EUROPE)
                 {
                     return;
                 }
@@ -115,17 +115,20 @@ namespace tactical
             private void PostScoreInternal(long score)
             {
                 // Post to regional leaderboard
-                Debug.Log("Leaderboard: Post score " + score + " for regional leaderboard: " + leaderboardIds[(int)region]);
-                PlayGamesPlatform.Instance.ReportScore(score, leaderboardIds[(int)region], (bool success) =>
+                if (region >= RegionType.EUROPE)
                 {
-                    if (!success)
+                    Debug.Log("Leaderboard: Post score " + score + " for regional leaderboard: " + leaderboardIds[(int)region]);
+                    PlayGamesPlatform.Instance.ReportScore(score, leaderboardIds[(int)region], (bool success) =>
                     {
-                        Debug.Log("Leaderboard: Error posting score to regional leaderboard");
-                        return;
-                    }
+                        if (!success)
+                        {
+                            Debug.Log("Leaderboard: Error posting score to regional leaderboard");
+                            return;
+                        }
 
-                    Debug.Log("Leaderboard: Done posting score on regional leaderboard");
-                });
+                        Debug.Log("Leaderboard: Done posting score on regional leaderboard");
+                    });
+                }
 
                 // Post to world leaderboard (independent from region)
                 Debug.Log("Leaderboard: Post score " + score + " for global leaderboard: " + leaderboardIds[(int)RegionType.WORLD]);
