@@ -58,11 +58,10 @@ public class ClientHandelData : MonoBehaviour {
 	/// <param name="data">the incomming data.</param>
 	public static void HandelData(byte[] data)
 	{
-		playerBuffer = null;
 		byte[] buffer = (byte[])data.Clone();
 		
-		if(playerBuffer == null) { playerBuffer = new ByteBuffer();
-			playerBuffer.WriteBytes(buffer); }
+		if(playerBuffer == null) { playerBuffer = new ByteBuffer(); }
+		playerBuffer.WriteBytes(buffer);
 		if(playerBuffer.Count() == 0) 
 		{
 			playerBuffer.Clear();
@@ -97,7 +96,7 @@ public class ClientHandelData : MonoBehaviour {
 				HandelDataPackets(data);
 			}
 			pLenght = 0;
-			if(playerBuffer.Length() >= 4)
+			if(playerBuffer.Length() >= 8)
 			{
 				pLenght = playerBuffer.ReadLong(false); 
 				if(pLenght < 0)
@@ -107,6 +106,7 @@ public class ClientHandelData : MonoBehaviour {
 				}
 			}
 		}
+		if(playerBuffer.Length() == 0) { playerBuffer.Clear(); }
 	}
 
 	/// <summary>

@@ -20,6 +20,7 @@ public class ClientTCP{
 		playerSocket.ReceiveBufferSize = 4096;
 		playerSocket.NoDelay = false;
 		asyncBuff = new byte[2 * 4096];
+		ClientHandelData.playerBuffer = null;
 
 		playerSocket.BeginConnect(ServerAddress, ServerPort, ConnectCallback, playerSocket);
 		connecting = true;

@@ -112,6 +112,36 @@ namespace Tactical.Tests
 			Assert.True(Until(() => server.ClientCount == 1));
 		}
 
+		[Fact]
+		public void AWeekInfoMessageThatArrivesInTwoPiecesIsPutBackTogether()
+		{
+			GamePlayerStats.WarEffortWeekPlayed = -1;
+			var listener = new TcpListener(IPAddress.Loopback, ClientTCP.ServerPort);
+			listener.Start();
+			try
+			{
+				Load(Scenes.MainMenu);
+				Assert.True(Until(() => listener.Pending()));
+				using var client = listener.AcceptTcpClient();
+				var message = new ByteBuffer();
+				message.WriteLong(2);
+				message.WriteString("40,100,7");
+				var frame = new ByteBuffer();
+				frame.WriteLong(message.Count());
+				frame.WriteBytes(message.ToArray());
+				byte[] bytes = frame.ToArray();
+
+				client.GetStream().Write(bytes, 0, 5);
+				Until(() => false, 20); // the client reads the first piece on its own
+				client.GetStream().Write(bytes, 5, bytes.Length - 5);
+				Assert.True(Until(() => MissionText == "40 of 100 enemies killed this week (week 7). Join the War Effort!"));
+			}
+			finally
+			{
+				listener.Stop();
+			}
+		}
+
 		[Theory]
 		[InlineData(12, "popUpWeeklyMissionWinMenu")]
 		[InlineData(3, "popUpWeeklyMissionLoseMenu")]
