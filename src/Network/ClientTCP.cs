@@ -66,6 +66,8 @@ public class ClientTCP{
 			
 			if(byteArr == 0) 
 				{
+					connected = false;
+					playerSocket.Close();
 					return; 
 				}
 			UnityThread.executeInUpdate(() => 
@@ -79,6 +81,8 @@ public class ClientTCP{
 		
 		catch
 		{
+			connected = false;
+			playerSocket.Close();
 			Debug.Log("Message Failed");
 		}
 	}
