@@ -45,7 +45,14 @@ public class UnityThread : MonoBehaviour
 		}
 		for (int i = 0; i < actionsToRun.Count; i++)
 		{
-			actionsToRun[i].Invoke();
+			try
+			{
+				actionsToRun[i].Invoke();
+			}
+			catch (System.Exception e)
+			{
+				Debug.LogException(e);
+			}
 		}
 		actionsToRun.Clear();
 	}
