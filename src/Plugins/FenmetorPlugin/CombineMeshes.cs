@@ -19,7 +19,7 @@ public class CombineMeshes:MonoBehaviour
 		{  
 			combine[i].mesh = meshFilters[i].sharedMesh;   
 			
-			combine[i].transform= meshFilters[i].transform.localToWorldMatrix;   
+			combine[i].transform= transform.worldToLocalMatrix * meshFilters[i].transform.localToWorldMatrix;   
 			
 			(meshFilters[i].gameObject as GameObject).active=false;              
 		}     
