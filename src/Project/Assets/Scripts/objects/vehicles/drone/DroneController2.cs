@@ -118,6 +118,7 @@ namespace tactical.objects.vehicles.drone
                         vHealth.health = 1;
                         if (vHealth.health == 0)
                             vHealth.health = 5;
+                        currentHealth = vHealth.health;
                     }
                 }
             }
@@ -133,8 +134,8 @@ namespace tactical.objects.vehicles.drone
                     IsShotAt(null, Vector3.zero);
                 }
             }
-            if (myWeapon.HasTarget && (myWeapon.Target.transform.position - transform.position).sqrMagnitude < (myWeapon.Range * myWeapon.Range) ||
-                ((myWeapon.IsAttackingPlayer && !isExploding)))
+            if ((myWeapon.HasTarget && (myWeapon.Target.transform.position - transform.position).sqrMagnitude < (myWeapon.Range * myWeapon.Range) ||
+                myWeapon.IsAttackingPlayer) && !isExploding)
             {
                 SwitchState(DroneState.STATE_ATTACK);
             }
@@ -207,6 +208,10 @@ namespace tactical.objects.vehicles.drone
 
         private void UpdatePatrolState()
         {
+            if (myCurrentTargetDestination == null)
+            {
+                return;
+            }
             Vector3 myCurrentPosition = myCurrentTargetDestination.position;
             Vector3 dronePosition = transform.position;
             if (Vector3.Distance(myCurrentPosition, dronePosition) <= 0.75f)
@@ -337,7 +342,7 @@ namespace tactical.objects.vehicles.drone
             if (myWeapon.IsAttackingPlayer == false)
             {
                 faceDirection = (myWeapon.GetTarget().AttackTransform.position - transform.position).normalized;
-                if (faceDirection == Vector3.zero || Vector3.Angle(faceDirection, Vector3.zero) < 1f || Vector3.Distance(myWeapon.GetTarget().AttackTransform.position, transform.position) <= 0.1f)
+                if (faceDirection == Vector3.zero || Vector3.Angle(faceDirection, transform.forward) < 1f || Vector3.Distance(myWeapon.GetTarget().AttackTransform.position, transform.position) <= 0.1f)
                 {
                     myBody.angularVelocity = Vector3.zero;
 
@@ -390,7 +395,7 @@ namespace tactical.objects.vehicles.drone
 
         private void Move()
         {
-            Vector3 myCurrentPosition = myCurrentTargetDestination.position;
+            Vector3 myCurrentPosition = myCurrentTargetDestination != null ? myCurrentTargetDestination.position : transform.position;
             Vector3 dronePosition = transform.position;
             if (Vector3.Distance(myCurrentPosition, dronePosition) <= ((myCurrentStrength * myCurrentStrength) / (2 * accelerationPerSec)))
             {
@@ -400,7 +405,7 @@ namespace tactical.objects.vehicles.drone
             {
                 Accelerate();
             }
-            Vector3 direction = (myCurrentTargetDestination.position - transform.position).normalized;
+            Vector3 direction = (myCurrentPosition - transform.position).normalized;
             Vector3 nextVelocity = direction * myCurrentStrength;
             Vector3 currentVelocity = nextVelocity - myBody.velocity;
             if (myBody.useGravity)
@@ -412,7 +417,7 @@ namespace tactical.objects.vehicles.drone
             Vector3 faceDirection = direction;
             Vector3 angularVelocity;
             if (faceDirection == Vector3.zero
-                || Vector3.Distance(myCurrentTargetDestination.position, transform.position) <= 0.1f
+                || Vector3.Distance(myCurrentPosition, transform.position) <= 0.1f
                 || myCurrentState == DroneState.STATE_AT_WAYPOINT
                 )
             {
