@@ -114,7 +114,7 @@ namespace tactical.objects.vehicles.drone
             var halfExtents = new Vector3(3.2f, 1f, 3.2f);
             Vector3 dir = aTargetPos - startPos;
             float dist = Vector3.Distance(aTargetPos, startPos);
-            int layerMash = -2 << LayerMask.NameToLayer("Drone") | LayerMask.NameToLayer("DroneWeakspot");
+            int layerMash = ~LayerMask.GetMask("Drone", "DroneWeakspot");
 
             var hit = Physics.RaycastAll(originPos, dir.normalized, dist, layerMash);
 
