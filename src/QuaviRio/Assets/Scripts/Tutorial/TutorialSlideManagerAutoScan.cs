@@ -75,7 +75,7 @@ public class TutorialSlideManagerAutoScan : MonoBehaviour
 				menuIndex = 1;
 				firstObjective.GetComponent<tactical.objectivesystem.completion.ObjectStateObjectiveCompletion>().NumObjectsCompleted = firstObjective.GetComponent<tactical.objectivesystem.completion.ObjectStateObjectiveCompletion>().NumObjectsToComplete; 
 				softBoostButtonControl.AddMarkersButtonObject.GetComponent<Button>().interactable = false;
-				softBoostButtonControl.WolfPackBoostButtonObject.GetComponent<Button>().interactable = true;
+				softBoostButtonControl.AirStrikeButtonObject.GetComponent<Button>().interactable = true;
 			}
 		}
 
