@@ -329,6 +329,7 @@ namespace tactical.objectivesystem {
 
 		public static void FailObjective(int objectiveId) {
 			BaseObjective targetObjective = GetObjectiveFromId(objectiveId);
+			if (targetObjective.IsFailed) { return; }
 			if (targetObjective.worthStars > 0) {
 				instance.starsToAward -= targetObjective.worthStars;
 			}
