@@ -340,7 +340,8 @@ public class MenuManager : MonoBehaviour {
             CurrentMenu.IsOpen = true;
             CurrentMenu.SetMenuItemState();
 
-            popUpDailySwagMenu.GetComponent<DailyRewardManager>().MenuStart();
+            if (popUpDailySwagMenu)
+                popUpDailySwagMenu.GetComponent<DailyRewardManager>().MenuStart();
 
             if (!hasShowedDaily && popUpDailySwagMenu && !popUpDailySwagMenu.GetComponent<DailyRewardManager>().AlreadyTakenDaily()) {
                 ShowPopUpMenu(PopUpMenu.DAILY_SWAG);
@@ -872,7 +873,7 @@ public class MenuManager : MonoBehaviour {
 
     IEnumerator LoadWait(int level) {
         Slider slider = LoadScreen.GetComponentInChildren<Slider>();
-        Slider gunShipSlider = gunShipLoadScreen.GetComponentInChildren<Slider>();
+        Slider gunShipSlider = gunShipLoadScreen ? gunShipLoadScreen.GetComponentInChildren<Slider>() : null;
         yield return new WaitForSeconds(.25f);
 
         DurationTracker.StartTracking("SceneLoadEvent");
@@ -883,14 +884,15 @@ public class MenuManager : MonoBehaviour {
                 DurationTracker.StopTracking("SceneLoadEvent", true);
             }
             slider.value = async.progress / 0.9f;
-            gunShipSlider.value = async.progress / 0.9f;
+            if (gunShipSlider)
+                gunShipSlider.value = async.progress / 0.9f;
             yield return null;
         }
     }
 
     IEnumerator LoadWait(string level) {
         Slider slider = LoadScreen.GetComponentInChildren<Slider>();
-        Slider gunShipSlider = gunShipLoadScreen.GetComponentInChildren<Slider>();
+        Slider gunShipSlider = gunShipLoadScreen ? gunShipLoadScreen.GetComponentInChildren<Slider>() : null;
         yield return new WaitForSeconds(.25f);
 
         DurationTracker.StartTracking("SceneLoadEvent");
@@ -902,7 +904,8 @@ public class MenuManager : MonoBehaviour {
                 DurationTracker.StopTracking("SceneLoadEvent", true);
             }
             slider.value = async.progress / 0.9f;
-            gunShipSlider.value = async.progress / 0.9f;
+            if (gunShipSlider)
+                gunShipSlider.value = async.progress / 0.9f;
             yield return null;
         }
     }
