@@ -120,6 +120,7 @@ public class TopMenu : MonoBehaviour {
 			starsCurrencyText2.text = GamePlayerStats.StarsCurrency.ToString();
 		}
 		cashCurrencyText.text = GamePlayerStats.CashCurrency.ToString();
+		goldCurrencyText.text = GamePlayerStats.GoldCurrency.ToString();
 		rubyCurrencyText.text = GamePlayerStats.RubyCurrency.ToString();
 	}
 
