@@ -68,7 +68,7 @@ namespace tactical.characters.soldier2.actions.scripted
         return;
       FireMovingAction.TargetWrapper targetWrapper = this.targetWrapperArray[this.currentTargetPerceptionIndex];
       Transform targetTransform = targetWrapper.TargetTransform;
-      targetWrapper.IsVisible = this.SoldierController.HasLineOfSightToObject(targetTransform.gameObject, targetTransform.position);
+      targetWrapper.IsVisible = targetTransform != null && this.SoldierController.HasLineOfSightToObject(targetTransform.gameObject, targetTransform.position);
       ++this.currentTargetPerceptionIndex;
       if (this.currentTargetPerceptionIndex < this.targetWrapperArray.Length)
         return;
@@ -96,6 +96,8 @@ namespace tactical.characters.soldier2.actions.scripted
           }
         }
       }
+      if (this.currentAimTargetWrapper != null && this.currentAimTargetWrapper.TargetTransform == null)
+        this.currentAimTargetWrapper = (FireMovingAction.TargetWrapper) null;
       if (this.currentAimTargetWrapper == null)
         this.SoldierController.MovementControllerComponent.SetLookAtPosition(this.DestinationTransform.position);
       else if (!this.HandleAimBlockers)
@@ -146,6 +148,8 @@ namespace tactical.characters.soldier2.actions.scripted
       for (int index = 0; index < this.targetWrapperArray.Length; ++index)
       {
         targetWrapper2 = this.targetWrapperArray[index];
+        if (targetWrapper2.TargetTransform == null)
+          continue;
         float sqrMagnitude = Vector3.SqrMagnitude(targetWrapper2.TargetTransform.position - this.SoldierController.transform.position);
         if ((double) sqrMagnitude <= (double) num)
         {

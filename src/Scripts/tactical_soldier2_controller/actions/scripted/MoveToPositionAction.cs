@@ -229,6 +229,11 @@ namespace tactical.characters.soldier2.actions.scripted
 				}
 			}
 			
+			if(currentAimTargetWrapper != null && currentAimTargetWrapper.TargetTransform == null)
+			{
+				currentAimTargetWrapper = null;
+			}
+			
 			if(currentAimTargetWrapper == null)
 			{
 				SoldierController.MovementControllerComponent.SetLookAtPosition(DestinationTransform.position + aimOffsetVector);
@@ -274,6 +279,11 @@ namespace tactical.characters.soldier2.actions.scripted
 			for(int i = 0; i < targetWrapperArray.Length; ++i)
 			{
 				tW = targetWrapperArray[i];
+				
+				if(tW.TargetTransform == null)
+				{
+					continue;
+				}
 				
 				float currentSqrDistance = Vector3.SqrMagnitude(tW.TargetTransform.position - SoldierController.transform.position);
 				
