@@ -142,10 +142,18 @@ namespace Tactical.Tests
 
 			SniperGameMode.PlayerHealth = 0f;
 			Frames(2);
+			long experience = GamePlayerStats.PlayerExperience + 100 + waves.WaveNum + GamePlayerStats.ClearedChapters;
 			Run("tap " + Wave + "DefeatMenu/GiveUpButton");
 			Assert.Equal(25, GamePlayerStats.WaveCashGained);
 			Assert.True(GamePlayerStats.CashCurrency >= cash + 25);
 			Assert.Equal(3, GamePlayerStats.RubyCurrency);
+			Assert.Equal(experience, GamePlayerStats.PlayerExperience);
+			// the give-up key held afterwards pays nothing more
+			cash = GamePlayerStats.CashCurrency;
+			EngineHost.SetKey(KeyCode.Y, true);
+			Frames(3);
+			EngineHost.SetKey(KeyCode.Y, false);
+			Assert.Equal(cash, GamePlayerStats.CashCurrency);
 			Assert.False(GamePlayerStats.WaveSuccsessfulBailOut);
 			Assert.Equal(SniperGameMode.SniperGameState.SNIPERGAME_SUCCESS, SniperGameMode.GameState);
 			Wait(5f);

@@ -214,12 +214,12 @@ namespace tactical.gamemode
                     Time.timeScale = 0;
                 }
 
-                if ( Input.GetKey( KeyCode.Y ) )
+                if ( !quit && Input.GetKey( KeyCode.Y ) )
                 {
                     GiveUp(0.50f);
                 }
 
-                if (Input.GetKey(KeyCode.U))
+                if (!quit && Input.GetKey(KeyCode.U))
                 {
                     GiveUp(0.25f);
                 }
@@ -273,7 +273,7 @@ namespace tactical.gamemode
             GamePlayerStats.WavesSurvived = waveController.WaveNum;
             GamePlayerStats.WaveEnemyKilled = GameHelpers.AllDeadSoldiersList.Count;
 
-            float experience = startExperience * (waveController.WaveNum * experiencePerWave) * (experiencePerChapter * GamePlayerStats.ClearedChapters);
+            float experience = startExperience + (waveController.WaveNum * experiencePerWave) + (experiencePerChapter * GamePlayerStats.ClearedChapters);
             GamePlayerStats.AddExp( (int)experience );
 
             ActiveSniperRifle.Instance.hasBailedOut = true;
@@ -348,7 +348,7 @@ namespace tactical.gamemode
             GamePlayerStats.WavesSurvived = waveController.WaveNum;
             GamePlayerStats.WaveEnemyKilled = GameHelpers.AllDeadSoldiersList.Count;
 
-            float experience = startExperience * (waveController.WaveNum * experiencePerWave) * (experiencePerChapter * GamePlayerStats.ClearedChapters);
+            float experience = startExperience + (waveController.WaveNum * experiencePerWave) + (experiencePerChapter * GamePlayerStats.ClearedChapters);
             GamePlayerStats.AddExp( (int)experience );
 
             ActiveSniperRifle.Instance.hasBailedOut = true;
@@ -399,7 +399,7 @@ namespace tactical.gamemode
             GamePlayerStats.WavesSurvived = waveController.WaveNum;
             GamePlayerStats.WaveEnemyKilled = GameHelpers.AllDeadSoldiersList.Count;
 
-            float experience = startExperience * ( waveController.WaveNum * experiencePerWave ) * ( experiencePerChapter * GamePlayerStats.ClearedChapters );
+            float experience = startExperience + ( waveController.WaveNum * experiencePerWave ) + ( experiencePerChapter * GamePlayerStats.ClearedChapters );
             GamePlayerStats.AddExp( (int)experience );
 
             TimeScaleManager.SetTimeScale(1.0f);
