@@ -10,6 +10,8 @@ namespace tactical.hud
 
         private bool active = false;
 
+        private bool blinking = false;
+
         [SerializeField]
         private float blinkInterval = 1.0f;
 
@@ -45,6 +47,15 @@ namespace tactical.hud
                 return textToBlink;
             }
         }
+        void OnEnable()
+        {
+            if( active == true && blinking == true )
+            {
+                StopCoroutine( "BlinkText" );
+                StartCoroutine( "BlinkText", blinkInterval );
+            }
+        }
+
         // Use this for initialization
         void Start()
         {
@@ -64,6 +75,7 @@ namespace tactical.hud
         {
             StopCoroutine( "BlinkText" );
             active = true;
+            blinking = false;
             if( text == null )                  return;
             if( text.isActiveAndEnabled == false )     return;
 
@@ -92,7 +104,6 @@ namespace tactical.hud
         {
             if( active == true ) return;
 
-            active = true;
             if( text == null )
             {
                 return;
@@ -108,6 +119,8 @@ namespace tactical.hud
                 text.text = textToBlink;
                 text.color = onColor;
             }
+            active = true;
+            blinking = true;
             StartCoroutine( "BlinkText", blinkInterval );
         }
 
