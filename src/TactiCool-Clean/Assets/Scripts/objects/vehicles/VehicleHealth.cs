@@ -264,6 +264,12 @@ namespace tactical.objects.vehicles
                         DailyMissionPollingStation.instance.IncreaseDailyMissionCounter(DailyMission.DailyMissionTypes.DestroyExposives);
                     }
 					
+					if (enableSlowMotion)
+					{
+						Time.timeScale = 1f;
+						Time.fixedDeltaTime = 0.02f;
+					}
+					
 					gameObject.SetActive(false);
                 }
             }
