@@ -173,6 +173,7 @@ namespace tactical.camera
 					FOV -= Input.GetAxis("Mouse Y");
 
 					FOV = Mathf.Clamp(FOV,minFov,maxFov / minZoom);
+					CameraComponent.fieldOfView = FOV;
 
                 }
                 else
