@@ -596,9 +596,10 @@ namespace tactical.menu
             float d = 0f;
             for (int i = 0; i < rends.Length; i++) {
                 BoxCollider[] box = rends[i].gameObject.GetComponents<BoxCollider>();
-                if (box.Length < 1) {
+                if (box.Length < 2) {
+                    BoxCollider existing = box.Length > 0 ? box[0] : null;
                     box = new BoxCollider[2];
-                    box[0] = rends[i].gameObject.AddComponent<BoxCollider>();
+                    box[0] = existing != null ? existing : rends[i].gameObject.AddComponent<BoxCollider>();
                     box[1] = rends[i].gameObject.AddComponent<BoxCollider>();
                 }
 
