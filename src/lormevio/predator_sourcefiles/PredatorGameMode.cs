@@ -124,6 +124,10 @@ namespace tactical.gamemode.predator
 
 			if (this.IsMissileVulnerable)
 			{
+				if (!this.lastPlayerVulnerable)
+				{
+					this.shootDownTimer = 0f;
+				}
 				if (!this.lastPlayerVulnerable && this.vehicle != null && this.antiAirCannon != null)
 				{
 					Vector3 position = this.vehicle.transform.position;
