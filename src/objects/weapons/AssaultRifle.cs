@@ -250,10 +250,9 @@ namespace tactical.objects.weapons
 					}
 				}
 
-				SoundManager.instance.PlaySound("gatling_gun_stop", 0.25f, 128);
-
 				if (this.fireBackgroundSoundSource != null && this.fireBackgroundSoundSource.isPlaying)
 				{
+					SoundManager.instance.PlaySound("gatling_gun_stop", 0.25f, 128);
 					SoundManager.instance.StopLoopedSound(this.fireBackgroundSoundSource);
 				}
 
@@ -757,6 +756,13 @@ namespace tactical.objects.weapons
 
 			Ray ray;
 			currentAimProperties = PhysicsHelpers.FindRandomAimTarget(this.weaponSpread, rifleMeshObject.transform.forward, out ray);
+			foreach (Transform bulletTransform in this.bulletTransformArray)
+			{
+				if (bulletTransform != null)
+				{
+					GameObject.Destroy(bulletTransform.gameObject);
+				}
+			}
 			this.bulletTransformArray.Clear();
 
 			if (!currentAimProperties.ObjectHit)

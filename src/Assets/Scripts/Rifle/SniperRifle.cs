@@ -37,6 +37,8 @@ namespace tactical.objects.weapons
 
 		private CameraController cameraController;
 
+		private List<Transform> debugObjectList = new List<Transform>();
+
 		#region Unity
 		
 		public SniperRifle() : base()
@@ -923,7 +925,14 @@ namespace tactical.objects.weapons
 			}
 
 			// fill debug object list
-			List<Transform> debugObjectList = new List<Transform>();
+			foreach (Transform debugObject in debugObjectList)
+			{
+				if (debugObject != null)
+				{
+					GameObject.Destroy(debugObject.gameObject);
+				}
+			}
+			debugObjectList.Clear();
 			if (currentAimProperties.ObjectHit == false)
 			{
 				Debug.Log("SniperRifle: Unable to find impact-point when firing rifle");
