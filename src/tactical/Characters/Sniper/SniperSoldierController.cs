@@ -454,7 +454,7 @@ namespace tactical.characters.sniper
 				}
 				else
 				{
-					laserEmitter.startSize = (laserEmitter.startSize * (100 + laserDistanceToPlayerInPercentage));
+					laserEmitter.startSize = (startLaserSize * (100 + laserDistanceToPlayerInPercentage));
 				}
 
 				laserEmitter.Play();
