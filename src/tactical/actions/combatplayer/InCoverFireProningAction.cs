@@ -127,6 +127,13 @@ namespace tactical.characters.soldier2.actions.combatplayer
 			
 			SoldierController.IsProning = false;
 			SoldierController.AnimatorComponent.SetBool("IsProning", false);
+			
+			//Set obstacle to be disabled
+			NavMeshObstacle navObstacle = SoldierController.GetComponent<NavMeshObstacle>();
+			if(navObstacle != null)
+			{
+				navObstacle.enabled = false;
+			}
 		}
 		
 		/// <summary>

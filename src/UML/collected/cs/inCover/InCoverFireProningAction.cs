@@ -80,6 +80,10 @@ namespace tactical.characters.soldier2.actions.combat
 			
 			SoldierController.IsProning = false;
 			SoldierController.AnimatorComponent.SetBool( "IsProning", false );
+
+			NavMeshObstacle navMeshObstacle = SoldierController.GetComponent<NavMeshObstacle>();
+			if ( navMeshObstacle != null )
+				navMeshObstacle.enabled = false;
 		}
 
 		/*****************************************************************************************
