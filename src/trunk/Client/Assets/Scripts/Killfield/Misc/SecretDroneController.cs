@@ -366,7 +366,7 @@ namespace tactical.objects.vehicles.drone
 			{
 				myTimer = 0.0f;
 
-				if( myCurrentWaypoint == mySecretsWaypoint && secretToPickUp.transform.parent != this.transform )
+				if( myCurrentWaypoint == mySecretsWaypoint && secretToPickUp.transform.parent != droneBody )
 				{
 					myAnimator.enabled = true;
 
