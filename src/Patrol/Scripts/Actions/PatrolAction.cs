@@ -88,7 +88,7 @@ namespace tactical.characters.soldier2.actions.patrol
     public bool WaypointReached()
     {
       Vector3 position = this.Properties.WaypointArray[this.currentWaypointIndex].WaypointTransform.position;
-      return (double) Vector3.Distance(this.SoldierController.transform.position, position) <= 1.20000004768372;
+      return Vector3.Distance(this.SoldierController.transform.position, position) <= 1.2f;
     }
 
     public override void Update()
@@ -107,7 +107,7 @@ namespace tactical.characters.soldier2.actions.patrol
         if (!this.SoldierController.MovementControllerComponent.DestinationReached)
           return;
         PatrolAction.WaypointInfo waypointInfo = this.Properties.WaypointArray[this.currentWaypointIndex];
-        if ((double) waypointInfo.MinIdleTime >= 0.0 && (double) waypointInfo.MaxIdleTime >= 0.0)
+        if (waypointInfo.MinIdleTime >= 0f && waypointInfo.MaxIdleTime >= 0f)
         {
           float duration = Random.Range(waypointInfo.MinIdleTime, waypointInfo.MaxIdleTime);
           this.SoldierBehaviour.GetAction<IdleAction>(ActionType.PATROL_IDLE).IdleTimeOverride = duration;

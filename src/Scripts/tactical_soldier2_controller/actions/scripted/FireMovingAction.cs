@@ -78,14 +78,14 @@ namespace tactical.characters.soldier2.actions.scripted
     public override void Update()
     {
       this.timeLeftToKeepTargetForced = Mathf.Max(this.timeLeftToKeepTargetForced - Time.deltaTime, -1f);
-      if ((double) this.timeLeftToKeepTargetForced <= 0.0)
+      if (this.timeLeftToKeepTargetForced <= 0f)
         this.UpdateTargetPerception();
       this.timeLeftToUpdateTargets -= Time.deltaTime;
-      if ((double) this.timeLeftToUpdateTargets <= 0.0)
+      if (this.timeLeftToUpdateTargets <= 0f)
       {
         this.timeLeftToUpdateTargets = this.timeBetweenTargetUpdates;
         if (this.targetWrapperArray == null || this.targetWrapperArray.Length == 0)
-          this.currentAimTargetWrapper = (FireMovingAction.TargetWrapper) null;
+          this.currentAimTargetWrapper = null;
         if (this.TargetPriority == FireMovingAction.TargetPriorityState.TARGET_CLOSEST)
         {
           FireMovingAction.TargetWrapper currentAimTargetWrapper = this.GetClosestTarget();
@@ -97,7 +97,7 @@ namespace tactical.characters.soldier2.actions.scripted
         }
       }
       if (this.currentAimTargetWrapper != null && this.currentAimTargetWrapper.TargetTransform == null)
-        this.currentAimTargetWrapper = (FireMovingAction.TargetWrapper) null;
+        this.currentAimTargetWrapper = null;
       if (this.currentAimTargetWrapper == null)
         this.SoldierController.MovementControllerComponent.SetLookAtPosition(this.DestinationTransform.position);
       else if (!this.HandleAimBlockers)
@@ -118,7 +118,7 @@ namespace tactical.characters.soldier2.actions.scripted
 
     private void UpdateFire()
     {
-      if ((double) this.fireStartDelay > 0.0)
+      if (this.fireStartDelay > 0f)
       {
         this.fireStartDelay -= Time.deltaTime;
         this.SoldierController.FireOverride = false;
@@ -141,17 +141,17 @@ namespace tactical.characters.soldier2.actions.scripted
     private FireMovingAction.TargetWrapper GetClosestTarget()
     {
       if (this.targetWrapperArray == null)
-        return (FireMovingAction.TargetWrapper) null;
+        return null;
       float num = float.MaxValue;
-      FireMovingAction.TargetWrapper targetWrapper1 = (FireMovingAction.TargetWrapper) null;
-      FireMovingAction.TargetWrapper targetWrapper2 = (FireMovingAction.TargetWrapper) null;
+      FireMovingAction.TargetWrapper targetWrapper1 = null;
+      FireMovingAction.TargetWrapper targetWrapper2 = null;
       for (int index = 0; index < this.targetWrapperArray.Length; ++index)
       {
         targetWrapper2 = this.targetWrapperArray[index];
         if (targetWrapper2.TargetTransform == null)
           continue;
         float sqrMagnitude = Vector3.SqrMagnitude(targetWrapper2.TargetTransform.position - this.SoldierController.transform.position);
-        if ((double) sqrMagnitude <= (double) num)
+        if (sqrMagnitude <= num)
         {
           num = sqrMagnitude;
           targetWrapper1 = targetWrapper2;

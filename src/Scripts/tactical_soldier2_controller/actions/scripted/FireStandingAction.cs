@@ -34,7 +34,7 @@ namespace tactical.characters.soldier2.actions.scripted
 
     public override void Update()
     {
-      if ((double) this.fireStartDelay > 0.0)
+      if (this.fireStartDelay > 0f)
       {
         this.fireStartDelay -= Time.deltaTime;
         this.SoldierController.FireOverride = false;
