@@ -756,14 +756,7 @@ namespace tactical.objects.weapons
 
 			Ray ray;
 			currentAimProperties = PhysicsHelpers.FindRandomAimTarget(this.weaponSpread, rifleMeshObject.transform.forward, out ray);
-			foreach (Transform bulletTransform in this.bulletTransformArray)
-			{
-				if (bulletTransform != null)
-				{
-					GameObject.Destroy(bulletTransform.gameObject);
-				}
-			}
-			this.bulletTransformArray.Clear();
+			DestroyHitMarkers(this.bulletTransformArray);
 
 			if (!currentAimProperties.ObjectHit)
 			{

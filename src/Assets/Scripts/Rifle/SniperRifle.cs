@@ -925,14 +925,7 @@ namespace tactical.objects.weapons
 			}
 
 			// fill debug object list
-			foreach (Transform debugObject in debugObjectList)
-			{
-				if (debugObject != null)
-				{
-					GameObject.Destroy(debugObject.gameObject);
-				}
-			}
-			debugObjectList.Clear();
+			DestroyHitMarkers(debugObjectList);
 			if (currentAimProperties.ObjectHit == false)
 			{
 				Debug.Log("SniperRifle: Unable to find impact-point when firing rifle");

@@ -277,6 +277,19 @@ namespace tactical.objects.weapons
             return false;
         }
 
+        // the markers a shot left at its hit points go when the next shot is fired
+        protected static void DestroyHitMarkers(System.Collections.Generic.List<Transform> hitMarkers)
+        {
+            foreach (Transform hitMarker in hitMarkers)
+            {
+                if (hitMarker != null)
+                {
+                    Destroy(hitMarker.gameObject);
+                }
+            }
+            hitMarkers.Clear();
+        }
+
         public virtual void ToggleWeaponScopeView(bool showScope)
         { 
         }
