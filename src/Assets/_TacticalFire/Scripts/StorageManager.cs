@@ -225,20 +225,25 @@ namespace tactical.persistentstorage
                 {
                     TargetFieldInfo.SetValue(TargetObject, LocalDataHandler.GetFieldValue<List<int>>("PS" + Name));
 
-                    lastSavedLocalIntListValue = Value == null ? null : new List<int>((List<int>)Value);
+                    lastSavedLocalIntListValue = CopyOfList<int>(Value);
                 }
                 else if (TargetFieldInfo.FieldType == typeof(List<float>))
                 {
                     TargetFieldInfo.SetValue(TargetObject, LocalDataHandler.GetFieldValue<List<float>>("PS" + Name));
 
-                    lastSavedLocalFloatListValue = Value == null ? null : new List<float>((List<float>)Value);
+                    lastSavedLocalFloatListValue = CopyOfList<float>(Value);
                 }
                 else if (TargetFieldInfo.FieldType == typeof(List<sbyte>))
                 {
                     TargetFieldInfo.SetValue(TargetObject, LocalDataHandler.GetFieldValue<List<sbyte>>("PS" + Name));
 
-                    lastSavedLocalSByteListValue = Value == null ? null : new List<sbyte>((List<sbyte>)Value);
+                    lastSavedLocalSByteListValue = CopyOfList<sbyte>(Value);
                 }
+            }
+            // the last saved list is a copy, so that a change made in place to the tracked list shows against it
+            static List<T> CopyOfList<T>(object list)
+            {
+                return list == null ? null : new List<T>((List<T>)list);
             }
             public bool SaveToLocalData()
             {
@@ -268,15 +273,15 @@ namespace tactical.persistentstorage
                 }
                 else if (TargetFieldInfo.FieldType == typeof(List<int>))
                 {
-                    lastSavedLocalIntListValue = Value == null ? null : new List<int>((List<int>)Value);
+                    lastSavedLocalIntListValue = CopyOfList<int>(Value);
                 }
                 else if (TargetFieldInfo.FieldType == typeof(List<float>))
                 {
-                    lastSavedLocalFloatListValue = Value == null ? null : new List<float>((List<float>)Value);
+                    lastSavedLocalFloatListValue = CopyOfList<float>(Value);
                 }
                 else if (TargetFieldInfo.FieldType == typeof(List<sbyte>))
                 {
-                    lastSavedLocalSByteListValue = Value == null ? null : new List<sbyte>((List<sbyte>)Value);
+                    lastSavedLocalSByteListValue = CopyOfList<sbyte>(Value);
                 }
 
                 return LocalDataHandler.SaveDataItem("PS" + Name, Value);
