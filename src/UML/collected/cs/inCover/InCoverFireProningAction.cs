@@ -139,13 +139,16 @@ namespace tactical.characters.soldier2.actions.combat
 				
 				// Take in account movement restriction
 				CoverObject chosenCover = null;
+				CoverObject.TypeOfCover typeOfCover = CoverObject.TypeOfCover.COVER_FROM_ENEMY;
+				if ( SoldierController.TeamIdComponent.TeamId == TeamIdentifier.Team.TEAM_ENEMY )
+					typeOfCover = CoverObject.TypeOfCover.COVER_FROM_FRIENDLY;
 				List<CoverObject> possibleCovers = new List<CoverObject>();
 				if ( hasCollider )
-					GameHelpers.GetCoversInBox( SoldierController.MovementRestrictionCollider, possibleCovers, CoverObject.TypeOfCover.COVER_FROM_ENEMY );
+					GameHelpers.GetCoversInBox( SoldierController.MovementRestrictionCollider, possibleCovers, typeOfCover );
 				else
 				{
 					SphereArea mouthArea = new SphereArea( SoldierController.transform.position, SoldierController.MaxCoverRange );
-					GameHelpers.GetCoversInRange( new SphereArea[] { mouthArea }, possibleCovers, CoverObject.TypeOfCover.COVER_FROM_ENEMY );
+					GameHelpers.GetCoversInRange( new SphereArea[] { mouthArea }, possibleCovers, typeOfCover );
 				}
 				
 				if ( possibleCovers.Count > 0 )
