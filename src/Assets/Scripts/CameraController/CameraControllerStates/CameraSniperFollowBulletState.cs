@@ -83,9 +83,9 @@ namespace tactical.camera
 			CameraShake.StopShake();
 
 			cameraStartParent = CameraController.transform.parent;
-			CameraController.transform.SetParent(null);
 			cameraStartPosition = CameraController.transform.localPosition;
 			cameraStartRotation = CameraController.transform.localRotation;
+			CameraController.transform.SetParent(null);
 
 			ActiveSniperRifle.Instance.InBulletCamera = true;
 
