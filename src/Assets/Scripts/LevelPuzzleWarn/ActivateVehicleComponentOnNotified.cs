@@ -52,7 +52,7 @@ public class ActivateVehicleComponentOnNotified : MonoBehaviour
         if (observer.notified && !triggered)
         {
             vehicle.enabled = !vehicle.enabled;
+            triggered = true;
         }
-        triggered = true;
     }
 }
