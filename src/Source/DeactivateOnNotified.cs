@@ -42,10 +42,10 @@ public class DeactivateOnNotified : MonoBehaviour
 
     private void DeactivateStuff()
     {
-        timer += Time.deltaTime;
-
         if (observer.notified)
         {
+            timer += Time.deltaTime;
+
             if (ListOfObjectsToDeactivate != null)
             {
                 if (ListOfObjectsToDeactivate.Count > 0)
