@@ -70,6 +70,8 @@ namespace tactical.characters.soldier2 {
 			SoldierController.MovementControllerComponent.StopNavigation();	
 			SoldierController.CanFireRifle = false;
 			
+			activeAction = null;
+			
 			if(hasPendingWaypoint == true && patrolProperties.WaypointArray.Length > 0) {
 				patrol.PatrolAction patrolAction = (patrol.PatrolAction)actionArray[(int)ActionType.PATROL_PATROL];
 				patrolAction.CurrentWaypointIndex = pendingWaypointIndex;
@@ -87,8 +89,6 @@ namespace tactical.characters.soldier2 {
 			}
 
 			isSwitchingBehaviour = false;
-			
-			activeAction = null;
 			
 			if(SoldierController.UseHistoryQueue) {
 				SoldierController.EventHistoryQueue.AddEvent("Starting behaviour: " + this.Type);
