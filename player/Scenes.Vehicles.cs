@@ -137,7 +137,7 @@ namespace Tactical.Player
 			Prefabs.VHealth(truck, 30f, 20f, 6f, Prefabs.VLoad(Prefabs.VExplosion));
 			Serialized(Build.Add<Truck>(truck, ("objectType", Kind.TRUCK), ("maxVelocity", 3f), ("waypoints", VRoute(t, "TruckRoute", 3f, (VGround(100f, 440f), 0f, 3f), (VGround(60f, 440f), 0f, 3f)))));
 			Serialized(Build.Add<Helicopter>(heli, ("targets", new[] { waypoints[0].transform, waypoints[1].transform, truck.transform }), ("minAltitude", 12f), ("maxAltitude", 20f),
-				("safeDistance", 40f), ("backAwayDistance", 15f), ("accuracy", 1f), ("forwardForce", 400f), ("maxVelocity", 10f), ("maximumThrottle", 20f),
+				("safeDistance", 40f), ("backAwayDistance", 15f), ("forwardForce", 400f), ("maxVelocity", 10f), ("maximumThrottle", 20f),
 				("particleImpact", Prefabs.VLoad(Prefabs.VImpact))));
 			var flak = VAt("AntiAirCannon", t, VGround(100f, 340f, 1f));
 			VBox(flak, new Vector3(2f, 2f, 2f));

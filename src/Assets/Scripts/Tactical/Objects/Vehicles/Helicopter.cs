@@ -18,7 +18,7 @@ public class Helicopter : MonoBehaviour {
 	[SerializeField]
 	private float turnSpeed = 6f;
 	[SerializeField]
-	private float accuracy = 10f;
+	private float accuracy = 1f;
 	[SerializeField]
 	private float minAltitude = 20f;
 	[SerializeField]
